@@ -1,0 +1,226 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace PriviNia
+{
+	public partial class Axis3d : IDisposable
+	{
+		private bool enabled;
+
+		private Axes3d parent;
+
+		private AxisKind kind;
+
+		private double xSpacing;
+
+		private double ySpacing;
+
+		private double zSpacing;
+
+		private Vector3d origin;
+
+		private double xMin;
+
+		private double xMax;
+
+		private double yMin;
+
+		private double yMax;
+
+		private double zMin;
+
+		private double zMax;
+
+		private double xStart;
+
+		private double xEnd;
+
+		private double yStart;
+
+		private double yEnd;
+
+		private double zStart;
+
+		private double zEnd;
+
+		/// <summary>
+		/// Fields are assigned before validation. Any pair with min &gt;= max, equal included,
+		/// throws ArgumentException. The parent's spacing and flags must already be set, because
+		/// ComputeTicks runs here.
+		/// </summary>
+		internal Axis3d(Axes3d axes, AxisKind axisKind, Vector3d axisOrigin, double minX, double maxX, double minY, double maxY, double minZ, double maxZ)
+		{
+			enabled = false;
+			parent = axes;
+			kind = axisKind;
+			origin = axisOrigin;
+			xMin = minX;
+			xMax = maxX;
+			yMin = minY;
+			yMax = maxY;
+			zMin = minZ;
+			zMax = maxZ;
+			if (minX >= maxX || minY >= maxY || minZ >= maxZ)
+			{
+				throw new ArgumentException("Invalid min/max values.");
+			}
+			xSpacing = 1.0;
+			ySpacing = 1.0;
+			zSpacing = 1.0;
+			xStart = 0.0;
+			xEnd = 0.0;
+			yStart = 0.0;
+			yEnd = 0.0;
+			zStart = 0.0;
+			zEnd = 0.0;
+			ComputeTicks();
+		}
+
+		private void ReleaseResources()
+		{
+		}
+
+		public bool Enabled
+		{
+			[return: MarshalAs(UnmanagedType.U1)]
+			get
+			{
+				return enabled;
+			}
+			[param: MarshalAs(UnmanagedType.U1)]
+			set
+			{
+				enabled = value;
+			}
+		}
+
+		/// <summary>
+		/// Spacing is automatic when the flag is on or the stored value is not positive. Each start
+		/// snaps the origin to the nearest multiple through IEEERemainder and passes through float,
+		/// so origin 27 with spacing 10 gives 30. Starts then step down to at most the minimum, and
+		/// ends step up to at least the maximum. Extents -5 to 42 give -10 and 50.
+		/// </summary>
+		internal void ComputeTicks()
+		{
+			Axes3d axes3d = parent;
+			double xgridSpacing = axes3d.XGridSpacing;
+			xSpacing = xgridSpacing;
+			double ygridSpacing = axes3d.YGridSpacing;
+			ySpacing = ygridSpacing;
+			double zgridSpacing = axes3d.ZGridSpacing;
+			zSpacing = zgridSpacing;
+			if (axes3d.XGridAutoSpacing || xgridSpacing <= 0.0)
+			{
+				xSpacing = (double)ComputeAutoSpacing(xMax - xMin, 0);
+			}
+			if (axes3d.YGridAutoSpacing || ygridSpacing <= 0.0)
+			{
+				ySpacing = (double)ComputeAutoSpacing(yMax - yMin, 0);
+			}
+			if (axes3d.ZGridAutoSpacing || zgridSpacing <= 0.0)
+			{
+				zSpacing = (double)ComputeAutoSpacing(zMax - zMin, 0);
+			}
+			double originX = origin.X;
+			double startX = (double)((float)(originX - Math.IEEERemainder(originX, xSpacing)));
+			xStart = startX;
+			xEnd = startX;
+			double originY = origin.Y;
+			double startY = (double)((float)(originY - Math.IEEERemainder(originY, ySpacing)));
+			yStart = startY;
+			yEnd = startY;
+			double originZ = origin.Z;
+			double startZ = (double)((float)(originZ - Math.IEEERemainder(originZ, zSpacing)));
+			zStart = startZ;
+			double initialZEnd = startZ;
+			zEnd = initialZEnd;
+			if (xStart > xMin)
+			{
+				do
+				{
+					xStart -= xSpacing;
+				}
+				while (xStart > xMin);
+			}
+			if (xEnd < xMax)
+			{
+				do
+				{
+					xEnd += xSpacing;
+				}
+				while (xEnd < xMax);
+			}
+			if (yStart > yMin)
+			{
+				do
+				{
+					yStart -= ySpacing;
+				}
+				while (yStart > yMin);
+			}
+			if (yEnd < yMax)
+			{
+				do
+				{
+					yEnd += ySpacing;
+				}
+				while (yEnd < yMax);
+			}
+			if (zStart > zMin)
+			{
+				do
+				{
+					zStart -= zSpacing;
+				}
+				while (zStart > zMin);
+			}
+			if (initialZEnd < zMax)
+			{
+				do
+				{
+					zEnd += zSpacing;
+				}
+				while (zEnd < zMax);
+			}
+		}
+
+		/// <summary>
+		/// Smaller ranges get more places: 0.005 gives 4, 0.05 gives 3, 5 gives 1, and 10 or more
+		/// gives 0.
+		/// </summary>
+		private short GetDecimalPlaces(double range)
+		{
+			if (range < 0.01)
+			{
+				return 4;
+			}
+			if (range < 0.1)
+			{
+				return 3;
+			}
+			if (range < 1.0)
+			{
+				return 2;
+			}
+			if (range < 10.0)
+			{
+				return 1;
+			}
+			return 0;
+		}
+
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing)
+			{
+				ReleaseResources();
+			}
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}

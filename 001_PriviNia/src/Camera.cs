@@ -1,0 +1,388 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace PriviNia
+{
+	public partial class Camera : IDisposable
+	{
+		internal unsafe NativeCamera* nativeCamera;
+
+		private GraphCtrl owner;
+
+		private float nearPlaneZ;
+
+		private float farPlaneZ;
+
+		private float fovAngle;
+
+		private ProjectionType projection;
+
+		private ViewingSide viewSide;
+
+		private float xRange;
+
+		private float yRange;
+
+		private int width;
+
+		private int height;
+
+		/// <summary>
+		/// If the call on the 348-byte block throws, constructed stays false and only then is the
+		/// block passed to Module1.a. Projection and viewing side come from the owner's
+		/// CameraSettings when set; otherwise they are perspective from the top.
+		/// </summary>
+		internal unsafe Camera(GraphCtrl graphCtrl, double eyeX, double eyeY, double eyeZ, double lookAtX, double lookAtY, double lookAtZ, int viewWidth, int viewHeight, float viewXRange, float viewYRange)
+		{
+			owner = graphCtrl;
+			NativeCamera* memory = (NativeCamera*)Module1.b(348u);
+			bool constructed = false;
+			NativeCamera* created;
+			try
+			{
+				if (memory != null)
+				{
+					created = Module1.b(memory);
+				}
+				else
+				{
+					created = null;
+				}
+				constructed = true;
+			}
+			finally
+			{
+				if (!constructed)
+				{
+					Module1.a((void*)memory);
+				}
+			}
+			nativeCamera = created;
+			if (graphCtrl.CameraSettings != null)
+			{
+				this.projection = graphCtrl.CameraSettings.projection;
+				this.viewSide = graphCtrl.CameraSettings.viewSide;
+			}
+			else
+			{
+				this.projection = ProjectionType.ThreeD_Perspective;
+				this.viewSide = ViewingSide.Top;
+			}
+			// These defaults lie inside the ranges the setters accept.
+			nearPlaneZ = 0.1f;
+			farPlaneZ = 100000f;
+			fovAngle = 45f;
+			xRange = viewXRange;
+			yRange = viewYRange;
+			width = viewWidth;
+			height = viewHeight;
+			*(float*)((byte*)nativeCamera + 36) = 0f;
+			*(float*)((byte*)nativeCamera + 40) = 1f;
+			*(float*)((byte*)nativeCamera + 44) = 0f;
+			// The up vector (0, 1, 0) is written at offset 36 just above. All three matrices are
+			// reset before SetView.
+			SetIdentity(WorldMatrixPtr());
+			SetIdentity(ViewMatrixPtr());
+			SetIdentity(ProjMatrixPtr());
+			SetView(eyeX, eyeY, eyeZ, lookAtX, lookAtY, lookAtZ);
+		}
+
+		/// <summary>
+		/// Indices 0, 5, 10 and 15 (index % 5 == 0) are the diagonal of a 16-float row-major
+		/// matrix.
+		/// </summary>
+		private static unsafe void SetIdentity(CullingBuffer* matrix)
+		{
+			float* element = (float*)matrix;
+			for (int index = 0; index < 16; index++)
+			{
+				element[index] = (index % 5 == 0) ? 1f : 0f;
+			}
+		}
+
+		/// <summary>
+		/// The pointer is nulled, so a second call makes no Module1 calls.
+		/// </summary>
+		private unsafe void ReleaseNative()
+		{
+			NativeCamera* camera = nativeCamera;
+			if (camera != null)
+			{
+				Module1.a(camera);
+				Module1.a((void*)camera);
+			}
+			nativeCamera = null;
+		}
+
+		/// <summary>
+		/// Does nothing until the owner has a Device, and width and height must be nonzero.
+		/// Perspective turns degrees into radians, so 45 × 0.017453292 ≈ 0.785. For orthographic,
+		/// the axis with more world units per pixel sets the size and the other follows the aspect.
+		/// At 800×400 pixels with both ranges 10, the ratios are 0.0125 and 0.025, so 20 and 10 are
+		/// passed. Depth is fixed at ±100000 whatever the near and far planes are.
+		/// </summary>
+		internal unsafe void ApplyProjection()
+		{
+			if (owner.Device != null)
+			{
+				if (this.projection == ProjectionType.ThreeD_Perspective)
+				{
+					Module1.a((CullingBuffer*)((byte*)nativeCamera + 284), fovAngle * 0.017453292f, (float)((double)width / (double)height), nearPlaneZ, farPlaneZ);
+					return;
+				}
+				int viewWidth = width;
+				int viewHeight = height;
+				double aspect = (double)viewWidth / (double)viewHeight;
+				double xRatio = (double)xRange / (double)viewWidth;
+				double yRatio = (double)yRange / (double)viewHeight;
+				if (xRatio > yRatio)
+				{
+					Module1.b((CullingBuffer*)((byte*)nativeCamera + 284), xRange, (float)(xRange / aspect), -100000f, 100000f);
+					return;
+				}
+				Module1.b((CullingBuffer*)((byte*)nativeCamera + 284), (float)((double)yRange * aspect), yRange, -100000f, 100000f);
+			}
+		}
+
+		public ProjectionType Projection
+		{
+			get
+			{
+				return projection;
+			}
+			set
+			{
+				projection = value;
+			}
+		}
+
+		public ViewingSide ViewSide
+		{
+			get
+			{
+				return viewSide;
+			}
+			set
+			{
+				viewSide = value;
+			}
+		}
+
+		public float NearPlaneZ
+		{
+			get
+			{
+				return nearPlaneZ;
+			}
+			// A value outside 0.01–10 is ignored without error. FarPlaneZ (1–1E+06) and FovAngle
+			// (10–120) work the same way.
+			set
+			{
+				if (value >= 0.01f && value <= 10f)
+				{
+					nearPlaneZ = value;
+				}
+			}
+		}
+
+		public float FarPlaneZ
+		{
+			get
+			{
+				return farPlaneZ;
+			}
+			set
+			{
+				if (value >= 1f && value <= 1E+06f)
+				{
+					farPlaneZ = value;
+				}
+			}
+		}
+
+		public float FovAngle
+		{
+			get
+			{
+				return fovAngle;
+			}
+			set
+			{
+				if (value >= 10f && value <= 120.0)
+				{
+					fovAngle = value;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Each returned value is the stored float at offset 0, 4 or 8 plus DataExtentsSettings g,
+		/// h or i.
+		/// </summary>
+		public unsafe void GetEye(out double pEyeX, out double pEyeY, out double pEyeZ)
+		{
+			pEyeX = owner.DataExtentsSettings.g + *(float*)nativeCamera;
+			pEyeY = owner.DataExtentsSettings.h + *(float*)((byte*)nativeCamera + 4);
+			pEyeZ = owner.DataExtentsSettings.i + *(float*)((byte*)nativeCamera + 8);
+		}
+
+		public unsafe void GetLookAt(out double pLookAtX, out double pLookAtY, out double pLookAtZ)
+		{
+			pLookAtX = owner.DataExtentsSettings.g + *(float*)((byte*)nativeCamera + 12);
+			pLookAtY = owner.DataExtentsSettings.h + *(float*)((byte*)nativeCamera + 16);
+			pLookAtZ = owner.DataExtentsSettings.i + *(float*)((byte*)nativeCamera + 20);
+		}
+
+		/// <summary>
+		/// This is the eye-to-lookAt distance, so the g, h, i offsets cancel. Eye (0, 0, 0) and
+		/// lookAt (3, 4, 0) give 5.
+		/// </summary>
+		public unsafe float Range
+		{
+			get
+			{
+				byte* camera = (byte*)nativeCamera;
+				float deltaX = *(float*)(camera + 12) - *(float*)camera;
+				float deltaY = *(float*)(camera + 16) - *(float*)(camera + 4);
+				float deltaZ = *(float*)(camera + 20) - *(float*)(camera + 8);
+				double dy = (double)deltaY;
+				double dx = (double)deltaX;
+				double dz = (double)deltaZ;
+				return (float)Math.Sqrt(dx * dx + dy * dy + dz * dz);
+			}
+		}
+
+		public float XRange
+		{
+			get
+			{
+				return xRange;
+			}
+			set
+			{
+				xRange = value;
+			}
+		}
+
+		public float YRange
+		{
+			get
+			{
+				return yRange;
+			}
+			set
+			{
+				yRange = value;
+			}
+		}
+
+		public int Width
+		{
+			get
+			{
+				return width;
+			}
+			set
+			{
+				width = value;
+			}
+		}
+
+		public int Height
+		{
+			get
+			{
+				return height;
+			}
+			set
+			{
+				height = value;
+			}
+		}
+
+		/// <summary>
+		/// After Module1.a fills the matrix at 220, its first three columns are copied back, with a
+		/// row stride of 16 bytes. Column 0 goes to 48, column 1 to the UpVectorPtr slot at 36 and
+		/// column 2 to 24.
+		/// </summary>
+		private unsafe void UpdateViewMatrix()
+		{
+			byte* camera = (byte*)nativeCamera;
+			Module1.a((CullingBuffer*)(camera + 220), (NativeViewMatrix*)camera, (NativeViewMatrix*)(camera + 12), (NativeViewMatrix*)(camera + 36));
+			*(float*)((byte*)nativeCamera + 48) = *(float*)((byte*)nativeCamera + 220);
+			*(float*)((byte*)nativeCamera + 52) = *(float*)((byte*)nativeCamera + 236);
+			*(float*)((byte*)nativeCamera + 56) = *(float*)((byte*)nativeCamera + 252);
+			*(float*)((byte*)nativeCamera + 36) = *(float*)((byte*)nativeCamera + 224);
+			*(float*)((byte*)nativeCamera + 40) = *(float*)((byte*)nativeCamera + 240);
+			*(float*)((byte*)nativeCamera + 44) = *(float*)((byte*)nativeCamera + 256);
+			*(float*)((byte*)nativeCamera + 24) = *(float*)((byte*)nativeCamera + 228);
+			*(float*)((byte*)nativeCamera + 28) = *(float*)((byte*)nativeCamera + 244);
+			*(float*)((byte*)nativeCamera + 32) = *(float*)((byte*)nativeCamera + 260);
+		}
+
+		/// <summary>
+		/// The key is the distance from the bounding-box centre to the eye, divided by scale,
+		/// truncated and never negative. A centre 10 units away with scale 0.5 gives 20.
+		/// </summary>
+		internal unsafe int ComputeSortKey(Feature feature, float scale)
+		{
+			double xMin;
+			double yMin;
+			double zMin;
+			double xMax;
+			double yMax;
+			double zMax;
+			feature.GetMinMaxXYZ(out xMin, out yMin, out zMin, out xMax, out yMax, out zMax);
+			double centerX = (xMin + xMax) * 0.5;
+			double deltaX = centerX - owner.DataExtentsSettings.g - *(float*)nativeCamera;
+			double centerY = (yMin + yMax) * 0.5;
+			double deltaY = centerY - owner.DataExtentsSettings.h - *(float*)((byte*)nativeCamera + 4);
+			double centerZ = (zMin + zMax) * 0.5;
+			double deltaZ = centerZ - owner.DataExtentsSettings.i - *(float*)((byte*)nativeCamera + 8);
+			int key = (int)(Math.Sqrt(deltaY * deltaY + deltaX * deltaX + deltaZ * deltaZ) / (double)scale);
+			if (key < 0)
+			{
+				key = 0;
+			}
+			return key;
+		}
+
+		/// <summary>
+		/// Each matrix is 64 bytes, at 156, 220 and 284. 284 + 64 = 348 is the size passed in the
+		/// constructor.
+		/// </summary>
+		internal unsafe CullingBuffer* WorldMatrixPtr()
+		{
+			return (CullingBuffer*)((byte*)nativeCamera + 156);
+		}
+
+		internal unsafe CullingBuffer* ViewMatrixPtr()
+		{
+			return (CullingBuffer*)((byte*)nativeCamera + 220);
+		}
+
+		internal unsafe CullingBuffer* ProjMatrixPtr()
+		{
+			return (CullingBuffer*)((byte*)nativeCamera + 284);
+		}
+
+		internal unsafe NativeViewMatrix* UpVectorPtr()
+		{
+			return (NativeViewMatrix*)((byte*)nativeCamera + 36);
+		}
+
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing)
+			{
+				ReleaseNative();
+			}
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}

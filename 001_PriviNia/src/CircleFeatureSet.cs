@@ -1,0 +1,146 @@
+using System;
+
+namespace PriviNia
+{
+	/// <summary>
+	/// Holds native sine and cosine tables of 60 steps shared by all circles in the set.
+	/// </summary>
+	public class CircleFeatureSet : FeatureSet
+	{
+		private bool disposed_;
+		private unsafe float* panX;
+		private unsafe float* panY;
+
+		public unsafe CircleFeatureSet()
+		: base()
+		{
+			try
+			{
+				disposed_ = false;
+
+				this.Preview = true;
+				this.Visible = true;
+				this.Deleted = false;
+				this.Clip = true;
+
+				// Sixty steps, four bytes each, so each table allocates 240 bytes.
+				Int32 length = 60;
+				
+				// cosine of each angle step
+				this.panX = (float*)Module1.c((UInt32)(length * 4));
+
+				// sine of each angle step
+				this.panY = (float*)Module1.c((UInt32)(length * 4));
+
+				// i advances by byte offset and angleIndex by step, so they stay in lockstep; step
+				// k is k*6 degrees, 0 through 354.
+				for (int i = 0, angleIndex = 0; angleIndex < length; i+=4, angleIndex++)
+				{
+					float angleInRadian = angleIndex * (2.0f * (float)Math.PI / (float)length);
+
+					*(float*)((byte*)panX + i) = (float)Math.Cos(angleInRadian);
+					*(float*)((byte*)panY + i) = (float)Math.Sin(angleInRadian);
+				}
+			}
+			catch
+			{
+				base.Dispose(true);
+				throw;
+			}
+		}
+
+		/// <summary>
+		/// disposed_ guards the native frees so a second dispose never frees the tables twice.
+		/// </summary>
+		private unsafe void Dispose_()
+		{
+			this.Tag = null;
+
+			if (!this.disposed_)
+			{
+				this.disposed_ = true;
+				Module1.b(this.panX);
+				Module1.b(this.panY);
+			}
+		}
+
+		internal override void Draw(bool presentation, Graph graph)
+		{
+			// if feature set is deleted, return
+			if (!this.Visible || this.Deleted || graph.IsKeepingLicense())
+				return;
+			// if lod is required
+			if(this.LOD)
+				this.LodDraw(presentation, graph);
+			else
+				this.DrawCircles(presentation, graph);
+		}
+
+		public void DrawCircles(bool presentation, Graph graph)
+		{
+			// if no items return
+			if (this.items.Count == 0)
+				return;
+
+			// configure decimation
+			int decimationFactor = 1;
+			if (!presentation && this.preview)
+				decimationFactor = this.previewDecimation;
+
+			// draw circle features
+			this.LodDrawFeatures(graph, decimationFactor);
+		}
+
+		internal override void OnLostDevice()
+		{
+
+		}
+
+		internal override void OnResetDevice(Graph graph)
+		{
+
+		}
+
+		/// <summary>
+		/// Finalizer path: frees only the native tables, touching no managed state such as Tag.
+		/// </summary>
+		private unsafe void Dispose_u()
+		{
+			if (!this.disposed_)
+			{
+				this.disposed_ = true;
+				Module1.b(this.panX);
+				Module1.b(this.panY);
+			}
+		}
+
+		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+		protected override void Dispose(bool disposing)
+		{
+			if(disposing)
+			{
+				try
+				{
+					this.Dispose_();
+	
+				}
+				finally
+				{
+					base.Dispose(true);
+				}
+			}
+			else
+			{
+				// The base is disposed even when freeing the tables throws.
+				try
+				{
+					this.Dispose_u();
+				}
+				finally
+				{
+					base.Dispose(false);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,117 @@
+namespace PriviNia
+{
+	public partial class LineFeatureSet : FeatureSet
+	{
+		/// <summary>
+		/// Batched lines default to preview decimation and camera clipping on; a single LineFeature
+		/// turns both off.
+		/// </summary>
+		public LineFeatureSet()
+		: base()
+		{
+			try
+			{
+				this.Preview = true;
+				this.Visible = true;
+				this.Deleted = false;
+				this.Clip = true;
+			}
+			catch
+			{
+				base.Dispose(true);
+				throw;
+			}
+		}
+
+		private void Dispose_()
+		{
+			this.Tag = null;
+		}
+
+		/// <summary>
+		/// Nothing is drawn when hidden, deleted, or when the graph reports IsKeepingLicense.
+		/// </summary>
+		internal override void Draw(bool presentation, Graph graph)
+		{
+			// if feature set is deleted, return
+			if (!this.Visible || this.Deleted || graph.IsKeepingLicense())
+				return;
+			// if lod is required
+			if (this.LOD)
+				this.LodDraw(presentation, graph);
+			else
+				this.DrawLines(presentation, graph);
+		}
+
+		public void DrawLines(bool presentation, Graph graph)
+		{
+			// if no items return
+			if (this.items.Count == 0)
+				return;
+
+			// configure decimation
+			int decimationFactor = 1;
+			// Decimation only applies outside presentation drawing with preview on; a factor of 3
+			// draws every third item.
+			if (!presentation && this.preview)
+				decimationFactor = this.previewDecimation;
+
+			// draw line features
+			this.LodDrawFeatures(graph, decimationFactor);
+		}
+
+		/// <summary>
+		/// Far items are drawn with a step of 1, every item kept.
+		/// </summary>
+		protected override void LodDrawFarFeatures(Graph graph)
+		{
+			int count = this.lodFarFeatureItemsCount;
+			if (count == 0)
+				return;
+
+			this.Draw_(graph, count, 1, this.lodFarFeatureItems);
+		}
+
+		/// <summary>
+		/// Very far items are drawn with a step of 10, so 25 items draw indices 0, 10 and 20.
+		/// </summary>
+		protected override void LodDrawVeryFarFeatures(Graph graph)
+		{
+			int count = this.lodVeryFarFeatureItemsCount;
+			if (count == 0)
+				return;
+
+			this.Draw_(graph, count, 10, this.lodVeryFarFeatureItems);
+		}
+
+		internal override void OnLostDevice()
+		{
+
+		}
+
+		internal override void OnResetDevice(Graph graph)
+		{
+
+		}
+
+		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+		protected override void Dispose(bool disposing)
+		{
+			if(disposing)
+			{
+				try
+				{
+					this.Dispose_();
+				}
+				finally
+				{
+					base.Dispose(true);
+				}
+			}
+			else
+			{
+				base.Dispose(false);
+			}
+		}
+	}
+}

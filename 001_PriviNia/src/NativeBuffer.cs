@@ -1,0 +1,81 @@
+using System;
+
+/// <summary>
+/// owns a native block allocated and released through the native module
+/// </summary>
+internal class NativeBuffer : IDisposable
+{
+    internal unsafe NativeBlock* NativeHandle;
+
+    /// <summary>
+    /// allocates and constructs the native block
+    /// </summary>
+    internal unsafe NativeBuffer()
+    {
+        // A 4-byte block is allocated, and then the native module constructs it in place.
+        NativeBlock* memory = (NativeBlock*)Module1.b(4u);
+        NativeBlock* handle;
+        try
+        {
+            if (memory != null)
+                handle = Module1.b(memory);
+            else
+                handle = null;
+        }
+        catch
+        {
+            // If construction throws, the raw memory is released before the exception is rethrown,
+            // so nothing leaks.
+            Module1.a((void*)memory);
+            throw;
+        }
+        NativeHandle = handle;
+    }
+
+    private unsafe void Free()
+    {
+        NativeBlock* block = NativeHandle;
+        if (block != null)
+        {
+            // The block is destroyed first and only then is its memory released; this order must
+            // be kept.
+            Module1.a(block);
+            Module1.a((void*)block);
+        }
+    }
+
+    /// <summary>
+    /// computes index and triangle counts for the elements of a native range
+    /// </summary>
+    /// <param name="range">native range of 4-byte elements</param>
+    /// <param name="indexCount">receives six indices per element</param>
+    /// <param name="triangleCount">receives two triangles per element</param>
+    private unsafe void GetIndexAndTriangleCounts(NativeRange* range, int* indexCount, int* triangleCount)
+    {
+        // The distance between the end pointer at offset 4 and the start pointer, shifted right by
+        // 2, gives the count of 4-byte elements. For example, a 40-byte span gives 10 elements, 60
+        // indices and 20 triangles.
+        int elementCount = (*(int*)((byte*)range + 4) - *(int*)range) >> 2;
+        *indexCount = elementCount * 6;
+        *triangleCount = elementCount << 1;
+    }
+
+    /// <summary>
+    /// Free runs only on an explicit dispose. Calling dispose twice would free the same block
+    /// twice, because NativeHandle is never cleared.
+    /// </summary>
+    protected virtual void Dispose2(bool disposing)
+    {
+        if (disposing)
+        {
+            Free();
+        }
+    }
+
+    public void Dispose()
+    {
+        Dispose2(true);
+        // Finalisation is suppressed because the native block has already been released.
+        GC.SuppressFinalize(this);
+    }
+}

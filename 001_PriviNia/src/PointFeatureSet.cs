@@ -1,0 +1,116 @@
+namespace PriviNia
+{
+	public partial class PointFeatureSet : FeatureSet
+	{
+		/// <summary>
+		/// Points default to clipping off, unlike the other sets, but keep preview decimation on.
+		/// </summary>
+		public PointFeatureSet()
+		: base()
+		{
+			try
+			{
+				this.Preview = true;
+				this.Visible = true;
+				this.Deleted = false;
+				this.Clip = false;
+			}
+			catch
+			{
+				base.Dispose(true);
+				throw;
+			}
+		}
+
+		private void Dispose_()
+		{
+			this.Tag = null;
+		}
+
+		/// <summary>
+		/// Hidden, deleted, or IsKeepingLicense sets draw nothing.
+		/// </summary>
+		internal override void Draw(bool presentation, Graph graph)
+		{
+			// if feature set is deleted, return
+			if (!this.Visible || this.Deleted || graph.IsKeepingLicense())
+				return;
+			// if lod is required
+			if (this.LOD)
+				this.LodDraw(presentation, graph);
+			else
+				this.DrawPoints(presentation, graph);
+		}
+
+		public void DrawPoints(bool presentation, Graph graph)
+		{
+			// if no items return
+			if (this.items.Count == 0)
+				return;
+
+			// configure decimation
+			int decimationFactor = 1;
+			// Full detail in presentation drawing; otherwise previewDecimation skips items when
+			// preview is on.
+			if (!presentation && this.preview)
+				decimationFactor = this.previewDecimation;
+
+			// draw point features
+			this.LodDrawFeatures(graph, decimationFactor);
+		}
+
+		/// <summary>
+		/// Far points are drawn with a step of 1.
+		/// </summary>
+		protected override void LodDrawFarFeatures(Graph graph)
+		{
+			int count = this.lodFarFeatureItemsCount;
+			if (count == 0)
+				return;
+
+			this.Draw_(graph, count, 1, this.lodFarFeatureItems);
+		}
+
+		/// <summary>
+		/// Very far points are drawn with a step of 10, one in ten kept.
+		/// </summary>
+		protected override void LodDrawVeryFarFeatures(Graph graph)
+		{
+			int count = this.lodVeryFarFeatureItemsCount;
+			if (count == 0)
+				return;
+
+			this.Draw_(graph, count, 10, this.lodVeryFarFeatureItems);
+		}
+
+		internal override void OnLostDevice()
+		{
+
+		}
+
+		internal override void OnResetDevice(Graph graph)
+		{
+
+		}
+
+		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+		protected override void Dispose(bool disposing)
+		{
+			if(disposing)
+			{
+				try
+				{
+					this.Dispose_();
+				}
+				finally
+				{
+					base.Dispose(true);
+				}
+			}
+			else
+			{
+				base.Dispose(false);
+			}
+		}
+	}
+}

@@ -1,0 +1,128 @@
+using System.Windows.Forms;
+
+namespace PriviNia
+{
+    public partial class PolygonFeatureSet : FeatureSet
+    {
+        public PolygonFeatureSet()
+            :
+            base()
+        {
+            bool finish = false;
+
+            try
+            {
+                this.preview = true;
+
+                this.visible = true;
+                this.deleted = false;
+                this.clip = true;
+
+                finish = true;
+            }
+            finally
+            {
+                if (!finish)
+                {
+                    base.Dispose(true);
+                }
+            }
+        }
+
+        private void Preserve()
+        {
+            this.tag = null;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (!disposing)
+            {
+                base.Dispose(false); return;
+            }
+
+            try
+            {
+                Preserve();
+            }
+            finally
+            {
+                base.Dispose(true);
+            }
+        }
+
+        internal override void Draw(bool presentation, Graph graph)
+        {
+            if (!visible || deleted || graph.IsGdiMode()) return;
+
+            if (lod)
+            {
+                LodDraw(presentation, graph);
+            }
+            else
+            {
+                DrawPolygons(presentation, graph);
+            }
+        }
+
+        public void DrawPolygons(bool presentation, Graph graph)
+        {
+            if (items.Count == 0) return;
+
+            int decimationFactor = 1;
+
+            if (!presentation)
+            {
+                if (preview)
+                {
+                    decimationFactor = previewDecimation;
+                }
+            }
+
+            LodDrawFeatures(graph, decimationFactor);
+        }
+
+        protected override void LodDrawFeatures(Graph graph, int decimationFactor)
+        {
+
+            if ((lod) && (lodFeatureItemsCount == 0)) return;
+
+            // Drawing goes through the shared base LOD routines; painting happens only when the
+            // prepare step reports success.
+            if (LodPrepare(graph, decimationFactor))
+            {
+                LodPaint(graph, decimationFactor);
+            }
+        }
+
+        protected override void LodDrawFarFeatures(Graph graph)
+        {
+            int n = lodFarFeatureItemsCount;
+
+            if (n == 0) return;
+
+            // Far features are painted with a step of 1, so none are skipped.
+            LodPaint(graph, n, 1, lodFarFeatureItems);
+        }
+
+        protected override void LodDrawVeryFarFeatures(Graph graph)
+        {
+            int n = lodVeryFarFeatureItemsCount;
+
+            if (n == 0) return;
+
+            // Very far features are painted with a step of 10, so about one in ten is drawn.
+            LodPaint(graph, n, 10, lodVeryFarFeatureItems);
+        }
+
+        internal override void OnLostDevice()
+        {
+
+        }
+
+        internal override void OnResetDevice(Graph graph)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+using Microsoft.VisualC;
+
+namespace PriviNia
+{
+	public class Texture : IDisposable
+	{
+		private unsafe TextureHandle* handle;
+
+		private GraphCtrl graphControl;
+
+		public unsafe Texture(Graph graph)
+		{
+			this.graphControl = graph.GraphControl;
+			TextureHandle* memory = (TextureHandle*)Module1.b(4u);
+			// Becomes true only when the try block completes. If the call inside it throws, the
+			// finally hands memory to Module1.a.
+			bool constructed = false;
+			TextureHandle* created;
+			try
+			{
+				if (memory != null)
+				{
+					created = Module1.b(memory);
+				}
+				else
+				{
+					created = null;
+				}
+				constructed = true;
+			}
+			finally
+			{
+				if (!constructed)
+				{
+					Module1.a((void*)memory);
+				}
+			}
+			this.handle = created;
+		}
+
+		private unsafe void Release()
+		{
+			TextureHandle* ptr = this.handle;
+			if (ptr != null)
+			{
+				Module1.a(ptr);
+				Module1.a((void*)ptr);
+			}
+			// Nulling the handle makes a repeated Dispose skip the release calls.
+			this.handle = null;
+		}
+
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing)
+			{
+				Release();
+			}
+		}
+
+		public void Dispose()
+		{
+			this.Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace AlertKinds
+{
+    /// <summary>
+    /// Implicit values are 0 and 1.
+    /// </summary>
+    internal enum SortOrder
+    {
+        Zero,
+
+        One
+    }
+}

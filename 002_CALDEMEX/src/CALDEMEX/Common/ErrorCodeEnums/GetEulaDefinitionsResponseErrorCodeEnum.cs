@@ -1,0 +1,11 @@
+namespace CALDEMEX.Common.ErrorCodeEnums
+{
+    /// <summary>
+    /// Only success or UnhandledException can be reported here.
+    /// </summary>
+    public enum GetEulaDefinitionsResponseErrorCodeEnum
+    {
+        NoError,
+        UnhandledException
+    }
+}

@@ -1,0 +1,13 @@
+namespace CALDEMEX.Common.ErrorCodeEnums
+{
+    /// <summary>
+    /// CannotGetSubscriptionPlan is 3.
+    /// </summary>
+    public enum GetLicenseDefinitionsWithPriceResponseErrorCodeEnum
+    {
+        NoError,
+        UnhandledException,
+        CannotGetLicenseDefinitions,
+        CannotGetSubscriptionPlan
+    }
+}
