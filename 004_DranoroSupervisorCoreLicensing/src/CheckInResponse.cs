@@ -1,5 +1,3 @@
-using Dranoro.Supervisor.Shared.Core;
-
 namespace Dranoro.Supervisor.Core.Licensing
 {
     /// <summary>

@@ -1,6 +1,3 @@
-using Dranoro.Supervisor.Shared.Core;
-using Dranoro.Software.Licensing;
-
 namespace Dranoro.Supervisor.Core.Licensing
 {
     /// <summary>

@@ -1,0 +1,6 @@
+namespace Dranoro.Supervisor.Core.Licensing
+{
+    public interface IModuleLicense
+    {
+    }
+}
