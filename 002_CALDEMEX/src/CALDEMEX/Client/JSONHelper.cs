@@ -121,8 +121,8 @@ namespace CALDEMEX.Client
           ) where T : BaseRequest where U : BaseResponse<V>, new()
         {
             string url = string.Format("{0}/v{1}/{2}", WebApiEndPointAddress, endpoint_Version, userType);
-            // As written, IsInternetAvailable returns false, so every call returns the unreachable
-            // error code here.
+            // Unless network detection is bypassed, a test host name that does not resolve returns
+            // the unreachable error code here.
             if (!IsInternetAvailable())
             {
                 U result = Activator.CreateInstance<U>();
@@ -178,7 +178,7 @@ namespace CALDEMEX.Client
 
         internal static bool IsInternetAvailable()
         {
-            return false;
+            return BypassNetworkDetection || CanResolveTestHost();
         }
         private static bool CanResolveTestHost()
         {

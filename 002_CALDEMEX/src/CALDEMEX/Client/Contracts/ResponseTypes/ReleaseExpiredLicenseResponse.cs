@@ -1,0 +1,14 @@
+using CALDEMEX.Common.ErrorCodeEnums;
+using CALDEMEX.Common.Services;
+using System.Runtime.Serialization;
+
+namespace CALDEMEX.Client.Contracts.ResponseTypes
+{
+	/// <summary>
+	/// Only the error code and the error text; built by the client.
+	/// </summary>
+	[DataContract]
+	public sealed class ReleaseExpiredLicenseResponse : BaseResponse<ReleaseExpiredLicenseResponseErrorCodeEnum>
+	{
+	}
+}
