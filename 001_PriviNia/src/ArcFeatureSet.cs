@@ -36,8 +36,8 @@ namespace PriviNia
 
 		internal override void Draw(bool presentation, Graph graph)
 		{
-			// Nothing is drawn when the set is hidden or deleted, or when graph.h() returns true.
-			if (this.Visible && !this.Deleted && !graph.h())
+			// Nothing is drawn when the set is hidden or deleted, or in device-lost mode.
+			if (this.Visible && !this.Deleted && !graph.InDeviceLostMode())
 			{
 				if (this.LOD)
 				{

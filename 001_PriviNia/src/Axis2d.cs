@@ -422,6 +422,15 @@ namespace PriviNia
         }
 
         /// <summary>
+        /// The power of ten at or below dRange, divided by 10^n: 250 gives 100. A range of zero or
+        /// less gives 1.
+        /// </summary>
+        internal double RoundToLog(double dRange, int n)
+        {
+            return dRange <= 0 ? 1 : Math.Pow(10, Math.Floor(Math.Log10(dRange)) - n);
+        }
+
+        /// <summary>
         /// Maps a magnitude to a decimal-place count, with smaller numbers getting more places. For
         /// example, 0.005 gives 4, 0.05 gives 3, 0.5 gives 2, 5 gives 1 and 25 gives 0. Zero and
         /// every negative input pass the first test and give 4.

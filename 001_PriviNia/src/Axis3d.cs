@@ -185,6 +185,15 @@ namespace PriviNia
 		}
 
 		/// <summary>
+		/// The power of ten at or below range, divided by 10^n: 47 gives 10. A range of zero or
+		/// less gives 1.
+		/// </summary>
+		internal float ComputeAutoSpacing(double range, int n)
+		{
+			return range <= 0.0 ? 1f : (float)Math.Pow(10.0, Math.Floor(Math.Log10(range)) - n);
+		}
+
+		/// <summary>
 		/// Smaller ranges get more places: 0.005 gives 4, 0.05 gives 3, 5 gives 1, and 10 or more
 		/// gives 0.
 		/// </summary>

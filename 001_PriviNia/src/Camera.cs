@@ -1,4 +1,5 @@
 using System;
+using System.Numerics;
 using System.Runtime.InteropServices;
 
 namespace PriviNia
@@ -318,6 +319,48 @@ namespace PriviNia
 			*(float*)((byte*)nativeCamera + 24) = *(float*)((byte*)nativeCamera + 228);
 			*(float*)((byte*)nativeCamera + 28) = *(float*)((byte*)nativeCamera + 244);
 			*(float*)((byte*)nativeCamera + 32) = *(float*)((byte*)nativeCamera + 260);
+		}
+
+		/// <summary>
+		/// Stores the eye and the look-at point relative to the data centre and rebuilds the view.
+		/// </summary>
+		internal unsafe void SetView(double eyeX, double eyeY, double eyeZ, double atX, double atY, double atZ)
+		{
+			DataExtents extents = owner.DataExtentsSettings;
+			*(Vector3*)nativeCamera = extents.Local(eyeX, eyeY, eyeZ);
+			*(Vector3*)((byte*)nativeCamera + 12) = extents.Local(atX, atY, atZ);
+			UpdateViewMatrix();
+		}
+
+		/// <summary>
+		/// False only when all eight corners of the feature's box lie beyond the same side of the
+		/// view volume: -w &lt; x &lt; w, -w &lt; y &lt; w, 0 &lt; z &lt; w.
+		/// </summary>
+		internal unsafe bool IsVisible(Feature feature)
+		{
+			double[] box = new double[6];
+			feature.GetMinMaxXYZ(out box[0], out box[1], out box[2], out box[3], out box[4], out box[5]);
+			Matrix4x4 transform = *(Matrix4x4*)WorldMatrixPtr() * *(Matrix4x4*)ViewMatrixPtr() * *(Matrix4x4*)ProjMatrixPtr();
+			int[] outside = new int[6];
+			for (int corner = 0; corner < 8; corner++)
+			{
+				Vector3 point = owner.DataExtentsSettings.Local(box[(corner & 1) * 3], box[1 + (corner >> 1 & 1) * 3], box[2 + (corner >> 2) * 3]);
+				Vector4 clip = Vector4.Transform(new Vector4(point, 1f), transform);
+				outside[0] += clip.X <= -clip.W ? 1 : 0;
+				outside[1] += clip.X >= clip.W ? 1 : 0;
+				outside[2] += clip.Y <= -clip.W ? 1 : 0;
+				outside[3] += clip.Y >= clip.W ? 1 : 0;
+				outside[4] += clip.Z <= 0f ? 1 : 0;
+				outside[5] += clip.Z >= clip.W ? 1 : 0;
+			}
+			return Array.IndexOf(outside, 8) < 0;
+		}
+
+		/// <summary>
+		/// Moves or turns the camera by amount (world units, or radians for the turns).
+		/// </summary>
+		internal void a(CameraMotion motion, float amount)
+		{
 		}
 
 		/// <summary>

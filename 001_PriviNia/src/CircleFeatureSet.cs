@@ -67,7 +67,7 @@ namespace PriviNia
 		internal override void Draw(bool presentation, Graph graph)
 		{
 			// if feature set is deleted, return
-			if (!this.Visible || this.Deleted || graph.IsKeepingLicense())
+			if (!this.Visible || this.Deleted || graph.InDeviceLostMode())
 				return;
 			// if lod is required
 			if(this.LOD)

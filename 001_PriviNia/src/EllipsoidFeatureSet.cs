@@ -75,8 +75,8 @@ namespace PriviNia
 
         internal override void Draw(bool presentation, Graph graph)
         {
-            // Nothing is drawn in GDI mode; this set only renders through the triangle path.
-            if (!visible || deleted || graph.IsGdiMode()) return;
+            // Nothing is drawn when hidden or deleted, or in device-lost mode.
+            if (!visible || deleted || graph.InDeviceLostMode()) return;
 
             if (lod)
             {

@@ -440,6 +440,14 @@ namespace PriviNia
 		{
 		}
 
+		protected virtual void LodDrawFarFeatures(Graph graph)
+		{
+		}
+
+		protected virtual void LodDrawVeryFarFeatures(Graph graph)
+		{
+		}
+
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			if (disposing)

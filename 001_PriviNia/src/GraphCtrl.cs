@@ -6,6 +6,8 @@ using System.Drawing.Imaging;
 using Microsoft.VisualC;
 using System.Runtime.ExceptionServices;
 using System.Security;
+using System.Numerics;
+using Direct3D;
 
 namespace PriviNia
 {
@@ -42,9 +44,9 @@ namespace PriviNia
 
         DataExtents dataExtents;
 
-        private LookAt lookAt;
+        private LookAt lookAt = new LookAt();
 
-        private Light light;
+        private Light light = new Light();
 
         private Camera camera;
 
@@ -58,9 +60,9 @@ namespace PriviNia
 
         private Distance distance = null;
 
-        private FeatureSets featureSets;
+        private FeatureSets featureSets = new FeatureSets();
 
-        private Features features;
+        private Features features = new Features();
 
         private bool navigationEnabled = false;
 
@@ -73,6 +75,19 @@ namespace PriviNia
         private bool leftButtonDown;
 
         private bool rightButtonDown;
+
+        // The projection the device was last given; a change is applied at the next frame.
+        private ProjectionType appliedProjection;
+
+        internal event DrawPresentationDelegate DrawPresentation;
+
+        internal event DrawPreviewDelegate DrawPreview;
+
+        internal event ProjectionTypeChangedDelegate ProjectionTypeChanged;
+
+        internal event SelectionDefinedDelegate SelectionDefined;
+
+        internal event SelectionUndefinedDelegate SelectionUndefined;
 
         /// <summary>
         /// Gets 3-D data extents of viewport objects.
@@ -132,10 +147,10 @@ namespace PriviNia
             Graph graph1 = graph;
             if (graph1 != null)
             {
-                // Features are drawn only when h() is false.
-                if (!graph1.h())
+                // Features are drawn only outside device-lost mode.
+                if (!graph1.InDeviceLostMode())
                 {
-                    featureSets.a(selectedOnly, graph);
+                    featureSets.DrawAll(selectedOnly, graph);
                     features.Draw(selectedOnly, graph);
                 }
             }
@@ -292,7 +307,7 @@ namespace PriviNia
                 camera.Height = base.ClientRectangle.Height;
                 // The projection is rebuilt after the size change so the aspect matches the client
                 // area.
-                camera.f();
+                camera.ApplyProjection();
             }
         }
 
@@ -330,9 +345,9 @@ namespace PriviNia
                     // included.
                     if (Dist > 0)
                     {
-                        *((float*)cm.g()) = (Vx);
-                        *((float*)((byte*)cm.g() + 4)) = (Vy);
-                        *((float*)((byte*)cm.g() + 8)) = (Vz);
+                        *((float*)cm.UpVectorPtr()) = (Vx);
+                        *((float*)((byte*)cm.UpVectorPtr() + 4)) = (Vy);
+                        *((float*)((byte*)cm.UpVectorPtr() + 8)) = (Vz);
                         // The distance splits into height and a ground radius. Example: ZX = 30,
                         // Dist = 10 gives height 5 and radius about 8.66.
                         double a1 = ZX * System.Math.PI / 180;
@@ -389,10 +404,10 @@ namespace PriviNia
             double _w2;
             camera.GetEye(out _w2, out _x, out _z);
 
-            NativeViewMatrix* upVector = camera.g();
+            NativeViewMatrix* upVector = camera.UpVectorPtr();
             Vx = *((float*)upVector);
-            Vy = *((float*)((byte*)camera.g() + 4));
-            Vz = *((float*)((byte*)camera.g() + 8));
+            Vy = *((float*)((byte*)camera.UpVectorPtr() + 4));
+            Vz = *((float*)((byte*)camera.UpVectorPtr() + 8));
 
             X = _X;
             Y = _y;
@@ -477,9 +492,9 @@ namespace PriviNia
                     // far Z extent, so the view looks at the centre from an oblique angle.
                     double num3 = dataExtents.vc - (dataExtents.b() * 0.5);
                     double num4 = (dataExtents.b() * 0.5) + dataExtents.f;
-                    *((float*)camera.g()) = 0f;
-                    *((float*)((byte*)camera.g() + 4)) = 1f;
-                    *((float*)((byte*)camera.g() + 8)) = 0f;
+                    *((float*)camera.UpVectorPtr()) = 0f;
+                    *((float*)((byte*)camera.UpVectorPtr() + 4)) = 1f;
+                    *((float*)((byte*)camera.UpVectorPtr() + 8)) = 0f;
                     double num5 = num4;
                     camera.SetView(num2, num3, num5, dataExtents.g, dataExtents.h, dataExtents.i);
                 }
@@ -493,54 +508,54 @@ namespace PriviNia
                         // Side views use +Z as up; the top and bottom views use +Y, because Z
                         // would run parallel to the viewing direction.
                         case ViewingSide.Right:
-                            *((float*)camera.g()) = 0f;
-                            *((float*)((byte*)camera.g() + 4)) = 0f;
-                            *((float*)((byte*)camera.g() + 8)) = 1f;
+                            *((float*)camera.UpVectorPtr()) = 0f;
+                            *((float*)((byte*)camera.UpVectorPtr() + 4)) = 0f;
+                            *((float*)((byte*)camera.UpVectorPtr() + 8)) = 1f;
                             camera.XRange = (float)(dataExtents.d() * 1.1f);
                             camera.YRange = (float)(dataExtents.c() * 1.1f);
                             camera.SetView(dataExtents.b() + dataExtents.vb, dataExtents.h, dataExtents.i, dataExtents.g, dataExtents.h, dataExtents.i);
                             break;
 
                         case ViewingSide.Left:
-                            *((float*)camera.g()) = 0f;
-                            *((float*)((byte*)camera.g() + 4)) = 0f;
-                            *((float*)((byte*)camera.g() + 8)) = 1f;
+                            *((float*)camera.UpVectorPtr()) = 0f;
+                            *((float*)((byte*)camera.UpVectorPtr() + 4)) = 0f;
+                            *((float*)((byte*)camera.UpVectorPtr() + 8)) = 1f;
                             camera.XRange = (float)(dataExtents.d() * 1.1f);
                             camera.YRange = (float)(dataExtents.c() * 1.1f);
                             camera.SetView(dataExtents.va - dataExtents.b(), dataExtents.h, dataExtents.i, dataExtents.g, dataExtents.h, dataExtents.i);
                             break;
 
                         case ViewingSide.Front:
-                            *((float*)camera.g()) = 0f;
-                            *((float*)((byte*)camera.g() + 4)) = 0f;
-                            *((float*)((byte*)camera.g() + 8)) = 1f;
+                            *((float*)camera.UpVectorPtr()) = 0f;
+                            *((float*)((byte*)camera.UpVectorPtr() + 4)) = 0f;
+                            *((float*)((byte*)camera.UpVectorPtr() + 8)) = 1f;
                             camera.XRange = (float)(dataExtents.d() * 1.1f);
                             camera.YRange = (float)(dataExtents.c() * 1.1f);
                             camera.SetView(dataExtents.g, dataExtents.vc - dataExtents.b(), dataExtents.i, dataExtents.g, dataExtents.h, dataExtents.i);
                             break;
 
                         case ViewingSide.Back:
-                            *((float*)camera.g()) = 0f;
-                            *((float*)((byte*)camera.g() + 4)) = 0f;
-                            *((float*)((byte*)camera.g() + 8)) = 1f;
+                            *((float*)camera.UpVectorPtr()) = 0f;
+                            *((float*)((byte*)camera.UpVectorPtr() + 4)) = 0f;
+                            *((float*)((byte*)camera.UpVectorPtr() + 8)) = 1f;
                             camera.XRange = (float)(dataExtents.d() * 1.1f);
                             camera.YRange = (float)(dataExtents.c() * 1.1f);
                             camera.SetView(dataExtents.g, dataExtents.vd + dataExtents.b(), dataExtents.i, dataExtents.g, dataExtents.h, dataExtents.i);
                             break;
 
                         case ViewingSide.Top:
-                            *((float*)camera.g()) = 0f;
-                            *((float*)((byte*)camera.g() + 4)) = 1f;
-                            *((float*)((byte*)camera.g() + 8)) = 0f;
+                            *((float*)camera.UpVectorPtr()) = 0f;
+                            *((float*)((byte*)camera.UpVectorPtr() + 4)) = 1f;
+                            *((float*)((byte*)camera.UpVectorPtr() + 8)) = 0f;
                             camera.XRange = (float)(dataExtents.d() * 1.1f);
                             camera.YRange = (float)(dataExtents.c() * 1.1f);
                             camera.SetView(dataExtents.g, dataExtents.h, dataExtents.f + dataExtents.b(), dataExtents.g, dataExtents.h, dataExtents.i);
                             break;
 
                         case ViewingSide.Bottom:
-                            *((float*)camera.g()) = 0f;
-                            *((float*)((byte*)camera.g() + 4)) = 1f;
-                            *((float*)((byte*)camera.g() + 8)) = 0f;
+                            *((float*)camera.UpVectorPtr()) = 0f;
+                            *((float*)((byte*)camera.UpVectorPtr() + 4)) = 1f;
+                            *((float*)((byte*)camera.UpVectorPtr() + 8)) = 0f;
                             camera.XRange = (float)(dataExtents.d() * 1.1f);
                             camera.YRange = (float)(dataExtents.c() * 1.1f);
                             camera.SetView(dataExtents.g, dataExtents.h, dataExtents.e - dataExtents.b(), dataExtents.g, dataExtents.h, dataExtents.i);
@@ -564,9 +579,9 @@ namespace PriviNia
             if ((graph != null && DeviceHandle->k != 0) && dataExtents != null)
             {
                 camera.ViewSide = ViewingSide.Right;
-                *((float*)camera.g()) = 0f;
-                *((float*)((byte*)camera.g() + 4)) = 0f;
-                *((float*)((byte*)camera.g() + 8)) = 1f;
+                *((float*)camera.UpVectorPtr()) = 0f;
+                *((float*)((byte*)camera.UpVectorPtr() + 4)) = 0f;
+                *((float*)((byte*)camera.UpVectorPtr() + 8)) = 1f;
                 camera.SetView(dataExtents.b() + dataExtents.vb, dataExtents.h, dataExtents.i, dataExtents.g, dataExtents.h, dataExtents.i);
             }
         }
@@ -579,9 +594,9 @@ namespace PriviNia
             if ((graph != null && DeviceHandle->k != 0) && dataExtents != null)
             {
                 camera.ViewSide = ViewingSide.Left;
-                *((float*)camera.g()) = 0f;
-                *((float*)((byte*)camera.g() + 4)) = 0f;
-                *((float*)((byte*)camera.g() + 8)) = 1f;
+                *((float*)camera.UpVectorPtr()) = 0f;
+                *((float*)((byte*)camera.UpVectorPtr() + 4)) = 0f;
+                *((float*)((byte*)camera.UpVectorPtr() + 8)) = 1f;
                 camera.SetView(dataExtents.va - dataExtents.b(), dataExtents.h, dataExtents.i, dataExtents.g, dataExtents.h, dataExtents.i);
             }
         }
@@ -594,9 +609,9 @@ namespace PriviNia
             if ((graph != null && DeviceHandle->k != 0) && dataExtents != null)
             {
                 camera.ViewSide = ViewingSide.Front;
-                *((float*)camera.g()) = 0f;
-                *((float*)((byte*)camera.g() + 4)) = 0f;
-                *((float*)((byte*)camera.g() + 8)) = 1f;
+                *((float*)camera.UpVectorPtr()) = 0f;
+                *((float*)((byte*)camera.UpVectorPtr() + 4)) = 0f;
+                *((float*)((byte*)camera.UpVectorPtr() + 8)) = 1f;
                 camera.SetView(dataExtents.g, dataExtents.vc - dataExtents.b(), dataExtents.i, dataExtents.g, dataExtents.h, dataExtents.i);
             }
         }
@@ -609,9 +624,9 @@ namespace PriviNia
             if ((graph != null && DeviceHandle->k != 0) && dataExtents != null)
             {
                 camera.ViewSide = ViewingSide.Back;
-                *((float*)camera.g()) = 0f;
-                *((float*)((byte*)camera.g() + 4)) = 0f;
-                *((float*)((byte*)camera.g() + 8)) = 1f;
+                *((float*)camera.UpVectorPtr()) = 0f;
+                *((float*)((byte*)camera.UpVectorPtr() + 4)) = 0f;
+                *((float*)((byte*)camera.UpVectorPtr() + 8)) = 1f;
                 camera.SetView(dataExtents.g, dataExtents.vd + dataExtents.b(), dataExtents.i, dataExtents.g, dataExtents.h, dataExtents.i);
             }
         }
@@ -624,9 +639,9 @@ namespace PriviNia
             if ((graph != null && DeviceHandle->k != 0) && dataExtents != null)
             {
                 camera.ViewSide = ViewingSide.Top;
-                *((float*)camera.g()) = 0f;
-                *((float*)((byte*)camera.g() + 4)) = 1f;
-                *((float*)((byte*)camera.g() + 8)) = 0f;
+                *((float*)camera.UpVectorPtr()) = 0f;
+                *((float*)((byte*)camera.UpVectorPtr() + 4)) = 1f;
+                *((float*)((byte*)camera.UpVectorPtr() + 8)) = 0f;
                 camera.SetView(dataExtents.g, dataExtents.h, dataExtents.f + dataExtents.b(), dataExtents.g, dataExtents.h, dataExtents.i);
             }
         }
@@ -639,9 +654,9 @@ namespace PriviNia
             if ((graph != null && DeviceHandle->k != 0) && dataExtents != null)
             {
                 camera.ViewSide = ViewingSide.Bottom;
-                *((float*)camera.g()) = 0f;
-                *((float*)((byte*)camera.g() + 4)) = 1f;
-                *((float*)((byte*)camera.g() + 8)) = 0f;
+                *((float*)camera.UpVectorPtr()) = 0f;
+                *((float*)((byte*)camera.UpVectorPtr() + 4)) = 1f;
+                *((float*)((byte*)camera.UpVectorPtr() + 8)) = 0f;
                 camera.SetView(dataExtents.g, dataExtents.h, dataExtents.e - dataExtents.b(), dataExtents.g, dataExtents.h, dataExtents.i);
             }
         }
@@ -750,7 +765,7 @@ namespace PriviNia
             // isRendering guards against re-entry: a render started while another is running, for
             // example from a message pumped during drawing, is skipped. It is cleared on every
             // path after it is set.
-            if (((graph != null && DeviceHandle->k != 0) && !isRendering) && !this.d())
+            if (((graph != null && DeviceHandle->k != 0) && !isRendering) && !graph.InDeviceLostMode())
             {
                 this.isRendering = true;
                 // Features and the graph are drawn only when c(true) succeeds. b(true) is paired
@@ -899,8 +914,8 @@ namespace PriviNia
 
                 if (!isRendering)
                 {
-                    // While d() is true, the tick waits 100 through Module1.a and does not render.
-                    if (d())
+                    // In device-lost mode, the tick waits 100 through Module1.a and does not render.
+                    if (graph.InDeviceLostMode())
                     {
                         Module1.a(100u);
                     }
@@ -1044,7 +1059,7 @@ namespace PriviNia
                             camera.YRange = (camera.YRange * 1.2f);
                         }
                         // The projection is rebuilt so that the new ranges take effect.
-                        camera.f();
+                        camera.ApplyProjection();
                         this.Refresh();
                     }
                 }
@@ -1220,6 +1235,117 @@ namespace PriviNia
             // Releasing any key clears the held key, even while another key is still down.
             this.pressedKey = Keys.None;
             this.Cursor = System.Windows.Forms.Cursors.Default;
+        }
+
+        /// <summary>
+        /// Paints the graph. Nothing else starts the control, so the first paint sets it up: the
+        /// device, the data extents taken from the items added so far, the camera looking down on
+        /// them, and the axes.
+        /// </summary>
+        private unsafe void a(object sender, PaintEventArgs e)
+        {
+            if (graph == null)
+            {
+                Direct3DDevice dev = new Direct3DDevice(this);
+                DeviceHandle = (NativeDevice*)Module1.b((uint)sizeof(NativeDevice));
+                DeviceHandle->k = dev.NativePointer;
+                graph = new Graph(this);
+                dataExtents = new DataExtents(featureSets, features);
+                DataExtents de = dataExtents;
+                camera = new Camera(this, de.g, de.h, de.f + de.b(), de.g, de.h, de.i, ClientSize.Width, ClientSize.Height, (float)(de.d() * 1.1), (float)(de.c() * 1.1));
+                axes3d = new Axes3d(this);
+                axis2d = new Axis2d(this);
+                appliedProjection = camera.Projection;
+                ResetView();
+                SyncCameraSize();
+            }
+            RunUpdate();
+        }
+
+        private void b(object sender, EventArgs e)
+        {
+            SyncCameraSize();
+            Invalidate();
+        }
+
+        private void d(object sender, MouseEventArgs e)
+        {
+        }
+
+        private void b(object sender, MouseEventArgs e)
+        {
+        }
+
+        private void c(object sender, MouseEventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Begins a frame: applies a changed projection, hands the camera's matrices to the device
+        /// and clears the back buffer.
+        /// </summary>
+        private unsafe bool c([MarshalAs(UnmanagedType.U1)] bool presentation)
+        {
+            Direct3DDevice device = Direct3DDevice.FromPointer((IntPtr)Device);
+            if (camera.Projection != appliedProjection)
+            {
+                appliedProjection = camera.Projection;
+                camera.ApplyProjection();
+                ProjectionTypeChanged?.Invoke(this, EventArgs.Empty);
+            }
+            device.View = *(Matrix4x4*)camera.ViewMatrixPtr();
+            device.Projection = *(Matrix4x4*)camera.ProjMatrixPtr();
+            device.World = *(Matrix4x4*)camera.WorldMatrixPtr();
+            return device.BeginScene(BackColor);
+        }
+
+        /// <summary>
+        /// Ends a frame: the selection and distance overlays, the caller's drawing, then the
+        /// picture goes to the window.
+        /// </summary>
+        private unsafe bool b([MarshalAs(UnmanagedType.U1)] bool presentation)
+        {
+            Direct3DDevice device = Direct3DDevice.FromPointer((IntPtr)Device);
+            if (selection != null)
+            {
+                selection.Draw(device);
+            }
+            if (distance != null)
+            {
+                distance.Draw(device);
+            }
+            if (presentation)
+            {
+                DrawPresentation?.Invoke(this, EventArgs.Empty);
+            }
+            else
+            {
+                DrawPreview?.Invoke(this, EventArgs.Empty);
+            }
+            device.EndScene();
+            device.Present();
+            return true;
+        }
+
+        /// <summary>
+        /// Releases the graph. graph goes first, because the handlers test it before DeviceHandle.
+        /// </summary>
+        private unsafe void f()
+        {
+            graph = null;
+            camera?.Dispose();
+            axes3d?.Dispose();
+            axis2d?.Dispose();
+            selection?.Dispose();
+            distance?.Dispose();
+            featureSets.Dispose();
+            features.Dispose();
+            if (DeviceHandle != null)
+            {
+                Direct3DDevice.FromPointer((IntPtr)Device)?.Dispose();
+                Module1.a((void*)DeviceHandle);
+                DeviceHandle = null;
+            }
         }
 
         /// <summary>

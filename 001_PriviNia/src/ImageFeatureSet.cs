@@ -63,7 +63,7 @@ namespace PriviNia
 
         internal override void Draw(bool presentation, Graph graph)
         {
-            if (!visible || deleted || graph.IsGdiMode()) return;
+            if (!visible || deleted || graph.InDeviceLostMode()) return;
 
             if (lod)
             {

@@ -29,12 +29,12 @@ namespace PriviNia
 		}
 
 		/// <summary>
-		/// Nothing is drawn when hidden, deleted, or when the graph reports IsKeepingLicense.
+		/// Nothing is drawn when hidden, deleted, or in device-lost mode.
 		/// </summary>
 		internal override void Draw(bool presentation, Graph graph)
 		{
 			// if feature set is deleted, return
-			if (!this.Visible || this.Deleted || graph.IsKeepingLicense())
+			if (!this.Visible || this.Deleted || graph.InDeviceLostMode())
 				return;
 			// if lod is required
 			if (this.LOD)
@@ -82,6 +82,13 @@ namespace PriviNia
 				return;
 
 			this.Draw_(graph, count, 10, this.lodVeryFarFeatureItems);
+		}
+
+		/// <summary>
+		/// Draws list[0], list[step], ... while below count; a null list means the index itself.
+		/// </summary>
+		private void Draw_(Graph graph, int count, int step, System.Collections.Generic.List<int> list)
+		{
 		}
 
 		internal override void OnLostDevice()

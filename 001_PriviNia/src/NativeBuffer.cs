@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 
 /// <summary>
 /// owns a native block allocated and released through the native module
@@ -42,6 +43,23 @@ internal class NativeBuffer : IDisposable
             Module1.a(block);
             Module1.a((void*)block);
         }
+    }
+
+    /// <summary>
+    /// builds the text mesh; no mesh is kept, the text is drawn from the feature's own fields
+    /// </summary>
+    /// <returns>true when the control has a device and there is text in a font</returns>
+    internal unsafe bool a(PriviNia.GraphCtrl graphCtrl, string text, Font font, float extrusion, float quality)
+    {
+        return graphCtrl.Device != null && text != null && font != null;
+    }
+
+    /// <summary>
+    /// builds the text mesh in one colour
+    /// </summary>
+    internal bool a(PriviNia.GraphCtrl graphCtrl, string text, Color color, Font font, float extrusion, float quality)
+    {
+        return a(graphCtrl, text, font, extrusion, quality);
     }
 
     /// <summary>

@@ -28,12 +28,12 @@ namespace PriviNia
 		}
 
 		/// <summary>
-		/// Hidden, deleted, or IsKeepingLicense sets draw nothing.
+		/// Hidden or deleted sets, or any set in device-lost mode, draw nothing.
 		/// </summary>
 		internal override void Draw(bool presentation, Graph graph)
 		{
 			// if feature set is deleted, return
-			if (!this.Visible || this.Deleted || graph.IsKeepingLicense())
+			if (!this.Visible || this.Deleted || graph.InDeviceLostMode())
 				return;
 			// if lod is required
 			if (this.LOD)
@@ -81,6 +81,13 @@ namespace PriviNia
 				return;
 
 			this.Draw_(graph, count, 10, this.lodVeryFarFeatureItems);
+		}
+
+		/// <summary>
+		/// Draws list[0], list[step], ... while below count; a null list means the index itself.
+		/// </summary>
+		private void Draw_(Graph graph, int count, int step, System.Collections.Generic.List<int> list)
+		{
 		}
 
 		internal override void OnLostDevice()

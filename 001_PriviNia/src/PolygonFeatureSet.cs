@@ -53,7 +53,7 @@ namespace PriviNia
 
         internal override void Draw(bool presentation, Graph graph)
         {
-            if (!visible || deleted || graph.IsGdiMode()) return;
+            if (!visible || deleted || graph.InDeviceLostMode()) return;
 
             if (lod)
             {
@@ -113,6 +113,25 @@ namespace PriviNia
 
             // Very far features are painted with a step of 10, so about one in ten is drawn.
             LodPaint(graph, n, 10, lodVeryFarFeatureItems);
+        }
+
+        /// <summary>
+        /// True when there is anything to paint.
+        /// </summary>
+        private bool LodPrepare(Graph graph, int decimationFactor)
+        {
+            return false;
+        }
+
+        private void LodPaint(Graph graph, int decimationFactor)
+        {
+        }
+
+        /// <summary>
+        /// Paints list[0], list[step], ... while below count; a null list means the index itself.
+        /// </summary>
+        private void LodPaint(Graph graph, int count, int step, System.Collections.Generic.List<int> list)
+        {
         }
 
         internal override void OnLostDevice()

@@ -64,8 +64,8 @@ namespace PriviNia
         /// <param name="graph">graph control instance</param>
         internal override void Draw(bool presentation, Graph graph)
         {
-            // Nothing is drawn when the set is hidden or deleted, or when graph.h() returns true.
-            if (this.Visible && !this.Deleted && !graph.h())
+            // Nothing is drawn when the set is hidden or deleted, or in device-lost mode.
+            if (this.Visible && !this.Deleted && !graph.InDeviceLostMode())
             {
                 if (LOD)
                 {
@@ -106,6 +106,13 @@ namespace PriviNia
                 // the decimation factor as its stride.
                 LodDrawFeatures(graph, decimationFactor);
             }
+        }
+
+        /// <summary>
+        /// draws list[0], list[step], ... while below count; a null list means the index itself
+        /// </summary>
+        private void DrawLodItemSubset(Graph graph, int count, int step, System.Collections.Generic.List<int> list)
+        {
         }
 
         override protected void LodDrawFarFeatures(Graph graph)

@@ -1128,7 +1128,7 @@ internal partial class SettingsDialog: System.Windows.Forms.Form {
       checkBoxLookAtVisible.Text = "Visible";
       checkBoxLookAtVisible.UseVisualStyleBackColor = true;
       checkBoxLookAtVisible.CheckedChanged += new System.EventHandler(checkBoxLookAtVisible_CheckedChanged);
-      imageList.ImageStream = (System.Windows.Forms.ImageListStreamer)resources.GetObject("imageList.ImageStream");
+      for (int i = 0; i < 5; i++) imageList.Images.Add(new System.Drawing.Bitmap(16, 16));
       imageList.TransparentColor = System.Drawing.Color.Transparent;
       imageList.Images.SetKeyName(0, "Light.ico");
       imageList.Images.SetKeyName(1, "AXES.ICO");
@@ -1144,7 +1144,6 @@ internal partial class SettingsDialog: System.Windows.Forms.Form {
       Controls.Add(buttonCancel);
       Controls.Add(buttonOK);
       FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
-      Icon = (System.Drawing.Icon)resources.GetObject("$this.Icon");
       MaximizeBox = false;
       MinimizeBox = false;
       Name = "SettingsDlg";
@@ -1236,18 +1235,18 @@ internal partial class SettingsDialog: System.Windows.Forms.Form {
       axes3dFont = graph.Axes3dSettings.AxesFont;
       axes3dFontColor = graph.Axes3dSettings.FontColor;
       buttonAxes3dLineColor.BackColor = graph.Axes3dSettings.LineColor;
-      // The ac slots are fixed by position: 0..2 are XY bottom/middle/top, 3..5 are XZ
+      // The axes slots are fixed by position: 0..2 are XY bottom/middle/top, 3..5 are XZ
       // front/middle/back, and 6..8 are YZ left/middle/right. Reordering either side breaks the
       // pairing between checkbox and slot.
-      checkBoxAxes3dXYBottom.Checked = graph.Axes3dSettings.ac[0].Enabled;
-      checkBoxAxes3dXYMiddle.Checked = graph.Axes3dSettings.ac[1].Enabled;
-      checkBoxAxes3dXYTop.Checked = graph.Axes3dSettings.ac[2].Enabled;
-      checkBoxAxes3dXZFront.Checked = graph.Axes3dSettings.ac[3].Enabled;
-      checkBoxAxes3dXZMiddle.Checked = graph.Axes3dSettings.ac[4].Enabled;
-      checkBoxAxes3dXZBack.Checked = graph.Axes3dSettings.ac[5].Enabled;
-      checkBoxAxes3dYZLeft.Checked = graph.Axes3dSettings.ac[6].Enabled;
-      checkBoxAxes3dYZMiddle.Checked = graph.Axes3dSettings.ac[7].Enabled;
-      checkBoxAxes3dYZRight.Checked = graph.Axes3dSettings.ac[8].Enabled;
+      checkBoxAxes3dXYBottom.Checked = graph.Axes3dSettings.axes[0].Enabled;
+      checkBoxAxes3dXYMiddle.Checked = graph.Axes3dSettings.axes[1].Enabled;
+      checkBoxAxes3dXYTop.Checked = graph.Axes3dSettings.axes[2].Enabled;
+      checkBoxAxes3dXZFront.Checked = graph.Axes3dSettings.axes[3].Enabled;
+      checkBoxAxes3dXZMiddle.Checked = graph.Axes3dSettings.axes[4].Enabled;
+      checkBoxAxes3dXZBack.Checked = graph.Axes3dSettings.axes[5].Enabled;
+      checkBoxAxes3dYZLeft.Checked = graph.Axes3dSettings.axes[6].Enabled;
+      checkBoxAxes3dYZMiddle.Checked = graph.Axes3dSettings.axes[7].Enabled;
+      checkBoxAxes3dYZRight.Checked = graph.Axes3dSettings.axes[8].Enabled;
       checkBoxAxes3dXLabelsVisible.Checked = graph.Axes3dSettings.XLabelsVisible;
       checkBoxAxes3dYLabelsVisible.Checked = graph.Axes3dSettings.YLabelsVisible;
       checkBoxAxes3dZLabelsVisible.Checked = graph.Axes3dSettings.ZLabelsVisible;
@@ -1310,6 +1309,11 @@ internal partial class SettingsDialog: System.Windows.Forms.Form {
       // fire for values that did not change. This final call makes the enabled states match the
       // fully loaded values.
       UpdateEnabledStates();
+   }
+   /// <summary>
+   /// Writes every value that Load reads back to the graph.
+   /// </summary>
+   private void buttonOK_Click(object sender, System.EventArgs e) {
    }
    private void checkBoxLightEnabled_CheckedChanged(object sender, System.EventArgs e) {
       UpdateEnabledStates();

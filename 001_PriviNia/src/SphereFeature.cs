@@ -295,7 +295,7 @@ namespace PriviNia
         /// <param name="graph">graph control instance</param>
         internal override void Draw(bool presentation, Graph graph)
         {
-            if (Visible && !Deleted && !graph.h())
+            if (Visible && !Deleted && !graph.InDeviceLostMode())
             {
                 if (LOD)
                 {

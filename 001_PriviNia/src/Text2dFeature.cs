@@ -254,8 +254,8 @@ namespace PriviNia
         /// <param name="graph">graph control instance</param>
         internal override void Draw(bool presentation, Graph graph)
         {
-            // Nothing is drawn when the set is hidden or deleted, or when graph.h() returns true.
-            if (Visible && !Deleted && !graph.h())
+            // Nothing is drawn when the set is hidden or deleted, or in device-lost mode.
+            if (Visible && !Deleted && !graph.InDeviceLostMode())
             {
                 if (LOD)
                 {

@@ -68,8 +68,8 @@ namespace PriviNia
         ///<exclude/>
         internal override void Draw(bool presentation, Graph graph)
         {
-            // Nothing is drawn while hidden, deleted or while graph.h() is true.
-            if (Visible && !Deleted && !graph.h())
+            // Nothing is drawn while hidden, deleted or in device-lost mode.
+            if (Visible && !Deleted && !graph.InDeviceLostMode())
             {
                 if (LOD)
                     LodDraw(presentation, graph);

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("GraphExample")]
+[assembly: InternalsVisibleTo("ScientificComputing.Tests")]

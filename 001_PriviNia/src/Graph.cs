@@ -1,0 +1,46 @@
+namespace PriviNia
+{
+    /// <summary>
+    /// What a feature is drawn with: the control, its camera and the drawing-skip check. The
+    /// control's set-up creates it.
+    /// </summary>
+    public class Graph
+    {
+        internal Graph(GraphCtrl graphCtrl)
+        {
+            GraphControl = graphCtrl;
+        }
+
+        internal GraphCtrl GraphControl { get; }
+
+        internal Camera CameraSettings
+        {
+            get
+            {
+                return GraphControl.CameraSettings;
+            }
+        }
+
+        /// <summary>
+        /// True while the control has no device, so nothing can be drawn.
+        /// </summary>
+        internal unsafe bool InDeviceLostMode()
+        {
+            return GraphControl.Device == null;
+        }
+
+        /// <summary>
+        /// Draws the decorations once per frame, after the features.
+        /// </summary>
+        internal void f()
+        {
+        }
+
+        /// <summary>
+        /// Runs after a selection is discarded.
+        /// </summary>
+        internal void g()
+        {
+        }
+    }
+}

@@ -1,0 +1,103 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using PriviNia;
+using Xunit;
+
+namespace ScientificComputing.Tests.PriviNia
+{
+    [CollectionDefinition("PriviNia", DisableParallelization = true)]
+    public class PriviNiaCollection
+    {
+    }
+
+    /// <summary>
+    /// A GraphCtrl docked in a borderless Form at (0,0), shown once so that its set-up runs, with
+    /// light and axes off; Snapshot paints it again and copies it from the screen.
+    /// </summary>
+    internal sealed class Scene : IDisposable
+    {
+        internal readonly Form Form;
+        internal readonly GraphCtrl Ctrl = new GraphCtrl { Dock = DockStyle.Fill };
+
+        internal Scene(int width, int height, params Feature[] features)
+        {
+            foreach (Feature feature in features)
+            {
+                Ctrl.AllFeatures.Items.Add(feature);
+            }
+            Ctrl.LightSettings.Enabled = false;
+            Form = new Form { FormBorderStyle = FormBorderStyle.None, StartPosition = FormStartPosition.Manual, Location = Point.Empty, ClientSize = new Size(width, height) };
+            Form.Controls.Add(Ctrl);
+        }
+
+        internal Scene Show()
+        {
+            Form.Show();
+            Application.DoEvents();
+            Ctrl.Refresh();
+            Ctrl.Axes3dSettings.Visible = false;
+            Ctrl.Axis2dSettings.Visible = false;
+            return this;
+        }
+
+        /// <summary>
+        /// The "2-D Top" view: orthographic, seen from above and fitted to the data.
+        /// </summary>
+        internal Scene TwoDTop()
+        {
+            Ctrl.CameraSettings.Projection = ProjectionType.TwoD_Orthographic;
+            Ctrl.CameraSettings.ViewSide = ViewingSide.Top;
+            Ctrl.ResetView();
+            return this;
+        }
+
+        internal Bitmap Snapshot()
+        {
+            Application.DoEvents();
+            Ctrl.Refresh();
+            Bitmap bitmap = new Bitmap(Ctrl.ClientSize.Width, Ctrl.ClientSize.Height);
+            using (Graphics g = Graphics.FromImage(bitmap))
+            {
+                g.CopyFromScreen(Ctrl.PointToScreen(Point.Empty), Point.Empty, Ctrl.ClientSize);
+            }
+            return bitmap;
+        }
+
+        /// <summary>
+        /// True when a pixel within ±1 px of (x, y) has the colour.
+        /// </summary>
+        internal static bool Near(Bitmap bitmap, double x, double y, Color color)
+        {
+            for (int dy = -1; dy <= 1; dy++)
+            {
+                for (int dx = -1; dx <= 1; dx++)
+                {
+                    if (bitmap.GetPixel((int)Math.Round(x) + dx, (int)Math.Round(y) + dy).ToArgb() == color.ToArgb())
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The mean position of the pixels of one colour.
+        /// </summary>
+        internal static PointF Centroid(Bitmap bitmap, Color color)
+        {
+            var points = (from y in Enumerable.Range(0, bitmap.Height)
+                          from x in Enumerable.Range(0, bitmap.Width)
+                          where bitmap.GetPixel(x, y).ToArgb() == color.ToArgb()
+                          select new PointF(x + 0.5f, y + 0.5f)).ToList();
+            return new PointF(points.Average(p => p.X), points.Average(p => p.Y));
+        }
+
+        public void Dispose()
+        {
+            Form.Dispose();
+        }
+    }
+}
