@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Linq;
 using System.Numerics;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
@@ -179,7 +180,7 @@ namespace Direct3D
                 using (Pen pen = new Pen(color, width))
                 {
                     pen.DashStyle = style;
-                    if (style != DashStyle.Solid && styleScale > 0f && styleScale != 1f)
+                    if (style != DashStyle.Solid && styleScale > 0f)
                     {
                         float[] pattern = pen.DashPattern;
                         for (int i = 0; i < pattern.Length; i++)
@@ -242,7 +243,8 @@ namespace Direct3D
         }
 
         /// <summary>
-        /// Paints the queued primitives far to near, then the overlays, onto the back buffer.
+        /// Paints the queued primitives far to near, then the overlays in call order, onto the back
+        /// buffer.
         /// </summary>
         public void EndScene()
         {
@@ -250,11 +252,11 @@ namespace Direct3D
             {
                 return;
             }
-            primitives.Sort((x, y) => y.Key.CompareTo(x.Key));
             using (Graphics g = Graphics.FromImage(backBuffer))
             {
                 g.SmoothingMode = SmoothingMode.None;
-                foreach (KeyValuePair<float, Action<Graphics>> primitive in primitives)
+                // A stable sort: primitives at the same depth keep their call order.
+                foreach (KeyValuePair<float, Action<Graphics>> primitive in primitives.OrderByDescending(p => p.Key))
                 {
                     primitive.Value(g);
                 }
