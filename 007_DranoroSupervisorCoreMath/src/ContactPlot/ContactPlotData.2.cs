@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace Dranoro.Supervisor.Core.Math.ContactPlot
 {
-    public class ContactPlotData
+    public partial class ContactPlotData
     {
         public List<ContactPlotDatum> Values { get; set; }
         public List<ContactPlotDatum> DrillHoleSortedValues { get; set; }

@@ -4,14 +4,10 @@ using System.Collections.Generic;
 namespace Dranoro.Supervisor.Core.Math.ContactPlot
 {
     /// <summary>
-    /// Keyed by hole; each list is passed to IntermediateData.SeparateDataByHole.
+    /// Samples sorted by hole; the sorted list is passed to IntermediateData.SeparateDataByHole.
     /// </summary>
-    public class ContactPlotData
+    public partial class ContactPlotData
     {
-        #region public propertys
-        //the hole data that user imported
-        public Dictionary<string, List<DrillHoleValue>> DrillHoleSortedValues { get; set; }
-        #endregion public propertys
     }
 
 }

@@ -6,7 +6,7 @@ namespace Dranoro.Supervisor.Core.Math.ContactPlot
     /// Per-bin summary: bin-centre distance, mean or median value, and sample count, all indexed by
     /// bin.
     /// </summary>
-    public class ContactPlotMeanMed
+    public partial class ContactPlotMeanMed
     {
         public ContactPlotMeanMed(int arrayLength)
         {

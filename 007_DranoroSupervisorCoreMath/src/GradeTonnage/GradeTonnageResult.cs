@@ -13,8 +13,8 @@ namespace Dranoro.Supervisor.Core.Math.GradeTonnage
         : IGradeTonnageResult
     {
         public double CutOff { get; private set; }
-        public double Volume { get { return _volumeAccumulator.Results.Get(DatumOpType.Sum, DatumType.Primary); } }
-        public double Tonnes { get { return _tonnesAccumulator.Results.Get(DatumOpType.Sum, DatumType.Primary); } }
+        public double Volume { get { return _volumeAccumulator.Results.Get(DatumOpType.Sum, DatumType.Unweighted); } }
+        public double Tonnes { get { return _tonnesAccumulator.Results.Get(DatumOpType.Sum, DatumType.Unweighted); } }
         public int GradeCount { get { return _weightedGradeAccumulators.Count; } }
 
         public double MeanGradeAt(int position)
@@ -26,7 +26,7 @@ namespace Dranoro.Supervisor.Core.Math.GradeTonnage
             if (Tonnes == 0)
                 return 0;
             // E.g. blocks of 10 t at 2.0 and 30 t at 4.0 give (20 + 120) / 40 = 3.5.
-            return _weightedGradeAccumulators[position].Results.Get(DatumOpType.Sum, DatumType.Primary) / Tonnes;
+            return _weightedGradeAccumulators[position].Results.Get(DatumOpType.Sum, DatumType.Unweighted) / Tonnes;
         }
 
         List<IRollingDatumOpProcessor> _weightedGradeAccumulators;
@@ -54,7 +54,7 @@ namespace Dranoro.Supervisor.Core.Math.GradeTonnage
 
         void CreateAccumulators(int gradeCount)
         {
-            var ops = new DatumOpSet { new DatumOpDefinition(DatumOpType.Sum, DatumType.Primary) };
+            var ops = new DatumOpSet { new DatumOpDefinition(DatumOpType.Sum, DatumType.Unweighted) };
             _volumeAccumulator = DatumOpProcessorFactory.CreateRolling(ops);
             _tonnesAccumulator = DatumOpProcessorFactory.CreateRolling(ops);
             _weightedGradeAccumulators = new List<IRollingDatumOpProcessor>();

@@ -51,9 +51,7 @@ namespace Dranoro.Supervisor.Core.Math.LogRatioTransform
                                 varList.Add(System.Math.Max(datum2.Variables[j], eps));
                             }
                         }
-                        // The filler value moved to the end is not floored at eps, unlike the
-                        // other variables.
-                        varList.Add(datum2.Variables[index]);
+                        varList.Add(System.Math.Max(datum2.Variables[index], eps));
                     }
                     sampleList.Add(new Datum(varList.ToArray()));
                 }

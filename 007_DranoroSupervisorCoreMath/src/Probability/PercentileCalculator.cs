@@ -279,8 +279,8 @@ namespace Dranoro.Supervisor.Core.Math.Probability
             var processor = DatumOpProcessorFactory.Create(
                               new DatumOpSet 
                               { 
-                                  new DatumOpDefinition(DatumOpType.Count, DatumType.Default),
-                                  new DatumOpDefinition(DatumOpType.WeightsSum, DatumType.Default)
+                                  new DatumOpDefinition(DatumOpType.Count, DatumType.Weighted),
+                                  new DatumOpDefinition(DatumOpType.WeightsSum, DatumType.Weighted)
                               });
 
             processor.Process(data);
@@ -288,8 +288,8 @@ namespace Dranoro.Supervisor.Core.Math.Probability
             var results = processor.Results;
             var stats = new WeightedDataStats
             {
-                Count = (int)results.Get(DatumOpType.Count, DatumType.Default),
-                WeightsSum = (decimal)results.Get(DatumOpType.WeightsSum, DatumType.Default)
+                Count = (int)results.Get(DatumOpType.Count, DatumType.Weighted),
+                WeightsSum = (decimal)results.Get(DatumOpType.WeightsSum, DatumType.Weighted)
             };
             return stats;
         }

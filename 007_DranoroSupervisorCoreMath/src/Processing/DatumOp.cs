@@ -78,4 +78,38 @@ namespace Dranoro.Supervisor.Core.Math.Processing
         IDatumOpResults Results { get; }
         void Accumulate(Datum d);
     }
+
+    /// <summary>
+    /// Base of the operations. Process dispatches on the op's own datum type, not the datum's, so
+    /// an unweighted op fed a weighted datum ignores its weight.
+    /// </summary>
+    internal abstract class DatumOp : IDatumOp
+    {
+        protected DatumOp(DatumType type)
+        {
+            Type = type;
+        }
+
+        public IDatumOpResults CurrentResults { get; set; }
+
+        public DatumType Type { get; }
+
+        public bool ExpectsWeightedDatum { get { return Type == DatumType.Weighted; } }
+
+        public abstract DatumOpType OpType { get; }
+        public abstract IList<DatumOpType> RequiredOps { get; }
+        public abstract bool SupportsRollingCalc { get; }
+        public abstract double Result { get; }
+
+        public abstract void Reset();
+
+        public void Process(Datum d)
+        {
+            if (ExpectsWeightedDatum) { DoProcess(d.Value, d.Weight); }
+            else { DoProcess(d.Value); }
+        }
+
+        protected abstract void DoProcess(double value);
+        protected abstract void DoProcess(double value, double weight);
+    }
 }

@@ -222,9 +222,9 @@ namespace Dranoro.Supervisor.Core.Math.TrendPlot
                     }
                 }
 
-                // The divisor is at least 1, so a slice with no blocks gets a mean of 0 and never
-                // NaN. With tonnes at or above 1 the result is sum(grade*tonnes)/sum(tonnes).
-                nextSlice.Mean = nextSlice.Mean / System.Math.Max(1, nextSlice.Tonnes);
+                // The result is sum(grade*tonnes)/sum(tonnes); a slice with no tonnes gets 0, never
+                // NaN.
+                nextSlice.Mean = nextSlice.Tonnes > 0 ? nextSlice.Mean / nextSlice.Tonnes : 0;
                 nextSlice.Centroid = s;
                 mod1SliceMean.Add(nextSlice);
             }
@@ -287,13 +287,12 @@ namespace Dranoro.Supervisor.Core.Math.TrendPlot
                     }
                 }
 
-                // As with the model means, a divisor of at least 1 turns empty slices into 0.
+                // A divisor of at least 1 turns empty slices into 0.
                 nextSlice.NaiveMean = nextSlice.NaiveMean / System.Math.Max(1, nextSlice.SamplesCount);
                 nextSlice.NaiveTopCut = nextSlice.NaiveTopCut / System.Math.Max(1, nextSlice.SamplesCount);
-                // The declustered divisors are the summed weights. When a sum is below 1, the
-                // result is no longer a true weighted mean.
-                nextSlice.DeclusteredMean = nextSlice.DeclusteredMean / System.Math.Max(1.0, cumDensity1);
-                nextSlice.DeclusteredTopCut = nextSlice.DeclusteredTopCut / System.Math.Max(1.0, cumDensity2);
+                // The declustered divisors are the summed weights; a slice with none gets 0.
+                nextSlice.DeclusteredMean = cumDensity1 > 0 ? nextSlice.DeclusteredMean / cumDensity1 : 0;
+                nextSlice.DeclusteredTopCut = cumDensity2 > 0 ? nextSlice.DeclusteredTopCut / cumDensity2 : 0;
                 nextSlice.SliceNumber = s;
                 calculatedSlice.Add(nextSlice);
             }

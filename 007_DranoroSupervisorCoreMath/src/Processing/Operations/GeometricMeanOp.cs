@@ -22,7 +22,7 @@ namespace Dranoro.Supervisor.Core.Math.Processing.Operations
 
         public override IList<DatumOpType> RequiredOps
         {
-            get { return new List<DatumOpType>{DatumOpType.Count, DatumOpType.LogMean}; }
+            get { return new List<DatumOpType>{DatumOpType.LogCount, DatumOpType.LogMean}; }
         }
 
         public override bool SupportsRollingCalc
@@ -34,9 +34,9 @@ namespace Dranoro.Supervisor.Core.Math.Processing.Operations
         {
             get
             {
-                // With no data LogMean is 0, and Exp(0) would give 1, so the empty case is
+                // With no positive values LogMean is 0, and Exp(0) would give 1, so that case is
                 // returned as 0 explicitly.
-                if (CurrentResults.Get(DatumOpType.Count, Type) == 0)
+                if (CurrentResults.Get(DatumOpType.LogCount, Type) == 0)
                 {
                     return 0;
                 }
