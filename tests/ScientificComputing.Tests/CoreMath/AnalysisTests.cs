@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Dranoro.Supervisor.Core.Math.ContactPlot;
+using Dranoro.Supervisor.Core.Math.LogRatioTransform;
+using Dranoro.Supervisor.Core.Math.MultipleLinearRegression;
+using Xunit;
+using RegressionData = Dranoro.Supervisor.Core.Math.MultipleLinearRegression.IntermediateData;
+
+namespace ScientificComputing.Tests.CoreMath
+{
+    public class AnalysisTests
+    {
+        [Fact]
+        public void ContactAnalysis_PoolsBothSidesOfAContactOverAllHoles()
+        {
+            var samples = new List<ContactPlotDatum>();
+            foreach (var hole in new[] { "B", "A" })
+            {
+                for (double z = 0.5; z < 10; z++)
+                {
+                    samples.Add(z < 5 ? new ContactPlotDatum(hole, 0, 0, z, 1, "L") : new ContactPlotDatum(hole, 0, 0, z, 3, "R"));
+                }
+            }
+
+            var result = new ContactAnalyseHelper().Calculation(new ContactPlotData(samples),
+                new InputParms(2, new[] { "L", "R" }, 5, "L", "R", 5)).Single();
+
+            Assert.Equal(10, result.NumCatLeft);
+            Assert.Equal(10, result.NumCatRight);
+            Assert.Equal(1, result.MinZ);
+            Assert.Equal(3, result.MaxZ);
+            Assert.Equal("HS", result.Boundary);
+            Assert.All(result.LMean.Centre, c => Assert.Equal(1, c, 9));
+            Assert.All(result.RMean.Centre, c => Assert.Equal(3, c, 9));
+            Assert.All(result.LMean.InBin, n => Assert.Equal(2, n));
+            Assert.Equal(new[] { 0.5, 1.5, 2.5, 3.5, 4.5 }, result.LMean.Distance.Select(d => System.Math.Round(d, 9)));
+            var left = result.LRLeft.LeftCentre;
+            var right = result.LRRight.RightCentre;
+            Assert.Equal(new[] { -5.0, 1, 0, 1 }, new[] { left[0].X, left[0].Y, left[1].X, left[1].Y }.Select(v => System.Math.Round(v, 9)));
+            Assert.Equal(new[] { 0.0, 3, 5, 3 }, new[] { right[0].X, right[0].Y, right[1].X, right[1].Y }.Select(v => System.Math.Round(v, 9)));
+        }
+
+        [Fact]
+        public void Regression_FitsLeastSquaresLineWithItsStatistics()
+        {
+            var rows = new List<double[]> { new[] { 0.0, 1 }, new[] { 1.0, 3 }, new[] { 2.0, 4 }, new[] { 3.0, 8 } };
+            var parms = new RegressionParams(1, new[] { 0 }, 1);
+
+            var model = RegressionCalculators.LinearLeastSquareCalculators(new RegressionData(rows, parms), parms);
+
+            Assert.Equal(0.7, model.Coefficients[0], 9);
+            Assert.Equal(2.2, model.Coefficients[1], 9);
+            Assert.Equal(24.2 / 26, model.Fstatistics.RSquared, 9);
+            Assert.Equal(System.Math.Sqrt(0.9), model.Residuals.StandardError, 9);
+            Assert.Equal(2, model.Residuals.DegreeOfFreedom);
+        }
+
+        [Fact]
+        public void LogRatios_TransformCompositionsAndBack()
+        {
+            var alr = RawToLogTransform.TransformToLog(new[] { new Datum(new[] { 0.2, 0.3, 0.5 }) },
+                new RawToLogParms(LRTransformType.Alr, 3, 1, 3)).ToList();
+            AssertVariables(new[] { System.Math.Log(0.4), System.Math.Log(0.6), 0 }, alr.Single());
+            var raw = LogToRawTransform.BackTransformToRaw(alr, new LogToRawParms(LRTransformType.Alr, 2, 1, false));
+            AssertVariables(new[] { 0.2, 0.3, 0.5 }, raw.Single());
+
+            var clr = RawToLogTransform.TransformToLog(new[] { new Datum(new[] { 2.0, 8 }) },
+                new RawToLogParms(LRTransformType.Clr, 2, 10, 0));
+            AssertVariables(new[] { System.Math.Log(0.5), System.Math.Log(2) }, clr.Single());
+
+            // A zero filler moved to the end is floored like the other parts.
+            IEnumerable<Datum> sample = new[] { new Datum(new[] { 0, 0.3, 0.7 }) };
+            var names = new[] { "a", "b", "c" };
+            var parms = new RawToLogParms(LRTransformType.Alr, 3, 1, 1);
+            DataValidation.ValidateData(ref sample, parms, ref names);
+            Assert.Equal(new[] { "b", "c", "a" }, names);
+            AssertVariables(new[] { System.Math.Log(3e9), System.Math.Log(7e9), 0 },
+                RawToLogTransform.TransformToLog(sample, parms).Single());
+        }
+
+        static void AssertVariables(double[] expected, Datum actual)
+        {
+            Assert.Equal(expected.Length, actual.Variables.Length);
+            for (int i = 0; i < expected.Length; i++)
+            {
+                Assert.Equal(expected[i], actual.Variables[i], 9);
+            }
+        }
+    }
+}
