@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Dranoro.Supervisor.Core.Data;
+using Dranoro.Supervisor.Core.Math.GradeTonnage;
+using Dranoro.Supervisor.Core.Math.Histogram;
+using Dranoro.Supervisor.Core.Math.Legacy;
+using Dranoro.Supervisor.Core.Math.Processing;
+
+namespace StatisticsExample
+{
+    /// <summary>
+    /// Reads drill-hole samples from a CSV (hole, x, y, z, grade; samples.csv beside the program
+    /// unless a path is given) and prints a histogram, the batch statistics and a grade-tonnage
+    /// table of the grades.
+    /// </summary>
+    internal class Program
+    {
+        /// <summary>
+        /// For the grade-tonnage table each sample stands for one 5 m block of this density.
+        /// </summary>
+        private const double BlockVolume = 5 * 5 * 5;
+        private const double BlockDensity = 2.7;
+
+        private static void Main(string[] args)
+        {
+            string path = args.Length > 0 ? args[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "samples.csv");
+            List<Sample> samples = ReadSamples(path);
+            Console.WriteLine("{0} samples from {1} holes in {2}", samples.Count, samples.Select(s => s.Hole).Distinct().Count(), path);
+
+            PrintHistogram(samples);
+            PrintStatistics(samples);
+            PrintGradeTonnage(samples);
+        }
+
+        private static void PrintHistogram(List<Sample> samples)
+        {
+            double min = samples.Min(s => s.Grade);
+            double max = samples.Max(s => s.Grade);
+            var builder = new HistogramBuilder(new DefaultHistogramBinCalculator(min, max, HistogramUtils.CalcIntervalCount(samples.Count)));
+            samples.ForEach(s => builder.Add(s.Grade));
+
+            Console.WriteLine();
+            Console.WriteLine("Histogram of grade");
+            Console.WriteLine("  from    to      count  freq %  cum %");
+            foreach (var bin in builder.Histogram.Bins)
+            {
+                Console.WriteLine(Format("  {0,-7:F2} {1,-7:F2} {2,5}  {3,6:F1}  {4,5:F1}  {5}",
+                    bin.Min, bin.Max, bin.Count, bin.Frequency, bin.CumulativeFrequency, new string('#', (int)bin.Count)));
+            }
+        }
+
+        private static void PrintStatistics(List<Sample> samples)
+        {
+            var processor = DatumOpProcessorFactory.Create(DatumOpSet.CreateWithAllUnweightedOps());
+            processor.Process(samples.Select(s => new Datum(s.Grade)).ToList());
+            var stats = new StatResults(processor.Results, DatumType.Unweighted);
+
+            Console.WriteLine();
+            Console.WriteLine("Statistics of grade");
+            Console.WriteLine(Format("  count {0}, min {1:F2}, max {2:F2}", stats.Count, stats.UnweightedMin, stats.UnweightedMax));
+            Console.WriteLine(Format("  mean {0:F4}, variance {1:F4}, std dev {2:F4}, CV {3:F4}",
+                stats.PopulationMean, stats.SampleVariance, stats.StandardDeviation, stats.CV));
+            Console.WriteLine(Format("  geometric mean {0:F4}, log mean {1:F4}, log variance {2:F4}",
+                stats.GeometricMean, stats.LogMean, stats.LogVariance));
+            Console.WriteLine(Format("  skewness {0:F4}, kurtosis {1:F4}", stats.Skewness, stats.Kurtosis));
+        }
+
+        private static void PrintGradeTonnage(List<Sample> samples)
+        {
+            var blocks = samples.Select(s => Tuple.Create(new[] { s.Grade }, new BlockInfo(BlockVolume, BlockDensity)));
+            var report = GradeTonnageReportCalculator.Calculate(new[] { 0.0, 0.5, 1.0, 1.5, 2.0 }, blocks, true);
+
+            Console.WriteLine();
+            Console.WriteLine(Format("Grade-tonnage (each sample a {0} m3 block at {1} t/m3)", BlockVolume, BlockDensity));
+            Console.WriteLine("  cut-off  volume m3  tonnes   mean grade");
+            foreach (var result in report.Results)
+            {
+                Console.WriteLine(Format("  {0,7:F2}  {1,9:F0}  {2,7:F1}  {3,10:F4}",
+                    result.CutOff, result.Volume, result.Tonnes, result.MeanGradeAt(0)));
+            }
+        }
+
+        private static List<Sample> ReadSamples(string path)
+        {
+            // The first line holds the column names.
+            return File.ReadAllLines(path).Skip(1)
+                .Where(line => line.Trim().Length > 0)
+                .Select(line => line.Split(','))
+                .Select(f => new Sample
+                {
+                    Hole = f[0],
+                    X = Parse(f[1]),
+                    Y = Parse(f[2]),
+                    Z = Parse(f[3]),
+                    Grade = Parse(f[4])
+                })
+                .ToList();
+        }
+
+        private static double Parse(string text)
+        {
+            return double.Parse(text, CultureInfo.InvariantCulture);
+        }
+
+        private static string Format(string format, params object[] args)
+        {
+            return string.Format(CultureInfo.InvariantCulture, format, args);
+        }
+    }
+
+    internal class Sample
+    {
+        public string Hole { get; set; }
+        public double X { get; set; }
+        public double Y { get; set; }
+        public double Z { get; set; }
+        public double Grade { get; set; }
+    }
+}
