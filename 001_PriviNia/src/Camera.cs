@@ -357,10 +357,72 @@ namespace PriviNia
 		}
 
 		/// <summary>
-		/// Moves or turns the camera by amount (world units, or radians for the turns).
+		/// Moves or turns the camera by amount (world units, or radians for the turns, by the
+		/// right-hand rule). Moves shift the eye and the look-at point together; Dolly goes along
+		/// view z (eye − look-at), so a negative amount is forward. Zoom moves the eye alone and
+		/// keeps the range at least 1E-03. Roll turns the up vector about view z, Yaw and Pitch
+		/// turn the look-at point about the eye, and the orbits turn the eye about the look-at
+		/// point, around world +Z or the right vector.
 		/// </summary>
-		internal void a(CameraMotion motion, float amount)
+		internal unsafe void a(CameraMotion motion, float amount)
 		{
+			byte* camera = (byte*)nativeCamera;
+			Vector3* eye = (Vector3*)camera;
+			Vector3* at = (Vector3*)(camera + 12);
+			Vector3* up = (Vector3*)(camera + 36);
+			Vector3 viewZ = *(Vector3*)(camera + 24);
+			Vector3 right = *(Vector3*)(camera + 48);
+			Vector3 shift = Vector3.Zero;
+			switch (motion)
+			{
+				case CameraMotion.MoveX:
+					shift = Vector3.UnitX * amount;
+					break;
+				case CameraMotion.MoveY:
+					shift = Vector3.UnitY * amount;
+					break;
+				case CameraMotion.MoveZ:
+					shift = Vector3.UnitZ * amount;
+					break;
+				case CameraMotion.Dolly:
+					shift = viewZ * amount;
+					break;
+				case CameraMotion.Truck:
+					shift = right * amount;
+					break;
+				case CameraMotion.Pedestal:
+					shift = *up * amount;
+					break;
+				case CameraMotion.Zoom:
+					*eye += viewZ * (Math.Max(Range + amount, 1E-03f) - Range);
+					break;
+				case CameraMotion.Roll:
+					*up = Turn(*up, viewZ, amount);
+					break;
+				case CameraMotion.Yaw:
+					*at = *eye + Turn(*at - *eye, *up, amount);
+					break;
+				case CameraMotion.Pitch:
+					*at = *eye + Turn(*at - *eye, right, amount);
+					*up = Turn(*up, right, amount);
+					break;
+				case CameraMotion.OrbitHorizontal:
+					*eye = *at + Turn(*eye - *at, Vector3.UnitZ, amount);
+					*up = Turn(*up, Vector3.UnitZ, amount);
+					break;
+				case CameraMotion.OrbitVertical:
+					*eye = *at + Turn(*eye - *at, right, amount);
+					*up = Turn(*up, right, amount);
+					break;
+			}
+			*eye += shift;
+			*at += shift;
+			UpdateViewMatrix();
+		}
+
+		private static Vector3 Turn(Vector3 vector, Vector3 axis, float angle)
+		{
+			return Vector3.Transform(vector, Quaternion.CreateFromAxisAngle(axis, angle));
 		}
 
 		/// <summary>

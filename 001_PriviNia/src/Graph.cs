@@ -37,10 +37,12 @@ namespace PriviNia
         }
 
         /// <summary>
-        /// Runs after a selection is discarded.
+        /// Runs after a selection is discarded: the cross cursor that BeginSelection set goes
+        /// back to the default.
         /// </summary>
         internal void g()
         {
+            GraphControl.Cursor = System.Windows.Forms.Cursors.Default;
         }
     }
 }

@@ -1268,16 +1268,113 @@ namespace PriviNia
             Invalidate();
         }
 
-        private void d(object sender, MouseEventArgs e)
+        /// <summary>
+        /// MouseDown: an active selection takes the press; otherwise, with navigation on, a left
+        /// or right drag begins here.
+        /// </summary>
+        private unsafe void d(object sender, MouseEventArgs e)
         {
+            if (graph != null && DeviceHandle->k != 0)
+            {
+                if (selection != null)
+                {
+                    selection.MouseDown(e);
+                }
+                else if (distance == null && navigationEnabled)
+                {
+                    mousePoint = e.Location;
+                    leftButtonDown = e.Button == MouseButtons.Left;
+                    rightButtonDown = e.Button == MouseButtons.Right;
+                    mouseDragging = leftButtonDown || rightButtonDown;
+                }
+            }
         }
 
-        private void b(object sender, MouseEventArgs e)
+        /// <summary>
+        /// MouseMove: moves the selection's boundary, or drags the camera. A left drag orbits, 5 px
+        /// as far as one arrow key (in 2-D it pans), a right drag pans by the visible range. Each
+        /// move draws a preview frame, and the timer draws the full frame once the mouse rests.
+        /// </summary>
+        private unsafe void b(object sender, MouseEventArgs e)
         {
+            if (graph == null || DeviceHandle->k == 0)
+            {
+                return;
+            }
+            if (selection != null)
+            {
+                if (!selection.MouseMove(e))
+                {
+                    return;
+                }
+            }
+            else if (mouseDragging)
+            {
+                float dx = e.X - mousePoint.X;
+                float dy = e.Y - mousePoint.Y;
+                mousePoint = e.Location;
+                if (leftButtonDown && camera.Projection != ProjectionType.TwoD_Orthographic)
+                {
+                    camera.a(CameraMotion.OrbitHorizontal, -dx * 0.01f);
+                    camera.a(CameraMotion.OrbitVertical, dy * 0.01f);
+                }
+                else
+                {
+                    camera.a(CameraMotion.Truck, -dx * camera.XRange / ClientSize.Width);
+                    camera.a(CameraMotion.Pedestal, dy * camera.YRange / ClientSize.Height);
+                }
+            }
+            else
+            {
+                return;
+            }
+            if (!isRendering)
+            {
+                isRendering = true;
+                if (c(false))
+                {
+                    DrawFeatures(false);
+                    graph.f();
+                    b(false);
+                }
+                isRendering = false;
+            }
+            renderTimer.Stop();
+            renderTimer.Start();
         }
 
-        private void c(object sender, MouseEventArgs e)
+        /// <summary>
+        /// MouseUp: a selection that completes raises SelectionDefined, or SelectionUndefined when
+        /// it encloses nothing; an active distance takes the click as a pick. The drag ends.
+        /// </summary>
+        private unsafe void c(object sender, MouseEventArgs e)
         {
+            if (graph == null || DeviceHandle->k == 0)
+            {
+                return;
+            }
+            if (selection != null)
+            {
+                if (selection.MouseUp(e))
+                {
+                    if (selection.Defined)
+                    {
+                        SelectionDefined?.Invoke(this, EventArgs.Empty);
+                    }
+                    else
+                    {
+                        SelectionUndefined?.Invoke(this, EventArgs.Empty);
+                    }
+                }
+            }
+            else if (distance != null)
+            {
+                distance.MouseUp(e);
+            }
+            mouseDragging = false;
+            leftButtonDown = false;
+            rightButtonDown = false;
+            Refresh();
         }
 
         /// <summary>
