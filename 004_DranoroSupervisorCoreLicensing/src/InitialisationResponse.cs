@@ -46,6 +46,11 @@ namespace Dranoro.Supervisor.Core.Licensing
             return new InitialisationResponse(isInitialised, LicenseProviderResponseCode.UnexpectedResponse, details);
         }
 
+        public static InitialisationResponse LicenseStoreFailure(bool isInitialised, string details)
+        {
+            return new InitialisationResponse(isInitialised, LicenseProviderResponseCode.UnableToSaveLicense, details);
+        }
+
         // ***** Constructors *****
         private InitialisationResponse(bool isInitialised, LicenseProviderResponseCode responseCode)
             : base(responseCode)

@@ -38,6 +38,7 @@ namespace Dranoro.Supervisor.Core.Licensing
         TrialLicenseUsedPreviously,
         AccountNotActivated,
         LicenseDisabled,
-        NoStoredCredentials
+        NoStoredCredentials,
+        NoEndpoints
     }
 }

@@ -53,9 +53,9 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
                 TermExpiry = (lic.ExpiryDate.HasValue) ? lic.ExpiryDate.GetValueOrDefault() : DateTimeOffset.MaxValue;
                 // A missing lease expiry date is also mapped to MaxValue.
                 Expiry = (lic.CalculatedLeaseExpiryDate.HasValue) ? lic.CalculatedLeaseExpiryDate.GetValueOrDefault() : DateTimeOffset.MaxValue;
-                // Only renewable terms count as not expiring. Perpetual, subscription and trial
+                // Only perpetual terms count as not expiring. Subscription, trial and unknown
                 // terms all count as expiring.
-                Expires = (TermType != LicenseTerm.Renewable);
+                Expires = (TermType != LicenseTerm.Perpetual);
                 Details = lic.LicenseDefinitionName;
                 AutoCheckInDefault = lic.AutoCheckInDefault;
                 // Both modules are added to every licence built from an item, whatever its type.
@@ -99,16 +99,16 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
         {
             switch (caldemexType)
             {
-                case LicenseTypeEnum.Business:
-                    return LicenseType.Business;
-                case LicenseTypeEnum.Enthusiast:
-                    return LicenseType.Enthusiast;
-                case LicenseTypeEnum.Standard:
-                    return LicenseType.Standard;
+                case LicenseTypeEnum.Floating:
+                    return LicenseType.Floating;
+                case LicenseTypeEnum.Fixed:
+                    return LicenseType.Fixed;
+                case LicenseTypeEnum.NotSet:
+                    return LicenseType.Unknown;
             }
 
-            // A type that is not listed above falls back to Standard.
-            return LicenseType.Standard;
+            // A type that is not listed above falls back to Unknown.
+            return LicenseType.Unknown;
         }
 
         /// <summary>
@@ -122,16 +122,16 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
             {
                 case LicenseTermTypeEnum.Perpetual:
                     return LicenseTerm.Perpetual;
-                case LicenseTermTypeEnum.Renewable:
-                    return LicenseTerm.Renewable;
-                case LicenseTermTypeEnum.PeriodicSubscription:
-                    return LicenseTerm.PeriodicSubscription;
+                case LicenseTermTypeEnum.NotSet:
+                    return LicenseTerm.Unknown;
+                case LicenseTermTypeEnum.Subscription:
+                    return LicenseTerm.Subscription;
                 case LicenseTermTypeEnum.Trial:
                     return LicenseTerm.Trial;
             }
 
             // A term that is not listed above falls back to Perpetual. That also makes Expires
-            // true for such a licence.
+            // false for such a licence.
             return LicenseTerm.Perpetual;
         }
 

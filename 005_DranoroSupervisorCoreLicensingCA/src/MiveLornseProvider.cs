@@ -6,6 +6,8 @@ using CALDEMEX.Client.Contracts.ResponseTypes;
 
 namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
 {
+    using ProxyConfiguration = global::CALDEMEX.Client.ProxyConfiguration;
+
     /// <summary>
     /// Adapts the CALDEMEX client licence manager to ILicenseProvider; after each call that can change
     /// the held licence, LeaseConfig.SelectedLicense is rebuilt.
@@ -220,7 +222,7 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
                 return true;
             }
 
-            return _licenseManager.SessionEnd().ErrorCode == global::CALDEMEX.Common.ErrorCodeEnums.CheckInResponseErrorCodeEnum.CheckinSuccess;
+            return _licenseManager.SessionEnd().ErrorCode == global::CALDEMEX.Common.ErrorCodeEnums.CheckInResponseErrorCodeEnum.NoError;
         }
 
         #endregion
@@ -294,7 +296,7 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
         {
             // The password is kept only after a wrong username or password, so the user can
             // correct it; in every other case it is cleared.
-            if (response.ResponseCode != LicenseProviderResponseCode.WrongUsernameOrPassword)
+            if (response.ResponseCode != LicenseProviderResponseCode.AuthenticationFailed)
             {
                 AuthenticationConfig.Password = string.Empty;
             }
@@ -317,7 +319,7 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
         /// </summary>
         private void UpdateProxyConfiguration()
         {
-            if (ProxyConfig.Type == ProxyType.None)
+            if (ProxyConfig.Type == ProxyType.Default)
             {
                 return;
             }
@@ -402,15 +404,15 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
 
             switch (proxyConfig.Type)
             {
-                case ProxyType.None:
+                case ProxyType.Default:
                     _licenseManager.ProxyConfiguration = CreateProxyConfig();
                     break;
 
-                case ProxyType.Manual:
+                case ProxyType.Custom:
                     _licenseManager.ProxyConfiguration = proxyConfig.RequiresAuthentication ? CreateProxyConfig(proxyConfig.ServerUri, proxyConfig.Username, proxyConfig.Password, proxyConfig.UseStoredCredentials) : CreateProxyConfig(proxyConfig.ServerUri);
                     break;
 
-                // Any type other than Manual falls back to the system default proxy.
+                // Any type other than Custom falls back to the system default proxy.
                 default:
                     _licenseManager.ProxyConfiguration = CreateProxyConfig();
                     break;

@@ -42,11 +42,11 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
             {
                 // A successful activation does not pass IsValid through, unlike every other
                 // branch.
-                case ValidateResponseErrorCodeEnum.ValidateSuccessful:
+                case ValidateResponseErrorCodeEnum.NoError:
                     ret = ActivateResponse.SuccessfulActivation(CreateCaldemexValidateResponseString(response));
                     break;
 
-                case ValidateResponseErrorCodeEnum.LicenseNotFound:
+                case ValidateResponseErrorCodeEnum.NoLicense:
                     ret = ActivateResponse.LicenseNotFound(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
@@ -58,11 +58,11 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
                     ret = ActivateResponse.LeaseExpired(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
-                case ValidateResponseErrorCodeEnum.LeaseCheckedInByAdmin:
+                case ValidateResponseErrorCodeEnum.LeaseCheckedInByAdministrator:
                     ret = ActivateResponse.LeaseCheckedInByAdministrator(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
-                case ValidateResponseErrorCodeEnum.AccessRevoked:
+                case ValidateResponseErrorCodeEnum.LicenseAccessRevoked:
                     ret = ActivateResponse.AccessRevoked(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
@@ -70,31 +70,31 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
                     ret = ActivateResponse.MachineIdentificationFailed(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
-                case ValidateResponseErrorCodeEnum.InvalidProductDetails:
+                case ValidateResponseErrorCodeEnum.InvalidProductOrVersion:
                     ret = ActivateResponse.InvalidProductDetails(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
-                case ValidateResponseErrorCodeEnum.CommunicationsError:
+                case ValidateResponseErrorCodeEnum.RefreshFailed:
                     ret = ActivateResponse.CommunicationsError(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
                 // These three codes all collapse into a general invalid-licence result. Callers
                 // cannot tell them apart except by the detail string.
-                case ValidateResponseErrorCodeEnum.HardwareChanged:
-                case ValidateResponseErrorCodeEnum.LicenseBlacklisted:
-                case ValidateResponseErrorCodeEnum.TrailBlacklisted:
+                case ValidateResponseErrorCodeEnum.CorruptLicenseFile:
+                case ValidateResponseErrorCodeEnum.CreatedAndModifiedDateMismatch:
+                case ValidateResponseErrorCodeEnum.TimeTampering:
                     ret = ActivateResponse.LicenseInvalid(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
-                case ValidateResponseErrorCodeEnum.UnsupportedEnvironment:
+                case ValidateResponseErrorCodeEnum.MachineIdentificationFailedInvalidEnvironment:
                     ret = ActivateResponse.UnsupportedEnvironment(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
-                case ValidateResponseErrorCodeEnum.Unknown:
+                case ValidateResponseErrorCodeEnum.UnhandledException:
                     ret = ActivateResponse.UnknownError(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
-                case ValidateResponseErrorCodeEnum.CouldNotSaveLicense:
+                case ValidateResponseErrorCodeEnum.UnableToSaveLicenseFile:
                     ret = ActivateResponse.UnableToSaveLicense(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
@@ -123,11 +123,11 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
             switch (response.ErrorCode)
             {
                 // As in activation, the success branch does not pass IsValid on.
-                case ValidateResponseErrorCodeEnum.ValidateSuccessful:
+                case ValidateResponseErrorCodeEnum.NoError:
                     ret = ValidateResponse.SuccessfulValidation(CreateCaldemexValidateResponseString(response));
                     break;
 
-                case ValidateResponseErrorCodeEnum.LicenseNotFound:
+                case ValidateResponseErrorCodeEnum.NoLicense:
                     ret = ValidateResponse.LicenseNotFound(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
@@ -139,11 +139,11 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
                     ret = ValidateResponse.LeaseExpired(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
-                case ValidateResponseErrorCodeEnum.LeaseCheckedInByAdmin:
+                case ValidateResponseErrorCodeEnum.LeaseCheckedInByAdministrator:
                     ret = ValidateResponse.LeaseCheckedInByAdministrator(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
-                case ValidateResponseErrorCodeEnum.AccessRevoked:
+                case ValidateResponseErrorCodeEnum.LicenseAccessRevoked:
                     ret = ValidateResponse.AccessRevoked(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
@@ -151,30 +151,31 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
                     ret = ValidateResponse.MachineIdentificationFailed(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
-                case ValidateResponseErrorCodeEnum.InvalidProductDetails:
+                case ValidateResponseErrorCodeEnum.InvalidProductOrVersion:
                     ret = ValidateResponse.InvalidProductDetails(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
-                case ValidateResponseErrorCodeEnum.CommunicationsError:
+                case ValidateResponseErrorCodeEnum.RefreshFailed:
                     ret = ValidateResponse.CommunicationsError(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
-                // Hardware change and both blacklist codes are all reported as an invalid licence.
-                case ValidateResponseErrorCodeEnum.HardwareChanged:
-                case ValidateResponseErrorCodeEnum.LicenseBlacklisted:
-                case ValidateResponseErrorCodeEnum.TrailBlacklisted:
+                // A corrupt file, mismatched file dates and time tampering are all reported as an
+                // invalid licence.
+                case ValidateResponseErrorCodeEnum.CorruptLicenseFile:
+                case ValidateResponseErrorCodeEnum.CreatedAndModifiedDateMismatch:
+                case ValidateResponseErrorCodeEnum.TimeTampering:
                     ret = ValidateResponse.LicenseInvalid(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
-                case ValidateResponseErrorCodeEnum.UnsupportedEnvironment:
+                case ValidateResponseErrorCodeEnum.MachineIdentificationFailedInvalidEnvironment:
                     ret = ValidateResponse.UnsupportedEnvironment(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
-                case ValidateResponseErrorCodeEnum.Unknown:
+                case ValidateResponseErrorCodeEnum.UnhandledException:
                     ret = ValidateResponse.UnknownError(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
-                case ValidateResponseErrorCodeEnum.CouldNotSaveLicense:
+                case ValidateResponseErrorCodeEnum.UnableToSaveLicenseFile:
                     ret = ValidateResponse.UnableToSaveLicense(response.IsValid, CreateCaldemexValidateResponseString(response));
                     break;
 
@@ -204,30 +205,29 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
                     ret = CheckOutResponse.SuccessfulCheckOut();
                     break;
 
-                case CheckOutResponseErrorCodeEnum.UnknownError:
+                case CheckOutResponseErrorCodeEnum.UnhandledException:
                     ret = CheckOutResponse.UnknownError(CreateCaldemexResponseErrorString(response));
                     break;
 
-                case CheckOutResponseErrorCodeEnum.CouldNotConnectToServer:
+                case CheckOutResponseErrorCodeEnum.InternetDetectionFailed:
                     ret = CheckOutResponse.CannotConnectToServer(CreateCaldemexResponseErrorString(response));
                     break;
 
-                case CheckOutResponseErrorCodeEnum.UnexpectedResponse:
+                case CheckOutResponseErrorCodeEnum.InvalidResponseFromCALDEMEXService:
                     ret = CheckOutResponse.UnexpectedResponse(CreateCaldemexResponseErrorString(response));
                     break;
 
-                // Activation, identification, product check-in and validation failures are all
-                // reported to callers as one authentication error.
-                case CheckOutResponseErrorCodeEnum.MachineActivationFailed:
-                case CheckOutResponseErrorCodeEnum.MachineIdentificationFailed:
-                case CheckOutResponseErrorCodeEnum.ProductCheckInFailed:
-                case CheckOutResponseErrorCodeEnum.ProductNotValidated:
+                // Not being logged in, unauthorised access and a missing account are all reported to
+                // callers as one authentication error.
+                case CheckOutResponseErrorCodeEnum.NotLoggedIn:
+                case CheckOutResponseErrorCodeEnum.UnauthorizedAccess:
+                case CheckOutResponseErrorCodeEnum.AccountNotFound:
                     ret = CheckOutResponse.AuthenticationError(CreateCaldemexResponseErrorString(response));
                     break;
 
-                // TrailCheckInFailed is the service's own name. It maps to the product's trial
+                // ExpiredCheckInFailed is the service's own name. It maps to the product's trial
                 // check-in failure.
-                case CheckOutResponseErrorCodeEnum.TrailCheckInFailed:
+                case CheckOutResponseErrorCodeEnum.ExpiredCheckInFailed:
                     ret = CheckOutResponse.TrialCheckInFailed(CreateCaldemexResponseErrorString(response));
                     break;
 
@@ -235,19 +235,20 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
                     ret = CheckOutResponse.LicenseExpired(CreateCaldemexResponseErrorString(response));
                     break;
 
-                case CheckOutResponseErrorCodeEnum.TrialLicenseUsedPreviously:
+                case CheckOutResponseErrorCodeEnum.ProductTrialLicenseUsedPreviously:
                     ret = CheckOutResponse.TrialLicenseUsedPreviously(CreateCaldemexResponseErrorString(response));
                     break;
 
-                case CheckOutResponseErrorCodeEnum.LeaseDetected:
+                case CheckOutResponseErrorCodeEnum.LicenseAlreadyCheckedOut:
                     ret = CheckOutResponse.LeaseDetected(CreateCaldemexResponseErrorString(response));
                     break;
 
-                case CheckOutResponseErrorCodeEnum.LicenseNotFound:
+                case CheckOutResponseErrorCodeEnum.NoMatchingLicense:
+                case CheckOutResponseErrorCodeEnum.NoCheckOutFound:
                     ret = CheckOutResponse.LicenseNotFound(CreateCaldemexResponseErrorString(response));
                     break;
 
-                case CheckOutResponseErrorCodeEnum.LicenseUnavailable:
+                case CheckOutResponseErrorCodeEnum.NoSeatsAvailable:
                     ret = CheckOutResponse.LicenseUnavailable(CreateCaldemexResponseErrorString(response));
                     break;
 
@@ -255,25 +256,24 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
                     ret = CheckOutResponse.LicenseDisabled(CreateCaldemexResponseErrorString(response));
                     break;
 
-                case CheckOutResponseErrorCodeEnum.AccountNotActivated:
+                case CheckOutResponseErrorCodeEnum.EmailNotConfirmed:
                     ret = CheckOutResponse.AccountNotActivated(CreateCaldemexResponseErrorString(response));
                     break;
 
-                // The licence-invalid code and both blacklist codes share one result.
-                case CheckOutResponseErrorCodeEnum.LicenseInvalid:
-                case CheckOutResponseErrorCodeEnum.LicenseBlacklisted:
-                case CheckOutResponseErrorCodeEnum.TrailBlacklisted:
+                // An invalid signature and an invalid trial length share one result.
+                case CheckOutResponseErrorCodeEnum.InvalidSignature:
+                case CheckOutResponseErrorCodeEnum.InvalidTrialLength:
                     ret = CheckOutResponse.LicenseInvalid(CreateCaldemexResponseErrorString(response));
                     break;
 
-                // A product that refuses check-out is reported as invalid product details.
-                case CheckOutResponseErrorCodeEnum.ProductDoesNotAcceptCheckOut:
+                // Invalid product information and an invalid version are reported as invalid product
+                // details.
+                case CheckOutResponseErrorCodeEnum.InvalidProductInformation:
+                case CheckOutResponseErrorCodeEnum.InvalidVersion:
                     ret = CheckOutResponse.InvalidProductDetails(CreateCaldemexResponseErrorString(response));
                     break;
 
-                // A failure writing offline data is reported the same way as a failure saving the
-                // licence.
-                case CheckOutResponseErrorCodeEnum.ErrorCreatingOfflineData:
+                case CheckOutResponseErrorCodeEnum.UnableToSaveLicenseFile:
                     ret = CheckOutResponse.UnableToSaveLicense(CreateCaldemexResponseErrorString(response));
                     break;
 
@@ -298,40 +298,40 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
             AuthenticationResponse ret = null;
             switch (caldemexResponse.ErrorCode)
             {
-                case AuthenticateLoginResponseErrorCodeEnum.CannotStoreCredentials:
+                case AuthenticateLoginResponseErrorCodeEnum.CredentialsCouldNotBeSaved:
                     ret = AuthenticationResponse.CannotStoreCredentials(caldemexResponse.IsAuthenticated, CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
-                case AuthenticateLoginResponseErrorCodeEnum.AuthenticationFailed:
+                case AuthenticateLoginResponseErrorCodeEnum.InvalidCredentials:
                     ret = AuthenticationResponse.AuthenticationFailed(caldemexResponse.IsAuthenticated, CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
-                case AuthenticateLoginResponseErrorCodeEnum.AccountNotActivated:
+                case AuthenticateLoginResponseErrorCodeEnum.EmailNotConfirmed:
                     ret = AuthenticationResponse.AccountNotActivated(caldemexResponse.IsAuthenticated, CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
-                case AuthenticateLoginResponseErrorCodeEnum.NoStoredCredentials:
+                case AuthenticateLoginResponseErrorCodeEnum.NoCredentialsStored:
                     ret = AuthenticationResponse.NoStoredCredentials(caldemexResponse.IsAuthenticated, CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
-                case AuthenticateLoginResponseErrorCodeEnum.AuthenticationError:
+                case AuthenticateLoginResponseErrorCodeEnum.NotLoggedIn:
                     ret = AuthenticationResponse.AuthenticationError(caldemexResponse.IsAuthenticated, CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
                 // The success branch is the only one that passes no detail string.
-                case AuthenticateLoginResponseErrorCodeEnum.AuthenticationSuccessful:
+                case AuthenticateLoginResponseErrorCodeEnum.NoError:
                     ret = AuthenticationResponse.SuccessfulAuthentication(caldemexResponse.IsAuthenticated);
                     break;
 
-                case AuthenticateLoginResponseErrorCodeEnum.UnknownError:
+                case AuthenticateLoginResponseErrorCodeEnum.UnhandledException:
                     ret = AuthenticationResponse.UnknownError(caldemexResponse.IsAuthenticated, CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
-                case AuthenticateLoginResponseErrorCodeEnum.CouldNotConnectToServer:
+                case AuthenticateLoginResponseErrorCodeEnum.InternetDetectionFailed:
                     ret = AuthenticationResponse.CannotConnectToServer(caldemexResponse.IsAuthenticated, CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
-                case AuthenticateLoginResponseErrorCodeEnum.UnexpectedResponse:
+                case AuthenticateLoginResponseErrorCodeEnum.InvalidResponseFromCALDEMEXService:
                     ret = AuthenticationResponse.UnexpectedResponse(caldemexResponse.IsAuthenticated, CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
@@ -361,25 +361,25 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
                     ret = ListLicensesResponse.SuccessfulListLicenses(BuildLicenseList(licenseProvider, caldemexResponse.Licenses));
                     break;
 
-                case ListLicensesResponseErrorCodeEnum.UnknownError:
+                case ListLicensesResponseErrorCodeEnum.UnhandledException:
                     ret = ListLicensesResponse.UnknownError(CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
-                // Machine activation failure and unvalidated product both become an authentication
-                // error. They are kept as two separate cases.
-                case ListLicensesResponseErrorCodeEnum.MachineActivationFailed:
+                // Unauthorised access and not being logged in both become an authentication error.
+                // They are kept as two separate cases.
+                case ListLicensesResponseErrorCodeEnum.Unauthorised:
                     ret = ListLicensesResponse.AuthenticationError(CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
-                case ListLicensesResponseErrorCodeEnum.ProductNotValidated:
+                case ListLicensesResponseErrorCodeEnum.NotLoggedIn:
                     ret = ListLicensesResponse.AuthenticationError(CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
-                case ListLicensesResponseErrorCodeEnum.CouldNotConnectToServer:
+                case ListLicensesResponseErrorCodeEnum.InternetDetectionFailed:
                     ret = ListLicensesResponse.CannotConnectToServer(CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
-                case ListLicensesResponseErrorCodeEnum.UnexpectedResponse:
+                case ListLicensesResponseErrorCodeEnum.InvalidResponseFromCALDEMEXService:
                     ret = ListLicensesResponse.UnexpectedResponse(CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
@@ -399,8 +399,8 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
         /// <returns></returns>
         internal static CheckInResponse CreateCheckInResponse(CaldemexCheckInResponse caldemexResponse)
         {
-            // Access revoked, not checked out and unable to renew the lease all become an
-            // invalid-licence result for callers.
+            // Unauthorised check-in, check-out not found, a licence that cannot be checked in and
+            // no licence all become an invalid-licence result for callers.
             CheckInResponse ret = null;
             switch (caldemexResponse.ErrorCode)
             {
@@ -408,27 +408,27 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
                     ret = CheckInResponse.SuccessfulCheckIn();
                     break;
 
-                case CheckInResponseErrorCodeEnum.UnknownError:
+                case CheckInResponseErrorCodeEnum.UnhandledException:
                     ret = CheckInResponse.UnknownError(CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
-                case CheckInResponseErrorCodeEnum.AccessRevoked:
-                case CheckInResponseErrorCodeEnum.LicenseNotCheckedOut:
-                case CheckInResponseErrorCodeEnum.CannotRenewLease:
+                case CheckInResponseErrorCodeEnum.UnauthorizedCheckIn:
+                case CheckInResponseErrorCodeEnum.CheckOutNotFound:
+                case CheckInResponseErrorCodeEnum.LicenseCannotBeCheckedIn:
+                case CheckInResponseErrorCodeEnum.NoLicense:
                     ret = CheckInResponse.LicenseInvalid(CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
-                // Both machine failures are reported as an authentication error.
-                case CheckInResponseErrorCodeEnum.MachineActivationFailed:
-                case CheckInResponseErrorCodeEnum.MachineIdentificationFailed:
+                // Not being logged in is reported as an authentication error.
+                case CheckInResponseErrorCodeEnum.NotLoggedIn:
                     ret = CheckInResponse.AuthenticationError(CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
-                case CheckInResponseErrorCodeEnum.CouldNotConnectToServer:
+                case CheckInResponseErrorCodeEnum.InternetDetectionFailed:
                     ret = CheckInResponse.CannotConnectToServer(CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
-                case CheckInResponseErrorCodeEnum.UnexpectedResponse:
+                case CheckInResponseErrorCodeEnum.InvalidResponseFromCALDEMEXService:
                     ret = CheckInResponse.UnexpectedResponse(CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
@@ -462,13 +462,13 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
                     ret = CheckInResponse.LicenseNotExpired(CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 
-                // A missing licence and a blacklisted licence are reported the same way.
-                case ReleaseExpiredLicenseResponseErrorCodeEnum.LicenseNotFound:
-                case ReleaseExpiredLicenseResponseErrorCodeEnum.LicenseBlacklisted:
+                // A failed delete and a failed check-in are reported the same way.
+                case ReleaseExpiredLicenseResponseErrorCodeEnum.DeleteLicenseFailed:
+                case ReleaseExpiredLicenseResponseErrorCodeEnum.CheckInFailed:
                     ret = CheckInResponse.LicenseInvalid(CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
                  
-                case ReleaseExpiredLicenseResponseErrorCodeEnum.UnknownError:
+                case ReleaseExpiredLicenseResponseErrorCodeEnum.UnhandledException:
                     ret = CheckInResponse.UnknownError(CreateCaldemexResponseErrorString(caldemexResponse));
                     break;
 

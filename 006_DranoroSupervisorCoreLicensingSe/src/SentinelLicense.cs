@@ -22,9 +22,9 @@ namespace Dranoro.Supervisor.Core.Licensing.Sentinel
 
         internal SentinelLicense(DateTime today, Version applicationVersion, Sentinel sentinel)
         {
-            LicenseType = LicenseType.Sentinel;
+            LicenseType = LicenseType.Dongle;
             TermType = LicenseTerm.Perpetual;
-            TermExpiry = new DateTimeOffset(sentinel.DongleExpiry);
+            TermExpiry = sentinel.DongleExpiry == DateTime.MaxValue ? DateTimeOffset.MaxValue : new DateTimeOffset(sentinel.DongleExpiry);
             // The license carries the higher of the two module version numbers read from the
             // dongle.
             Version = sentinel.AnalysorVN > sentinel.VisorVN ? sentinel.AnalysorVN : sentinel.VisorVN;
