@@ -64,6 +64,19 @@ namespace PriviNia
 			this.LodDrawFeatures(graph, decimation);
 		}
 
+		/// <summary>
+		/// The half axes are the radii, as in the bounds.
+		/// </summary>
+		protected override void LodDrawFeatures(Graph graph, int decimationFactor)
+		{
+			this.DrawItems(graph, decimationFactor, (device, feature) =>
+			{
+				ArcFeature arc = (ArcFeature)feature;
+				System.Numerics.Vector3[] points = ArcPoints(graph, arc.X, arc.Y, arc.Z, arc.PrimaryAxis * 0.5, arc.SecondaryAxis * 0.5, arc.StartAngleDeg, arc.SweepAngleDeg, arc.RotationDeg);
+				this.DrawLine(graph, device, points, false, arc.LineColor, arc.LineSize, arc.FixedSize, arc.LineStyle, arc.LineStyleScale);
+			});
+		}
+
 		internal override void OnLostDevice()
 		{
 			return;

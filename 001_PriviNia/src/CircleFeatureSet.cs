@@ -91,6 +91,24 @@ namespace PriviNia
 			this.LodDrawFeatures(graph, decimationFactor);
 		}
 
+		/// <summary>
+		/// Each circle is a closed line of 60 segments through the table steps.
+		/// </summary>
+		protected override unsafe void LodDrawFeatures(Graph graph, int decimationFactor)
+		{
+			DataExtents extents = graph.GraphControl.DataExtentsSettings;
+			this.DrawItems(graph, decimationFactor, (device, feature) =>
+			{
+				CircleFeature circle = (CircleFeature)feature;
+				System.Numerics.Vector3[] points = new System.Numerics.Vector3[60];
+				for (int k = 0; k < 60; k++)
+				{
+					points[k] = extents.Local(circle.X + circle.Radius * this.panX[k], circle.Y + circle.Radius * this.panY[k], circle.Z);
+				}
+				this.DrawLine(graph, device, points, true, circle.LineColor, circle.LineSize, circle.FixedSize, circle.LineStyle, circle.LineStyleScale);
+			});
+		}
+
 		internal override void OnLostDevice()
 		{
 

@@ -81,6 +81,21 @@ namespace PriviNia
             LodDrawFeatures(graph, polygonPercent);
         }
 
+        /// <summary>
+        /// Draws each ellipse as a whole turn of an arc on its half axes.
+        /// </summary>
+        /// <param name="graph">The graph.</param>
+        /// <param name="decimationFactor">The step through the items.</param>
+        override protected void LodDrawFeatures(Graph graph, int decimationFactor)
+        {
+            DrawItems(graph, decimationFactor, (device, feature) =>
+            {
+                EllipseFeature ellipse = (EllipseFeature)feature;
+                System.Numerics.Vector3[] points = ArcPoints(graph, ellipse.X, ellipse.Y, ellipse.Z, ellipse.PrimaryAxis * 0.5, ellipse.SecondaryAxis * 0.5, 0.0, 360.0, ellipse.RotationDeg);
+                DrawLine(graph, device, points, false, ellipse.LineColor, ellipse.LineSize, ellipse.FixedSize, ellipse.LineStyle, ellipse.LineStyleScale);
+            });
+        }
+
         #region Functions that deal with device lost goes here
 
         /// <summary>

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Numerics;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using Direct3D;
 
 namespace PriviNia
 {
@@ -446,6 +449,90 @@ namespace PriviNia
 
 		protected virtual void LodDrawVeryFarFeatures(Graph graph)
 		{
+		}
+
+		/// <summary>
+		/// Draws the items LodDrawFeatures walks: the near list when LOD is set, else every item,
+		/// stepping by step.
+		/// </summary>
+		internal void DrawItems(Graph graph, int step, Action<Direct3DDevice, Feature> draw)
+		{
+			if (lod)
+				DrawItems(graph, lodFeatureItemsCount, step, lodFeatureItems, draw);
+			else
+				DrawItems(graph, items.Count, step, null, draw);
+		}
+
+		/// <summary>
+		/// Draws items[list[0]], items[list[step]], ... while below count; a null list means the
+		/// index itself. Hidden and deleted items are skipped, and with Clip those out of view.
+		/// The device's World is the set's Transform meanwhile.
+		/// </summary>
+		internal unsafe void DrawItems(Graph graph, int count, int step, List<int> list, Action<Direct3DDevice, Feature> draw)
+		{
+			Direct3DDevice device = Direct3DDevice.FromPointer((IntPtr)graph.GraphControl.Device);
+			Camera camera = graph.CameraSettings;
+			device.World = worldTransform != null ? *(Matrix4x4*)worldTransform.MatrixHandle : Matrix4x4.Identity;
+			for (int i = 0; i < count; i += step)
+			{
+				Feature feature = items[list == null ? i : list[i]];
+				if (feature.Visible && !feature.Deleted && (!clip || camera.IsVisible(feature)))
+				{
+					draw(device, feature);
+				}
+			}
+			device.World = Matrix4x4.Identity;
+		}
+
+		/// <summary>
+		/// The colour as drawn: its alpha is kept only while blending is enabled.
+		/// </summary>
+		internal Color Blend(Color color)
+		{
+			return blending != null && blending.Enabled ? color : Color.FromArgb(255, color);
+		}
+
+		/// <summary>
+		/// Draws the line through the points, back to the first when closed, in a feature's line
+		/// style. A fixed size is in pixels; otherwise it is in world units, measured along the
+		/// camera's right vector at each segment's midpoint, and at least 1 px.
+		/// </summary>
+		internal unsafe void DrawLine(Graph graph, Direct3DDevice device, Vector3[] points, bool closed, Color color, float size, bool fixedSize, LineStyleEnum style, float styleScale)
+		{
+			Vector3 right = *(Vector3*)((byte*)graph.CameraSettings.nativeCamera + 48);
+			int segments = closed && points.Length > 2 ? points.Length : points.Length - 1;
+			for (int k = 0; k < segments; k++)
+			{
+				Vector3 a = points[k], b = points[(k + 1) % points.Length];
+				float width = size;
+				if (!fixedSize)
+				{
+					PointF p, q;
+					Vector3 middle = (a + b) * 0.5f;
+					width = device.Project(middle, out p) && device.Project(middle + right * size, out q) ? Math.Max(1f, (float)Math.Sqrt((q.X - p.X) * (q.X - p.X) + (q.Y - p.Y) * (q.Y - p.Y))) : 1f;
+				}
+				// LineStyleEnum numbers its styles as DashStyle does, Solid 0 to DashDotDot 4.
+				device.DrawLine(a, b, Blend(color), width, (DashStyle)style, styleScale);
+			}
+		}
+
+		/// <summary>
+		/// The points of an elliptical arc around (x, y, z): (a·cos θ, b·sin θ) turned by
+		/// rotationDeg about Z, θ counter-clockwise from +X from startDeg over sweepDeg, in steps
+		/// of at most 6°.
+		/// </summary>
+		internal static Vector3[] ArcPoints(Graph graph, double x, double y, double z, double a, double b, double startDeg, double sweepDeg, double rotationDeg)
+		{
+			int steps = Math.Max(1, (int)Math.Ceiling(Math.Abs(sweepDeg) / 6.0));
+			double rotation = rotationDeg * Math.PI / 180.0, cos = Math.Cos(rotation), sin = Math.Sin(rotation);
+			Vector3[] points = new Vector3[steps + 1];
+			for (int k = 0; k <= steps; k++)
+			{
+				double theta = (startDeg + sweepDeg * k / steps) * Math.PI / 180.0;
+				double u = a * Math.Cos(theta), v = b * Math.Sin(theta);
+				points[k] = graph.GraphControl.DataExtentsSettings.Local(x + u * cos - v * sin, y + u * sin + v * cos, z);
+			}
+			return points;
 		}
 
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)

@@ -60,6 +60,14 @@ namespace PriviNia
 			this.LodDrawFeatures(graph, decimationFactor);
 		}
 
+		protected override void LodDrawFeatures(Graph graph, int decimationFactor)
+		{
+			if (this.LOD)
+				this.Draw_(graph, this.lodFeatureItemsCount, decimationFactor, this.lodFeatureItems);
+			else
+				this.Draw_(graph, this.items.Count, decimationFactor, null);
+		}
+
 		/// <summary>
 		/// Far items are drawn with a step of 1, every item kept.
 		/// </summary>
@@ -89,6 +97,13 @@ namespace PriviNia
 		/// </summary>
 		private void Draw_(Graph graph, int count, int step, System.Collections.Generic.List<int> list)
 		{
+			DataExtents extents = graph.GraphControl.DataExtentsSettings;
+			this.DrawItems(graph, count, step, list, (device, feature) =>
+			{
+				LineFeature line = (LineFeature)feature;
+				System.Numerics.Vector3[] ends = { extents.Local(line.X1, line.Y1, line.Z1), extents.Local(line.X2, line.Y2, line.Z2) };
+				this.DrawLine(graph, device, ends, false, line.LineColor, line.LineSize, line.FixedSize, line.LineStyle, line.LineStyleScale);
+			});
 		}
 
 		internal override void OnLostDevice()

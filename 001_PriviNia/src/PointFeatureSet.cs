@@ -59,6 +59,14 @@ namespace PriviNia
 			this.LodDrawFeatures(graph, decimationFactor);
 		}
 
+		protected override void LodDrawFeatures(Graph graph, int decimationFactor)
+		{
+			if (this.LOD)
+				this.Draw_(graph, this.lodFeatureItemsCount, decimationFactor, this.lodFeatureItems);
+			else
+				this.Draw_(graph, this.items.Count, decimationFactor, null);
+		}
+
 		/// <summary>
 		/// Far points are drawn with a step of 1.
 		/// </summary>
@@ -88,6 +96,12 @@ namespace PriviNia
 		/// </summary>
 		private void Draw_(Graph graph, int count, int step, System.Collections.Generic.List<int> list)
 		{
+			DataExtents extents = graph.GraphControl.DataExtentsSettings;
+			this.DrawItems(graph, count, step, list, (device, feature) =>
+			{
+				PointFeature point = (PointFeature)feature;
+				device.DrawPoint(extents.Local(point.X, point.Y, point.Z), this.Blend(point.PointColor), point.PointSize);
+			});
 		}
 
 		internal override void OnLostDevice()

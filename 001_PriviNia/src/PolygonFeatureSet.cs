@@ -120,11 +120,19 @@ namespace PriviNia
         /// </summary>
         private bool LodPrepare(Graph graph, int decimationFactor)
         {
-            return false;
+            return (lod ? lodFeatureItemsCount : items.Count) > 0;
         }
 
         private void LodPaint(Graph graph, int decimationFactor)
         {
+            if (lod)
+            {
+                LodPaint(graph, lodFeatureItemsCount, decimationFactor, lodFeatureItems);
+            }
+            else
+            {
+                LodPaint(graph, items.Count, decimationFactor, null);
+            }
         }
 
         /// <summary>
@@ -132,6 +140,29 @@ namespace PriviNia
         /// </summary>
         private void LodPaint(Graph graph, int count, int step, System.Collections.Generic.List<int> list)
         {
+            DataExtents extents = graph.GraphControl.DataExtentsSettings;
+            DrawItems(graph, count, step, list, (device, feature) =>
+            {
+                PolygonFeature polygon = (PolygonFeature)feature;
+                System.Numerics.Vector3[] points = polygon.Items.ConvertAll(v => extents.Local(v.X, v.Y, v.Z)).ToArray();
+
+                // The fill is a fan from vertex 0 in the fill colour, unlit; a concave polygon
+                // fills as its fan.
+                if (polygon.Fill)
+                {
+                    bool lit = device.LightEnabled;
+                    device.LightEnabled = false;
+                    for (int k = 1; k + 1 < points.Length; k++)
+                    {
+                        device.DrawTriangle(points[0], points[k], points[k + 1], System.Numerics.Vector3.UnitZ, Blend(polygon.FillColor));
+                    }
+                    device.LightEnabled = lit;
+                }
+                if (polygon.Outline)
+                {
+                    DrawLine(graph, device, points, true, polygon.LineColor, polygon.LineSize, polygon.FixedSize, polygon.LineStyle, polygon.LineStyleScale);
+                }
+            });
         }
 
         internal override void OnLostDevice()

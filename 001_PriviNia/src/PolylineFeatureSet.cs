@@ -113,6 +113,21 @@ namespace PriviNia
         /// </summary>
         private void DrawLodItemSubset(Graph graph, int count, int step, System.Collections.Generic.List<int> list)
         {
+            DataExtents extents = graph.GraphControl.DataExtentsSettings;
+            DrawItems(graph, count, step, list, (device, feature) =>
+            {
+                PolylineFeature polyline = (PolylineFeature)feature;
+                System.Numerics.Vector3[] points = polyline.Items.ConvertAll(v => extents.Local(v.X, v.Y, v.Z)).ToArray();
+                DrawLine(graph, device, points, false, polyline.LineColor, polyline.LineSize, polyline.FixedSize, polyline.LineStyle, polyline.LineStyleScale);
+            });
+        }
+
+        override protected void LodDrawFeatures(Graph graph, int decimationFactor)
+        {
+            if (LOD)
+                DrawLodItemSubset(graph, lodFeatureItemsCount, decimationFactor, lodFeatureItems);
+            else
+                DrawLodItemSubset(graph, items.Count, decimationFactor, null);
         }
 
         override protected void LodDrawFarFeatures(Graph graph)

@@ -297,6 +297,21 @@ namespace PriviNia
             }
         }
 
+        /// <summary>
+        /// draws each text in the set's font, its top-left at the projected point
+        /// </summary>
+        /// <param name="graph">graph control instance</param>
+        /// <param name="decimationFactor">step through the texts</param>
+        override protected void LodDrawFeatures(Graph graph, int decimationFactor)
+        {
+            DataExtents extents = graph.GraphControl.DataExtentsSettings;
+            DrawItems(graph, decimationFactor, (device, feature) =>
+            {
+                Text2dFeature text = (Text2dFeature)feature;
+                device.DrawText(extents.Local(text.X, text.Y, text.Z), text.Text, tfont, Blend(text.FontColor));
+            });
+        }
+
 
         // Public properties
         

@@ -99,6 +99,23 @@ namespace PriviNia
             }
         }
 
+        /// <summary>
+        /// Draws each label whose mesh was built, in its font and font colour, its top-left at the
+        /// projected point.
+        /// </summary>
+        protected override void LodDrawFeatures(Graph graph, int decimationFactor)
+        {
+            DataExtents extents = graph.GraphControl.DataExtentsSettings;
+            DrawItems(graph, decimationFactor, (device, feature) =>
+            {
+                Text3dFeature label = (Text3dFeature)feature;
+                if (label.nativeText != null)
+                {
+                    device.DrawText(extents.Local(label.X, label.Y, label.Z), label.Text, label.TextFont, Blend(label.FontColor));
+                }
+            });
+        }
+
 
         ///<summary>
         ///This method should only be called internally by the library.

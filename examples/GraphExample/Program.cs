@@ -1,4 +1,4 @@
-// The graph example: a Form hosting GraphCtrl with a few solids. Given a PNG path, it saves the
+// The graph example: a Form hosting GraphCtrl with a few solids, points, a line and a label. Given a PNG path, it saves the
 // painted control there and exits.
 using System;
 using System.Drawing;
@@ -24,6 +24,14 @@ namespace GraphExample
             graph.AllFeatures.Items.Add(new ConeFeature(6, 0, 0, 1, 3, Color.Orange, true, null, 1f));
             graph.AllFeatures.Items.Add(new CylinderFeature(0, 6, 0, 1, 2, Color.SeaGreen, true, null, 1f));
             graph.AllFeatures.Items.Add(new PyramidFeature(3, 3, 0, 2, 2, 2, Color.Gold, null, 1f));
+            PointFeatureSet points = new PointFeatureSet();
+            for (int i = 0; i <= 6; i++)
+            {
+                points.Items.Add(new PointFeature(i, 3, 3, Color.Black, 5f));
+            }
+            graph.AllFeatureSets.Items.Add(points);
+            graph.AllFeatures.Items.Add(new LineFeature(0, 0, 1, 6, 6, 1, Color.DarkViolet, 3f, true, LineStyleEnum.Dash, 1f));
+            graph.AllFeatures.Items.Add(new Text2dFeature(6, 6, 2.5, Color.Black, "sphere (6, 6, 1)", new Font("Arial", 10f)));
 
             if (args.Length > 0)
             {

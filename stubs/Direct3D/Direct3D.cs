@@ -135,7 +135,9 @@ namespace Direct3D
         private void Queue(Vector3[] points, Action<Graphics, PointF[]> paint)
         {
             PointF[] screen = new PointF[points.Length];
-            float depth = 0f;
+            // Summed in double, so that primitives whose points share one depth get exactly that
+            // depth and keep their call order.
+            double depth = 0.0;
             for (int i = 0; i < points.Length; i++)
             {
                 float z;
@@ -143,9 +145,9 @@ namespace Direct3D
                 {
                     return;
                 }
-                depth += z / points.Length;
+                depth += z;
             }
-            primitives.Add(new KeyValuePair<float, Action<Graphics>>(depth, g => paint(g, screen)));
+            primitives.Add(new KeyValuePair<float, Action<Graphics>>((float)(depth / points.Length), g => paint(g, screen)));
         }
 
         /// <summary>
