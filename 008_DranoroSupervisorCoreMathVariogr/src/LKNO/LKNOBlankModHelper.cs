@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dranoro.Supervisor.Core.Math.Variography.Annealing;
 using Dranoro.Supervisor.Core.Math.Variography.Kna;
 
 namespace Dranoro.Supervisor.Core.Math.Variography.LKNO

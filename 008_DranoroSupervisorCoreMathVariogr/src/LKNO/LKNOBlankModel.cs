@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Security;
-using Dranoro.Supervisor.Core.Data.Model.Base;
 using Dranoro.Supervisor.Core.Math.Utils;
 #endregion
 namespace Dranoro.Supervisor.Core.Math.Variography.LKNO

@@ -1,7 +1,6 @@
 #region Imports
 using System;
 using Dranoro.Supervisor.Core.Math.Utils;
-using Dranoro.Supervisor.Core.Data.Model.Base;
 
 #endregion
 

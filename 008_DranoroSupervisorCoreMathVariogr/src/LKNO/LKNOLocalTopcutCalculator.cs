@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
-using Dranoro.Supervisor.Core.Math.Common;
 using Dranoro.Supervisor.Core.Math.Utils;
 using Dranoro.Supervisor.Core.Math.Variography.Gslib;
 using Dranoro.Supervisor.Core.Math.Variography.Kna;
