@@ -30,8 +30,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Gcos
             var metAboveCutOffsAll = MetAboveCutOff(cutOffs, gaussCutOffs, zTab, yTab);
             var meanGradeCutOffs = MeanGradeAboveCutOff(cutOffs, percentAboveCutOffsAll, metAboveCutOffsAll);
 
-            // Zip2 pairs by position and stops at the shortest list. There can be fewer mean
-            // grades than cut-offs because MeanGradeAboveCutOff drops rows.
+            // Zip2 pairs by position. MeanGradeAboveCutOff keeps one mean per cut-off, NaN for a
+            // row it rejects, so the lists stay in step and rejected rows are skipped below.
             var allResults = meanGradeCutOffs.Zip2(percentAboveCutOffsAll, cutOffs, (mean, percentage, cutOff) => new{Mean = mean, Percentage = percentage, CutOff = cutOff});
 
             // Percentages run from 0 to 100. For example, 2,000,000 t gives 20,000 t per percent,
@@ -40,6 +40,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Gcos
             var builder = new GradeTonnageReportBuilder(1);
             foreach (var result in allResults)
             {
+                if (double.IsNaN(result.Mean)) continue;
                 builder.FindOrCreateResult(result.CutOff).Add(new[] { result.Mean }, CreateBlockInfo(result.Percentage * tonnesPerPercent));
             }
 
@@ -62,6 +63,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Gcos
             var builder = new GradeTonnageReportBuilder(1);
             foreach (var result in allResults)
             {
+                if (double.IsNaN(result.Mean)) continue;
                 builder.FindOrCreateResult(result.CutOff).Add(new[] { result.Mean }, CreateBlockInfo(result.Percentage * tonnesPerPercent));
             }
 
@@ -120,7 +122,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Gcos
         {
             var count = zTab.Length;
             const double tiny = 1.0; //tiny refers to a float value used by the GSLIB code to eliminate rounding errors
-            var i = GslibUtils.Locate(yTab, (count - 1), 0, (count - 1), y);
+            var i = GslibUtils.Locate(yTab, (count - 1), 0, (count - 1), y) + 1;
 
             // The clamp keeps both i - 1 and i inside the tables.
             if (i <= 0)
@@ -161,7 +163,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Gcos
 
                 for (var i = 0; i < HalfPartitionCount; ++i)
                 {
-                    x = xval - tn + 2.0 *tn * Convert.ToDouble(i);
+                    x = xval + tn + 2.0 *tn * Convert.ToDouble(i);
                     fa = GslibUtils.Normsdist(x);
                     c = SmoothZ(x, zTab, yTab);
                     fi = c;
@@ -197,18 +199,11 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Gcos
 
             foreach (var r in complete)
             {
-                // Percentages below 0.01 are skipped so the division never uses a near-zero
-                // denominator. Means below the cut-off are dropped too, so the output can be
-                // shorter than the input.
-                if (!(r.Percentage < MeanGradePercentageMin))
-                {
-                    // Metal 0.5 at 25% gives a mean grade of 2.0.
-                    var meanGrade = (r.Met / r.Percentage) * MeanGradePercentageMax;
-
-                    if (!(meanGrade < r.CutOff))
-                        results.Add(meanGrade);
-                }
-                
+                // Percentages below 0.01, whose near-zero denominator is not trusted, and means
+                // below the cut-off are marked NaN, so the output stays as long as the input.
+                // Metal 0.5 at 25% gives a mean grade of 2.0.
+                var meanGrade = (r.Met / r.Percentage) * MeanGradePercentageMax;
+                results.Add(r.Percentage < MeanGradePercentageMin || meanGrade < r.CutOff ? double.NaN : meanGrade);
             }
 
             return results;

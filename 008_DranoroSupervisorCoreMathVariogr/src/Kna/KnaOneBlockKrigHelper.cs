@@ -284,9 +284,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Kna
 
             if (_block.MAXDIS <= 1)
             {
-                // With a single discretisation point, the sample-to-block covariance is taken as
-                // _unbias, which is the sill after scaling, without computing the distance.
-                cb1 = _unbias;
+                GslibUtils.PointCovariance(_variogram, point1, point2, out _, out cb1);
             }
             else
             {

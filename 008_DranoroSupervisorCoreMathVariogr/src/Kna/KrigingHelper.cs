@@ -240,9 +240,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Kna
 
             if (_block.MAXDIS <= 1)
             {
-                // With a single discretisation point, the covariance is taken as _unbias without
-                // computing the distance.
-                cb1 = _unbias;
+                GslibUtils.PointCovariance(_variogram, point1, new[] { _block.xdb[0], _block.ydb[0], _block.zdb[0] }, out _, out cb1);
             }
             else
             {

@@ -195,7 +195,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
                                 // with zero accumulators.
                                 if (thread_result[tid][tresultCount].KrigingEfficiency < -98.0)
                                 {
-                                    thread_result[tid][tresultCount] = CreateResult(centroid, size, blankmodel.Den[b], blankmodel.IJK[b], blockVariance, estValue, estVariance, CV, cv, kvar, rhs, sumNegWei, 0, 0, 0, parmset);
+                                    thread_result[tid][tresultCount] = CreateResult(centroid, size, blankmodel.Den[b], blankmodel.IJK[b], blockVariance, estValue, estVariance, CV, cv, kvar, rhs, sumNegWei, 0, 0, 0, parmset, newAux1);
                                 }
                                 else
                                 {
@@ -210,7 +210,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
                                         if (keffpd > _optimalParms.KeffChangeTol)
                                         {
                                             keaccum += keffpd;
-                                            thread_result[tid][tresultCount] = CreateResult(centroid, size, blankmodel.Den[b], blankmodel.IJK[b], blockVariance, estValue, estVariance, CV, cv, kvar, rhs, sumNegWei, keaccum, 0, 0, parmset);
+                                            thread_result[tid][tresultCount] = CreateResult(centroid, size, blankmodel.Den[b], blankmodel.IJK[b], blockVariance, estValue, estVariance, CV, cv, kvar, rhs, sumNegWei, keaccum, 0, 0, parmset, newAux1);
                                         }
                                     }
                                     if (_optimalParms.Option == LKNOOption.SoR)
@@ -220,7 +220,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
                                         if (soraccumpd > _optimalParms.SlopeChangeTol)
                                         {
                                             seraccum += soraccumpd;
-                                            thread_result[tid][tresultCount] = CreateResult(centroid, size, blankmodel.Den[b], blankmodel.IJK[b], blockVariance, estValue, estVariance, CV, cv, kvar, rhs, sumNegWei, 0, seraccum, 0, parmset);
+                                            thread_result[tid][tresultCount] = CreateResult(centroid, size, blankmodel.Den[b], blankmodel.IJK[b], blockVariance, estValue, estVariance, CV, cv, kvar, rhs, sumNegWei, 0, seraccum, 0, parmset, newAux1);
                                         }
                                     }
                                     if (_optimalParms.Option == LKNOOption.KeffAndSoR)
@@ -231,7 +231,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
                                         {
                                             keaccum += keffpd;
                                             seraccum += soraccumpd;
-                                            thread_result[tid][tresultCount] = CreateResult(centroid, size, blankmodel.Den[b], blankmodel.IJK[b], blockVariance, estValue, estVariance, CV, cv, kvar, rhs, sumNegWei, keaccum, seraccum, 0, parmset);
+                                            thread_result[tid][tresultCount] = CreateResult(centroid, size, blankmodel.Den[b], blankmodel.IJK[b], blockVariance, estValue, estVariance, CV, cv, kvar, rhs, sumNegWei, keaccum, seraccum, 0, parmset, newAux1);
                                         }
                                     }
 
@@ -244,7 +244,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
                                         if (negpd > _optimalParms.SumNegativeWeightsChangeTol)
                                         {
                                             negaccum += negpd;
-                                            thread_result[tid][tresultCount] = CreateResult(centroid, size, blankmodel.Den[b], blankmodel.IJK[b], blockVariance, estValue, estVariance, CV, cv, kvar, rhs, sumNegWei, 0, 0, negaccum, parmset);
+                                            thread_result[tid][tresultCount] = CreateResult(centroid, size, blankmodel.Den[b], blankmodel.IJK[b], blockVariance, estValue, estVariance, CV, cv, kvar, rhs, sumNegWei, 0, 0, negaccum, parmset, newAux1);
                                         }
                                     }
 
@@ -257,7 +257,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
                                         {
                                             seraccum += soraccumpd;
                                             negaccum += negpd;
-                                            thread_result[tid][tresultCount] = CreateResult(centroid, size, blankmodel.Den[b], blankmodel.IJK[b], blockVariance, estValue, estVariance, CV, cv, kvar, rhs, sumNegWei, 0, seraccum, negaccum, parmset);
+                                            thread_result[tid][tresultCount] = CreateResult(centroid, size, blankmodel.Den[b], blankmodel.IJK[b], blockVariance, estValue, estVariance, CV, cv, kvar, rhs, sumNegWei, 0, seraccum, negaccum, parmset, newAux1);
                                         }
                                     }
 
@@ -270,7 +270,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
                                         {
                                             keaccum += keffpd;
                                             negaccum += negpd;
-                                            thread_result[tid][tresultCount] = CreateResult(centroid, size, blankmodel.Den[b], blankmodel.IJK[b], blockVariance, estValue, estVariance, CV, cv, kvar, rhs, sumNegWei, keaccum, 0, negaccum, parmset);
+                                            thread_result[tid][tresultCount] = CreateResult(centroid, size, blankmodel.Den[b], blankmodel.IJK[b], blockVariance, estValue, estVariance, CV, cv, kvar, rhs, sumNegWei, keaccum, 0, negaccum, parmset, newAux1);
                                         }
                                     }
 
@@ -282,7 +282,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
                                         if (negpd > _optimalParms.SumNegativeWeightsChangeTol && keffpd > _optimalParms.KeffChangeTol && soraccumpd > _optimalParms.SlopeChangeTol)
                                         {
                                             negaccum += negpd;
-                                            thread_result[tid][tresultCount] = CreateResult(centroid, size, blankmodel.Den[b], blankmodel.IJK[b], blockVariance, estValue, estVariance, CV, cv, kvar, rhs, sumNegWei, 0, 0, negaccum, parmset);
+                                            thread_result[tid][tresultCount] = CreateResult(centroid, size, blankmodel.Den[b], blankmodel.IJK[b], blockVariance, estValue, estVariance, CV, cv, kvar, rhs, sumNegWei, 0, 0, negaccum, parmset, newAux1);
                                         }
                                     }
 
@@ -355,7 +355,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
             };
         }
 
-        private static LKNOLocalTopcutResult CreateResult(Point3d centroid, Size3<double> size, double den, int ijk, double blockVariance, double est, double estv, double cv, int nsample, double keff, double slope, double sumNegWei, double keaccum, double soraccum, double negWeiAccum, int parmSet)
+        private static LKNOLocalTopcutResult CreateResult(Point3d centroid, Size3<double> size, double den, int ijk, double blockVariance, double est, double estv, double cv, int nsample, double keff, double slope, double sumNegWei, double keaccum, double soraccum, double negWeiAccum, int parmSet, double? localMaxGrade)
         {
             return new LKNOLocalTopcutResult
             {
@@ -374,7 +374,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
                 KeffAccum = keaccum,
                 SoRAccum = soraccum,
                 NegativeWeightImprovedAccum = negWeiAccum,
-                CV = cv
+                CV = cv,
+                LocalMaxGrade = localMaxGrade
             };
         }
 
@@ -431,7 +432,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
                     var blank = blankmodel.First();
                     if (blank.IJK == resultIJK)
                     {
-                        result = CreateResult(blank.Centroid, blank.Size, blank.Density,blank.IJK , res.BlockVariance, res.Estimate, res.EstimateVariance, res.CV, res.InformingSampleCount, res.KrigingEfficiency, res.Slope, res.SumNegativeWeight,res.KeffAccum, res.SoRAccum,res.NegativeWeightImprovedAccum, res.SearchParmSet);
+                        result = CreateResult(blank.Centroid, blank.Size, blank.Density,blank.IJK , res.BlockVariance, res.Estimate, res.EstimateVariance, res.CV, res.InformingSampleCount, res.KrigingEfficiency, res.Slope, res.SumNegativeWeight,res.KeffAccum, res.SoRAccum,res.NegativeWeightImprovedAccum, res.SearchParmSet, res.LocalMaxGrade);
                         nresults.Add(result);
                         condition = true;
                         blankmodel.RemoveAt(0);

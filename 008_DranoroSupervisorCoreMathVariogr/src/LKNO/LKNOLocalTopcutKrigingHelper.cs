@@ -41,18 +41,12 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
         readonly double _unbias = 1.0d;
 
         readonly double _blockVariance;
-        /// <summary>
-        /// BasePercentageTopcut, MinDistance, TopcutDecayMaximumDistance and TransitionalRate are
-        /// never assigned in this class, so they keep their default of zero.
-        /// </summary>
         readonly double BasePercentageTopcut;
         readonly double MinDistance;
         readonly double TopcutDecayMaximumDistance;
         readonly double TransitionalRate;
         readonly double globalTopcut;
         readonly double SampleMax;
-
-        double localMaxgrade;
 
         GslibStructure _searchParams;
 
@@ -70,6 +64,10 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
             {
                 this.globalTopcut = this._topcut.TransitionParm.GlobalTopcut;
                 this.SampleMax = this._topcut.TransitionParm.SampleMax;
+                this.BasePercentageTopcut = this._topcut.TransitionParm.BasePercentageTopcut;
+                this.MinDistance = this._topcut.TransitionParm.MinDistance;
+                this.TopcutDecayMaximumDistance = this._topcut.TransitionParm.TopcutDecayMaximumDistance;
+                this.TransitionalRate = this._topcut.TransitionParm.TransitionalRate;
                 return;
             }
             this.globalTopcut = this._topcut.GlobalTopcutGrade;
@@ -432,11 +430,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
             p1[1] = ya[0];
             p1[2] = za[0];
 
-            // With no discretisation, the point-to-block covariance is taken as the unbias value,
-            // not a computed covariance.
             if (this._block.MAXDIS <= 1)
             {
-                gam = this._unbias;
+                GslibUtils.PointCovariance(this._variogram, p1, new[] { this._block.xdb[0], this._block.ydb[0], this._block.zdb[0] }, out tmp, out gam);
             }
             else
             {
@@ -690,7 +686,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
 
                     for (int i = 0; i < na; i++)
                     {
-                        dist = System.Math.Sqrt(GslibUtils.Sqdist(xa[i], ya[i], za[i], this._search._searchParams.RotationMatrix));
+                        dist = System.Math.Sqrt(GslibUtils.Sqdist(xa[i] - 0.5 * this._block.xsiz, ya[i] - 0.5 * this._block.ysiz, za[i] - 0.5 * this._block.zsiz, this._search._searchParams.RotationMatrix));
 
                         if (dist < TopcutDecayMaximumDistance)
                         {
@@ -713,7 +709,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
                         vra_cut[i] = System.Math.Min(newK, vra[i]);
                     }
 
-                    localMaxgrade = CompMax(vra_cut, na);
+                    double localMaxgrade = CompMax(vra_cut, na);
 
                     // maxgrade is reported only when the local maximum equals the global topcut
                     // within EPSLON; otherwise it stays null.
