@@ -8,13 +8,17 @@ using Dranoro.Supervisor.Core.Math.GradeTonnage;
 using Dranoro.Supervisor.Core.Math.Histogram;
 using Dranoro.Supervisor.Core.Math.Legacy;
 using Dranoro.Supervisor.Core.Math.Processing;
+using Dranoro.Supervisor.Core.Math.Utils;
+using Dranoro.Supervisor.Core.Math.Variography.CrossValidation;
+using Dranoro.Supervisor.Core.Math.Variography.Gslib;
+using Dranoro.Supervisor.Core.Math.Variography.Kna;
 
 namespace StatisticsExample
 {
     /// <summary>
     /// Reads drill-hole samples from a CSV (hole, x, y, z, grade; samples.csv beside the program
     /// unless a path is given) and prints a histogram, the batch statistics and a grade-tonnage
-    /// table of the grades.
+    /// table of the grades, then cross-validates the grades by kriging.
     /// </summary>
     internal class Program
     {
@@ -33,6 +37,7 @@ namespace StatisticsExample
             PrintHistogram(samples);
             PrintStatistics(samples);
             PrintGradeTonnage(samples);
+            PrintCrossValidation(samples);
         }
 
         private static void PrintHistogram(List<Sample> samples)
@@ -80,6 +85,43 @@ namespace StatisticsExample
             {
                 Console.WriteLine(Format("  {0,7:F2}  {1,9:F0}  {2,7:F1}  {3,10:F4}",
                     result.CutOff, result.Volume, result.Tonnes, result.MeanGradeAt(0)));
+            }
+        }
+
+        /// <summary>
+        /// Kriges each sample from up to 8 others within 60 m, on a variogram of nugget 0.2 and one
+        /// spherical structure of sill 0.8 and range 60 m.
+        /// </summary>
+        private static void PrintCrossValidation(List<Sample> samples)
+        {
+            var data = new CrossValDataSet(samples.Select(s => new KnaData(s.Hole, s.X, s.Y, s.Z, s.Grade)).ToList());
+            var parameters = new CrossValParameters
+            {
+                BlockParams = new KnaBlockParams(new Point3d(0, 0, 0), new Size3<int>(1, 1, 1), new Size3<double>(1, 1, 1)),
+                SearchParams = new CrossValSearchParameters(2, 8, 0, 60, 60, 60, 0, 0, 0, false),
+                LowerTrimmingLimit = -1e20,
+                UpperTrimmingLimit = 1e20
+            };
+            var variogram = new GslibVariogram { Nugget = 0.2 };
+            variogram.Add(new GslibStructure(GslibStructureType.Spherical, 0.8, 0, 0, 0, 60, 60, 60));
+
+            var summary = CrossValCalculator.Calculate(data, parameters, variogram).SummaryStats;
+
+            Console.WriteLine();
+            Console.WriteLine("Cross validation (each sample kriged from its neighbours)");
+            Console.WriteLine(Format("  estimated {0} of {1} samples", summary.Basic.NumberOfEstimatedPoints, summary.Basic.NumberOfSamples));
+            if (summary.Extra != null)
+            {
+                var extra = summary.Extra;
+                Console.WriteLine(Format("  mean of true {0:F4}, of estimates {1:F4}; variance of true {2:F4}, of estimates {3:F4}",
+                    extra.MeanOfTrueSamples, extra.MeanOfEstimates, extra.VarianceOfTrueSamples, extra.VarianceOfEstimates));
+                Console.WriteLine(Format("  mean error {0:F4}, mean absolute error {1:F4}, mean squared error {2:F4}",
+                    extra.MeanError, extra.MeanAbsoluteError, extra.MeanSquaredError));
+                Console.WriteLine(Format("  mean kriging variance {0:F4}; standardised error mean {1:F4}, sd {2:F4}",
+                    extra.MeanKrigedVariance, extra.MeanStandardError, extra.SdStandardError));
+                Console.WriteLine(Format("  true on estimate: slope {0:F4}, intercept {1:F4}, correlation {2:F4}",
+                    extra.TrueToEstimateRegression.RegressionCoeffientM, extra.TrueToEstimateRegression.RegressionConstantC,
+                    extra.TrueToEstimateRegression.Correlation));
             }
         }
 
