@@ -555,6 +555,24 @@ namespace PriviNia
 		}
 
 		/// <summary>
+		/// Draws the grid of each enabled axis while the axes are visible.
+		/// </summary>
+		internal void Draw(Graph graph)
+		{
+			if (!visible)
+			{
+				return;
+			}
+			foreach (Axis3d axis in axes)
+			{
+				if (axis.Enabled)
+				{
+					axis.Draw(graph);
+				}
+			}
+		}
+
+		/// <summary>
 		/// Each axis reads all three spacings and auto flags again from this object.
 		/// </summary>
 		private void UpdateAxes()

@@ -1,7 +1,10 @@
 using System;
 using System.Drawing;
 using System.Drawing.Design;
+using System.Drawing.Drawing2D;
+using System.Numerics;
 using System.Xml.Serialization;
+using Direct3D;
 
 namespace PriviNia
 {
@@ -418,6 +421,85 @@ namespace PriviNia
             {
                 dZActualGridSpacing = this.RoundToLog(m_dZMax - m_dZMin,0);
                 
+            }
+        }
+
+        /// <summary>
+        /// Draws the grid over the visible window of the 2-D view. The view side's two screen axes
+        /// (Top and Bottom: X and Y, Front and Back: X and Z, Right and Left: Y and Z) span the
+        /// look-at point +/- 1/M11 across and +/- 1/M22 up; the depth axis spans the data. Lines
+        /// fall on multiples of the actual spacing, on the far side of the data, and the labels
+        /// sit at the window's left and lower edges.
+        /// </summary>
+        internal unsafe void Draw(Graph graph)
+        {
+            if (!m_bVisible)
+            {
+                return;
+            }
+            Camera oCamera = graph.CameraSettings;
+            DataExtents oExtents = graph.GraphControl.DataExtentsSettings;
+            int iAcross = oCamera.ViewSide <= ViewingSide.Left ? 1 : 0;
+            int iUp = oCamera.ViewSide >= ViewingSide.Top ? 1 : 2;
+            int iDepth = 3 - iAcross - iUp;
+            double[] dLookAt = new double[3];
+            oCamera.GetLookAt(out dLookAt[0], out dLookAt[1], out dLookAt[2]);
+            Matrix4x4 oProjection = *(Matrix4x4*)oCamera.ProjMatrixPtr();
+            double[] dMin = { oExtents.va, oExtents.vc, oExtents.e };
+            double[] dMax = { oExtents.vb, oExtents.vd, oExtents.f };
+            dMin[iAcross] = dLookAt[iAcross] - 1 / oProjection.M11;
+            dMax[iAcross] = dLookAt[iAcross] + 1 / oProjection.M11;
+            dMin[iUp] = dLookAt[iUp] - 1 / oProjection.M22;
+            dMax[iUp] = dLookAt[iUp] + 1 / oProjection.M22;
+            m_dXMin = dMin[0];
+            m_dXMax = dMax[0];
+            m_dYMin = dMin[1];
+            m_dYMax = dMax[1];
+            m_dZMin = dMin[2];
+            m_dZMax = dMax[2];
+            RecalculateGridSpacing();
+
+            // A mirrored side (right or up vector pointing down the axis) puts the maximum at the
+            // left or lower edge. The view z vector points from the look-at point to the eye.
+            byte* pCamera = (byte*)oCamera.nativeCamera;
+            double[] dLeft = new double[3], dLower = new double[3], dPoint = new double[3];
+            dLeft[iAcross] = ((float*)(pCamera + 48))[iAcross] > 0 ? dMin[iAcross] : dMax[iAcross];
+            dLower[iUp] = ((float*)(pCamera + 36))[iUp] > 0 ? dMin[iUp] : dMax[iUp];
+            dPoint[iDepth] = ((float*)(pCamera + 24))[iDepth] > 0 ? dMin[iDepth] : dMax[iDepth];
+            m_dXAxisLeftBound = dLeft[0];
+            m_dYAxisLeftBound = dLeft[1];
+            m_dZAxisLeftBound = dLeft[2];
+            m_dXAxisLowerBound = dLower[0];
+            m_dYAxisLowerBound = dLower[1];
+            m_dZAxisLowerBound = dLower[2];
+
+            double[] dSpacing = { dXActualGridSpacing, dYActualGridSpacing, dZActualGridSpacing };
+            bool[] bLabels = { m_bXLabelsVisible, m_bYLabelsVisible, m_bZLabelsVisible };
+            short[] sPlaces = { m_bXLabelAutoDP ? CheckoutDecimalPoint(dXActualGridSpacing) : m_sXLabelDP, m_bYLabelAutoDP ? CheckoutDecimalPoint(dYActualGridSpacing) : m_sYLabelDP, m_bZLabelAutoDP ? CheckoutDecimalPoint(dZActualGridSpacing) : m_sZLabelDP };
+            Direct3DDevice oDevice = Direct3DDevice.FromPointer((IntPtr)graph.GraphControl.Device);
+            DrawLines(oDevice, oExtents, iAcross, iUp, dPoint, dMin, dMax, dLower[iUp], dSpacing[iAcross], bLabels[iAcross], sPlaces[iAcross]);
+            DrawLines(oDevice, oExtents, iUp, iAcross, dPoint, dMin, dMax, dLeft[iAcross], dSpacing[iUp], bLabels[iUp], sPlaces[iUp]);
+        }
+
+        /// <summary>
+        /// One line at each multiple of the spacing inside the window along the stepped axis,
+        /// across the other axis's window, labelled with its bottom-left where dLabelAt lies.
+        /// </summary>
+        private void DrawLines(Direct3DDevice oDevice, DataExtents oExtents, int iStepped, int iOther, double[] dPoint, double[] dMin, double[] dMax, double dLabelAt, double dSpacing, bool bLabels, short sPlaces)
+        {
+            for (double k = Math.Ceiling(dMin[iStepped] / dSpacing); k <= Math.Floor(dMax[iStepped] / dSpacing); k++)
+            {
+                dPoint[iStepped] = k * dSpacing;
+                dPoint[iOther] = dMin[iOther];
+                Vector3 oFrom = oExtents.Local(dPoint[0], dPoint[1], dPoint[2]);
+                dPoint[iOther] = dMax[iOther];
+                oDevice.DrawLine(oFrom, oExtents.Local(dPoint[0], dPoint[1], dPoint[2]), m_oAxisLine, 1f, DashStyle.Solid, 1f);
+                dPoint[iOther] = dLabelAt;
+                PointF oLabel;
+                if (bLabels && oDevice.Project(oExtents.Local(dPoint[0], dPoint[1], dPoint[2]), out oLabel))
+                {
+                    oDevice.DrawScreenText(new PointF(oLabel.X, oLabel.Y - m_oAxesFont.Height), dPoint[iStepped].ToString("F" + sPlaces), m_oAxesFont, m_oAxisFontColor);
+                }
             }
         }
 

@@ -1,5 +1,8 @@
 using System;
+using System.Drawing.Drawing2D;
+using System.Numerics;
 using System.Runtime.InteropServices;
+using Direct3D;
 
 namespace PriviNia
 {
@@ -181,6 +184,48 @@ namespace PriviNia
 					zEnd += zSpacing;
 				}
 				while (zEnd < zMax);
+			}
+		}
+
+		/// <summary>
+		/// Draws the grid in the axis's plane through the origin: for each of the plane's two axes,
+		/// lines from start to end every spacing, across the other axis's whole span, in the
+		/// parent's line colour. Labels sit on the lower edges, where the other axis starts.
+		/// </summary>
+		internal unsafe void Draw(Graph graph)
+		{
+			Direct3DDevice device = Direct3DDevice.FromPointer((IntPtr)graph.GraphControl.Device);
+			// XY planes use axes 0 and 1, XZ planes 0 and 2, YZ planes 1 and 2.
+			int first = kind < AxisKind.YZ_Left ? 0 : 1;
+			int second = kind < AxisKind.XZ_Front ? 1 : 2;
+			double[] start = { xStart, yStart, zStart };
+			double[] end = { xEnd, yEnd, zEnd };
+			double[] spacing = { xSpacing, ySpacing, zSpacing };
+			bool[] labels = { parent.XLabelsVisible, parent.YLabelsVisible, parent.ZLabelsVisible };
+			short[] places = { parent.XLabelAutoDP ? GetDecimalPlaces(xSpacing) : parent.XLabelDP, parent.YLabelAutoDP ? GetDecimalPlaces(ySpacing) : parent.YLabelDP, parent.ZLabelAutoDP ? GetDecimalPlaces(zSpacing) : parent.ZLabelDP };
+			DrawLines(device, graph.GraphControl.DataExtentsSettings, first, second, start, end, spacing[first], labels[first], places[first]);
+			DrawLines(device, graph.GraphControl.DataExtentsSettings, second, first, start, end, spacing[second], labels[second], places[second]);
+		}
+
+		/// <summary>
+		/// One line at each step of the stepped axis, running the other axis from start to end.
+		/// </summary>
+		private void DrawLines(Direct3DDevice device, DataExtents extents, int stepped, int other, double[] start, double[] end, double spacing, bool labels, short places)
+		{
+			double[] point = { origin.X, origin.Y, origin.Z };
+			int count = (int)Math.Round((end[stepped] - start[stepped]) / spacing);
+			for (int step = 0; step <= count; step++)
+			{
+				point[stepped] = start[stepped] + step * spacing;
+				point[other] = end[other];
+				Vector3 far = extents.Local(point[0], point[1], point[2]);
+				point[other] = start[other];
+				Vector3 near = extents.Local(point[0], point[1], point[2]);
+				device.DrawLine(near, far, parent.LineColor, 1f, DashStyle.Solid, 1f);
+				if (labels)
+				{
+					device.DrawText(near, point[stepped].ToString("F" + places), parent.AxesFont, parent.FontColor);
+				}
 			}
 		}
 

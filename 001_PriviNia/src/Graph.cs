@@ -30,10 +30,20 @@ namespace PriviNia
         }
 
         /// <summary>
-        /// Draws the decorations once per frame, after the features.
+        /// Draws the decorations once per frame, after the features: the 2-D axes in the 2-D
+        /// orthographic view, the 3-D axes otherwise, then the look-at crosshair.
         /// </summary>
         internal void f()
         {
+            if (CameraSettings.Projection == ProjectionType.TwoD_Orthographic)
+            {
+                GraphControl.Axis2dSettings.Draw(this);
+            }
+            else
+            {
+                GraphControl.Axes3dSettings.Draw(this);
+            }
+            GraphControl.LookAtSettings.Draw(this);
         }
 
         /// <summary>

@@ -1281,8 +1281,8 @@ namespace PriviNia
         }
 
         /// <summary>
-        /// Begins a frame: applies a changed projection, hands the camera's matrices to the device
-        /// and clears the back buffer.
+        /// Begins a frame: applies a changed projection, hands the camera's matrices and the light
+        /// to the device and clears the back buffer.
         /// </summary>
         private unsafe bool c([MarshalAs(UnmanagedType.U1)] bool presentation)
         {
@@ -1296,6 +1296,12 @@ namespace PriviNia
             device.View = *(Matrix4x4*)camera.ViewMatrixPtr();
             device.Projection = *(Matrix4x4*)camera.ProjMatrixPtr();
             device.World = *(Matrix4x4*)camera.WorldMatrixPtr();
+            // The light shines from DirectionDeg counter-clockwise from +X, TiltDeg up from XY.
+            double direction = light.DirectionDeg * Math.PI / 180.0, tilt = light.TiltDeg * Math.PI / 180.0;
+            device.LightEnabled = light.Enabled;
+            device.Ambient = light.Ambient;
+            device.Diffuse = light.Diffuse;
+            device.LightDirection = -new Vector3((float)(Math.Cos(tilt) * Math.Cos(direction)), (float)(Math.Cos(tilt) * Math.Sin(direction)), (float)Math.Sin(tilt));
             return device.BeginScene(BackColor);
         }
 

@@ -1311,9 +1311,98 @@ internal partial class SettingsDialog: System.Windows.Forms.Form {
       UpdateEnabledStates();
    }
    /// <summary>
-   /// Writes every value that Load reads back to the graph.
+   /// Writes every value that Load reads back to the graph, then applies the projection and
+   /// redraws. The auto-spacing flags go before the spacings, because each spacing setter
+   /// recomputes the grid from the flags. A spacing that does not parse is left as it was.
    /// </summary>
    private void buttonOK_Click(object sender, System.EventArgs e) {
+      double spacing;
+      graph.BackColor = buttonDrawBackColor.BackColor;
+      graph.LightSettings.Enabled = checkBoxLightEnabled.Checked;
+      graph.LightSettings.Ambient = buttonLightAmbient.BackColor;
+      graph.LightSettings.Diffuse = buttonLightDiffuse.BackColor;
+      graph.LightSettings.DirectionDeg = trackBarDirection.Value;
+      graph.LightSettings.TiltDeg = trackBarTilt.Value;
+      PriviNia.Axes3d axes3d = graph.Axes3dSettings;
+      axes3d.Visible = checkBoxAxes3dVisible.Checked;
+      axes3d.AxesFont = axes3dFont;
+      axes3d.FontColor = axes3dFontColor;
+      axes3d.LineColor = buttonAxes3dLineColor.BackColor;
+      axes3d.axes[0].Enabled = axes3d.XYBottom = checkBoxAxes3dXYBottom.Checked;
+      axes3d.axes[1].Enabled = axes3d.XYMiddle = checkBoxAxes3dXYMiddle.Checked;
+      axes3d.axes[2].Enabled = axes3d.XYTop = checkBoxAxes3dXYTop.Checked;
+      axes3d.axes[3].Enabled = axes3d.XZFront = checkBoxAxes3dXZFront.Checked;
+      axes3d.axes[4].Enabled = axes3d.XZMiddle = checkBoxAxes3dXZMiddle.Checked;
+      axes3d.axes[5].Enabled = axes3d.XZBack = checkBoxAxes3dXZBack.Checked;
+      axes3d.axes[6].Enabled = axes3d.YZLeft = checkBoxAxes3dYZLeft.Checked;
+      axes3d.axes[7].Enabled = axes3d.YZMiddle = checkBoxAxes3dYZMiddle.Checked;
+      axes3d.axes[8].Enabled = axes3d.YZRight = checkBoxAxes3dYZRight.Checked;
+      axes3d.XLabelsVisible = checkBoxAxes3dXLabelsVisible.Checked;
+      axes3d.YLabelsVisible = checkBoxAxes3dYLabelsVisible.Checked;
+      axes3d.ZLabelsVisible = checkBoxAxes3dZLabelsVisible.Checked;
+      axes3d.XGridAutoSpacing = checkBoxAxes3dXAutoSpacing.Checked;
+      axes3d.YGridAutoSpacing = checkBoxAxes3dYAutoSpacing.Checked;
+      axes3d.ZGridAutoSpacing = checkBoxAxes3dZAutoSpacing.Checked;
+      if (double.TryParse(textBoxAxes3dXSpacing.Text, out spacing)) {
+         axes3d.XGridSpacing = spacing;
+      }
+      if (double.TryParse(textBoxAxes3dYSpacing.Text, out spacing)) {
+         axes3d.YGridSpacing = spacing;
+      }
+      if (double.TryParse(textBoxAxes3dZSpacing.Text, out spacing)) {
+         axes3d.ZGridSpacing = spacing;
+      }
+      axes3d.XLabelAutoDP = checkBoxAxes3dXAutoDP.Checked;
+      axes3d.YLabelAutoDP = checkBoxAxes3dYAutoDP.Checked;
+      axes3d.ZLabelAutoDP = checkBoxAxes3dZAutoDP.Checked;
+      axes3d.XLabelDP = (short)numericUpDownAxes3dXDP.Value;
+      axes3d.YLabelDP = (short)numericUpDownAxes3dYDP.Value;
+      axes3d.ZLabelDP = (short)numericUpDownAxes3dZDP.Value;
+      PriviNia.Axis2d axis2d = graph.Axis2dSettings;
+      axis2d.Visible = checkBoxAxes2dVisible.Checked;
+      axis2d.AxesFont = axes2dFont;
+      axis2d.FontColor = axes2dFontColor;
+      axis2d.LineColor = buttonAxes2dLineColor.BackColor;
+      axis2d.XLabelsVisible = checkBoxAxes2dXLabelsVisible.Checked;
+      axis2d.YLabelsVisible = checkBoxAxes2dYLabelsVisible.Checked;
+      axis2d.ZLabelsVisible = checkBoxAxes2dZLabelsVisible.Checked;
+      axis2d.XGridAutoSpacing = checkBoxAxes2dXAutoSpacing.Checked;
+      axis2d.YGridAutoSpacing = checkBoxAxes2dYAutoSpacing.Checked;
+      axis2d.ZGridAutoSpacing = checkBoxAxes2dZAutoSpacing.Checked;
+      if (double.TryParse(textBoxAxes2dXSpacing.Text, out spacing)) {
+         axis2d.XGridSpacing = spacing;
+      }
+      if (double.TryParse(textBoxAxes2dYSpacing.Text, out spacing)) {
+         axis2d.YGridSpacing = spacing;
+      }
+      if (double.TryParse(textBoxAxes2dZSpacing.Text, out spacing)) {
+         axis2d.ZGridSpacing = spacing;
+      }
+      axis2d.XLabelAutoDP = checkBoxAxes2dXAutoDP.Checked;
+      axis2d.YLabelAutoDP = checkBoxAxes2dYAutoDP.Checked;
+      axis2d.ZLabelAutoDP = checkBoxAxes2dZAutoDP.Checked;
+      axis2d.XLabelDP = (short)numericUpDownAxes2dXDP.Value;
+      axis2d.YLabelDP = (short)numericUpDownAxes2dYDP.Value;
+      axis2d.ZLabelDP = (short)numericUpDownAxes2dZDP.Value;
+      PriviNia.LookAt lookAt = graph.LookAtSettings;
+      lookAt.Visible = checkBoxLookAtVisible.Checked;
+      lookAt.LineColor = buttonLookAtLineColor.BackColor;
+      lookAt.LineSize = (float)numericUpDownLookAtLineSize.Value;
+      lookAt.AxesSize = (float)numericUpDownLookAtAxesSize.Value;
+      lookAt.LookAtLabelFont = lookAtLabelFont;
+      lookAt.LabelFontColor = lookAtLabelFontColor;
+      lookAt.LabelsVisible = checkBoxLookAtLabelsVisible.Checked;
+      lookAt.LookAtNameFont = lookAtNameFont;
+      lookAt.NameFontColor = lookAtNameFontColor;
+      lookAt.NamesVisible = checkBoxLookAtNamesVisible.Checked;
+      lookAt.XName = textBoxLookAtXName.Text;
+      lookAt.YName = textBoxLookAtYName.Text;
+      lookAt.ZName = textBoxLookAtZName.Text;
+      graph.CameraSettings.NearPlaneZ = (float)numericUpDownCameraNearPlane.Value;
+      graph.CameraSettings.FarPlaneZ = (float)numericUpDownCameraFarPlane.Value;
+      graph.CameraSettings.FovAngle = (float)numericUpDownCameraFOV.Value;
+      graph.CameraSettings.ApplyProjection();
+      graph.Refresh();
    }
    private void checkBoxLightEnabled_CheckedChanged(object sender, System.EventArgs e) {
       UpdateEnabledStates();

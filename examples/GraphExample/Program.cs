@@ -1,5 +1,5 @@
-// The graph example: a Form hosting GraphCtrl with a few solids. Given a PNG path, it saves the
-// painted control there and exits.
+// The graph example: a Form hosting GraphCtrl with a few solids; its context menu opens the
+// settings dialog. Given a PNG path, it saves the painted control there and exits.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -16,6 +16,8 @@ namespace GraphExample
             Form form = new Form { Text = "Graph example", ClientSize = new Size(800, 600), StartPosition = FormStartPosition.Manual, Location = Point.Empty };
             GraphCtrl graph = new GraphCtrl { Dock = DockStyle.Fill, NavigationEnabled = true };
             form.Controls.Add(graph);
+            graph.ContextMenuStrip = new ContextMenuStrip();
+            graph.ContextMenuStrip.Items.Add("Settings...", null, (sender, e) => new SettingsDialog(graph).ShowDialog(form));
 
             SphereFeatureSet spheres = new SphereFeatureSet(null, 1f);
             spheres.Items.Add(new SphereFeature(0, 0, 1, 1, 8, 16, Color.Red, null, 1f));
