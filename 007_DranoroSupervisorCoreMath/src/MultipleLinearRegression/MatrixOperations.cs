@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace Dranoro.Supervisor.Core.Math.MultipleLinearRegression
 {
     /// <summary>
@@ -10,7 +12,7 @@ namespace Dranoro.Supervisor.Core.Math.MultipleLinearRegression
         public MatrixOperations()
         {
         }
-        private static double[] ColCopy(double[,] B, int colIndex)
+        public static double[] ColCopy(double[,] B, int colIndex)
         {
             double[] array = new double[B.GetLength(0)];
             for (int i = 0; i < B.GetLength(0); i++)
@@ -228,6 +230,28 @@ namespace Dranoro.Supervisor.Core.Math.MultipleLinearRegression
                 }
             }
             return array;
+        }
+
+        public static double[] CopyColumn(int colIndex, double[,] A) => ColCopy(A, colIndex);
+
+        public static double[,] CopyMatrix(double[,] A) => (double[,])A.Clone();
+
+        public static double[,] MatMult(double[,] A, double[,] B) => MatrixProduct(A, B);
+
+        public static double[,] MatTranspose(double[,] A) => MatrixTranspose(A);
+
+        public static double EuclideanNorm(double[] v) => System.Math.Sqrt(v.Sum(e => e * e));
+
+        /// <summary>
+        /// Eigen-decomposition of a symmetric matrix: eigenvalues ascending, eigenvectors as the
+        /// columns of vectors.
+        /// </summary>
+        public static void Eig(double[,] A, out double[] values, out double[,] vectors)
+        {
+            var evd = MathNet.Numerics.LinearAlgebra.Matrix<double>.Build.DenseOfArray(A)
+                .Evd(MathNet.Numerics.LinearAlgebra.Symmetricity.Symmetric);
+            values = evd.EigenValues.Select(c => c.Real).ToArray();
+            vectors = evd.EigenVectors.ToArray();
         }
     }
 }

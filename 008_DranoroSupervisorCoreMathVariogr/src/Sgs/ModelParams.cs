@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dranoro.Supervisor.Core.Math.Utils;
-using Dranoro.Supervisor.Core.Data.Dataset;
 using System.IO;
 using Dranoro.Supervisor.Core.Math.Variography.Kna;
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Dranoro.Supervisor.Core.Math.MultipleLinearRegression;
 
 namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Dranoro.Supervisor.Core.Math.MultipleLinearRegression;
 namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
 {
     /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Dranoro.Supervisor.Core.Math.Variography.GslibModule;
+using Dranoro.Supervisor.Core.Math.MultipleLinearRegression;
 using System.Linq;
 
 namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate

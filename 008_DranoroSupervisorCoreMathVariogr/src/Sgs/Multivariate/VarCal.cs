@@ -1,6 +1,5 @@
 using System;
-using Dranoro.Supervisor.Core.Math.Models.MathModels;
-using Dranoro.Supervisor.Core.Math.Kriging;
+using Dranoro.Supervisor.Core.Math.MultipleLinearRegression;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate;
 

@@ -3,7 +3,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
     using System;
     using System.IO;
 
-    using Supervisor.Core.Math.Variography.Gslib;
+    using Supervisor.Core.Math.MultipleLinearRegression;
     using Supervisor.Core.Math.Variography.Sgs.Multivariate;
 
     /// <summary>
