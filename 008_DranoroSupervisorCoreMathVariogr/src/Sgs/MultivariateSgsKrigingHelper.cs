@@ -90,8 +90,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             // 1} is returned.
             if (MAXKD < 1) return estvArr;
             var neq = MAXKD;
-            // Ordinary kriging adds one equation for the Lagrange multiplier. The loops below fill
-            // only the MAXKD data rows and never add the constraint row.
+            // Ordinary kriging adds one equation for the Lagrange multiplier.
             if (ktype == 1)
                 neq = neq + 1;
 
@@ -167,6 +166,12 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 right[i] = close;
                 rhs[i] = close;
             }
+            if (ktype == 1)
+            {
+                for (var i = 0; i < MAXKD; i++)
+                    rr[i1++] = _unbias;
+                right[MAXKD] = rhs[MAXKD] = _unbias;
+            }
 
             // A single equation is solved by direct division because KsolSim rejects neq <= 1 with
             // ising = -1.
@@ -188,6 +193,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 est = est + weight[i] * vra[i];
                 estv = estv - weight[i] * rhs[i];
             }
+            if (ktype == 1)
+                estv -= weight[MAXKD];
             // Rounding can drive the variance slightly negative, so it is clamped at zero before
             // the square root. This value is a standard deviation, not a variance.
             estv = System.Math.Sqrt(System.Math.Max(estv, 0.0));

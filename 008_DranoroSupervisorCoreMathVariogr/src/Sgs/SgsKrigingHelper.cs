@@ -121,6 +121,12 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 cb1 = GetCov(j, ixyz, indmin, cnodevm, centre, nclose);
                 rr[j] = cb1; rhs[j] = cb1;
             }
+            if (ktype == 1)
+            {
+                for (var i = 0; i < npt; i++)
+                    a[na++] = _unbias;
+                rr[npt] = rhs[npt] = _unbias;
+            }
             if (nsb == 1)
             {
                 s[0] = rhs[0] / a[0];
@@ -143,6 +149,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 // variance is clamped to 0 before the square root.
                 estv = estv - s[i] * rr[i];
             }
+            if (ktype == 1)
+                estv -= s[npt];
             estv = Math.Sqrt(Math.Max(estv, 0.0));
             result = new double[2] { est, estv };
             return result;
@@ -160,7 +168,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
 			nclose = 0;
 			infoct = 0;
 			datclose = null;
-			dataOnNode = 0;
+			dataOnNode = _NCNode;
 			if (_search.sstrat == 0)
 			{
 				_search.Srchsupr(x, y, z, centre, out datclose, out nclose, out infoct);

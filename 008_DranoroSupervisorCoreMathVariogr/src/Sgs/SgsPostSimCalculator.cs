@@ -941,7 +941,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
         public static IEnumerable<ReblockResult> GetOneReblockSim(int isim, SimReblockParams reBlockparm)
         {
             string resultPath = string.IsNullOrEmpty (model.BasePath) ? SgsStorageFoder.BasePath + SgsStorageFoder.ReblockFolderPath : model.BasePath + SgsStorageFoder.ReblockFolderPath;
-            string reblockFileName = "reblocks" + Convert.ToString(isim);
+            string reblockFileName = ReblockFileName + "_s" + Convert.ToString(isim);
             string fileName = Path.Combine(resultPath, reblockFileName);
             double x, y, z;
             string[] coor;
@@ -1334,10 +1334,10 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 if (jlutr1 == 0)
                 { z1 = yz[jlutr1]; }
                 else
-                { z1 = lt1 * yz[jlutr1] + lt2 * yz[jlutr1 + 1]; }
+                { z1 = lt2 * yz[jlutr1] + lt1 * yz[jlutr1 + 1]; }
 
                 if (jlutr2 == nsim - 1) { z2 = yz[jlutr2]; }
-                else { z2 = lt3 * yz[jlutr2] + lt4 * yz[jlutr2 + 1]; }
+                else { z2 = lt4 * yz[jlutr2] + lt3 * yz[jlutr2 + 1]; }
 
                 result.Add(new ZIntervalResult(xc, yc, zc, coorString[3], z1, z2));
             }
@@ -1436,7 +1436,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
 
                 // The two end indices use the order statistic directly. Indices in between
                 // interpolate with the next one.
-                if (jlutr1 > 0 && jlutr1 < Numsim - 1) { z = lt1 * yz[jlutr1] + lt2 * yz[jlutr1 + 1]; }
+                if (jlutr1 > 0 && jlutr1 < Numsim - 1) { z = lt2 * yz[jlutr1] + lt1 * yz[jlutr1 + 1]; }
                 else { z = yz[jlutr1]; }
 
                 result.Add(new ZPercentileResult(xc, yc, zc, coorString[3], z));

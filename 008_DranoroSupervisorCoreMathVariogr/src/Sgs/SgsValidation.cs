@@ -193,7 +193,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
         public static IEnumerable<PostSimResult> AllSimWithCoordinates()
         {
             string pathSimFile = string.IsNullOrEmpty(model.BasePath) ?
-                SisStorageFoder.BasePath + SisStorageFoder.SimFolderPath : model.BasePath + SisStorageFoder.SimFolderPath;
+                SgsStorageFoder.BasePath + SgsStorageFoder.SimFolderPath : model.BasePath + SgsStorageFoder.SimFolderPath;
             double[,] valueStore = new double[NumPoint, Numsim];
             Double datavalue;
             string XYZfile = Path.Combine(string.IsNullOrEmpty(model.BasePath) ?

@@ -141,6 +141,12 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 rr[iip] = cprev;
                 cbs[iip] = cprev;
             }
+            if (ktype == OrdinaryKriging)
+            {
+                for (int i = 0; i < numpts; i++)
+                    r[icov++] = _unbias;
+                cbs[numpts] = rr[numpts] = _unbias;
+            }
 
             // Solve the kriging system
             if (neq == 1)

@@ -279,7 +279,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
         {
             string basePath = string.IsNullOrEmpty(model.BasePath) ? SisStorageFoder.BasePath + SisStorageFoder.ReblockFolderPath : model.BasePath + SisStorageFoder.ReblockFolderPath;
             double _x, _y, _z;
-            string strReblock = "reblocks" + Convert.ToString(isim);
+            string strReblock = ReblockFileName + "_s" + Convert.ToString(isim);
             string strPath = Path.Combine(basePath, strReblock);
             string coforPath =
                 Path.Combine(string.IsNullOrEmpty(model.BasePath) ? SisStorageFoder.BasePath + SisStorageFoder.CoordinatesFolderPath : model.BasePath + SisStorageFoder.CoordinatesFolderPath,
@@ -695,7 +695,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 }
                 else
                 {
-                    v1 = p11 * tmpArr[k1] + p12 * tmpArr[k1 + 1];
+                    v1 = p12 * tmpArr[k1] + p11 * tmpArr[k1 + 1];
                 }
 
                 if (k2 == nreals - 1)
@@ -704,7 +704,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 }
                 else
                 {
-                    v2 = p21 * tmpArr[k2] + p22 * tmpArr[k2 + 1];
+                    v2 = p22 * tmpArr[k2] + p21 * tmpArr[k2 + 1];
                 }
                 PABList.Add(new ZIntervalResult(x, y, z, comArr[3], v1, v2));
             }
@@ -799,7 +799,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 // k is used.
                 if (k > 0 && k < nreals - 1)
                 {
-                    val = p1 * tmpArr[k] + p2 * tmpArr[k + 1];
+                    val = p2 * tmpArr[k] + p1 * tmpArr[k + 1];
                 }
                 else
                 {

@@ -394,6 +394,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             var hsqd = this._searchParams.Range1 * this._searchParams.Range1;
             this.nxyz = this.tmpnxyz;
             var nf = vario.Length; // number of nested structures plus nugget effect
+            this.CovTab = new double[this.MAXCTX, this.MAXCTY, this.MAXCTZ, nf];
 
             // malloc vario table
             var covtabvec = new double[this.MAXXYZ * nf];
@@ -600,9 +601,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             this.MAXCXY = this.MAXCTX * this.MAXCTY;
             this.MAXXYZ = this.MAXCTX * this.MAXCTY * this.MAXCTZ; // total number of grid nodes in search array
 
-            // The fourth dimension is fixed at 2, so Ctable can only handle vario arrays of length
-            // 2 or less.
-            this.CovTab = new double[this.MAXCTX, this.MAXCTY, this.MAXCTZ, 2]; // the last dimension is for the 2 structures 
+            this.CovTab = new double[this.MAXCTX, this.MAXCTY, this.MAXCTZ, 2];
             this.ixnode = new int[this.MAXXYZ];
             this.iynode = new int[this.MAXXYZ];
             this.iznode = new int[this.MAXXYZ];

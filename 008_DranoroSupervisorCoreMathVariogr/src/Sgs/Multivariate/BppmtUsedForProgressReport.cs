@@ -349,8 +349,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 {
                     Double.TryParse(svarible[j], out xr[j]);
                 }
-                // Uses the static Domain, not bppmt.Domain.
-                PostSimResultList.Add(new PostSimResult(bppmt.X[i], bppmt.Y[i], bppmt.Z[i], Domain, xr));
+                PostSimResultList.Add(new PostSimResult(bppmt.X[i], bppmt.Y[i], bppmt.Z[i], bppmt.Domain, xr));
             }
             br.Close();
             return PostSimResultList;

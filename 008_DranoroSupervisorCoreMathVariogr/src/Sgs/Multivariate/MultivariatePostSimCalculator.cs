@@ -737,9 +737,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 }
                 else
                 {
-                    // wt1 is the fraction of the way from xarr[j1], yet it multiplies data[j1],
-                    // which puts the weights opposite to the usual linear interpolation.
-                    value_0 = wt1 * data[j1] + wt2 * data[j1 + 1];
+                    value_0 = wt2 * data[j1] + wt1 * data[j1 + 1];
                 }
 
                 if (j2 == numsim - 1)
@@ -748,7 +746,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 }
                 else
                 {
-                    value_1 = wt3 * data[j2] + wt4 * data[j2 + 1];
+                    value_1 = wt4 * data[j2] + wt3 * data[j2 + 1];
                 }
 
                 sym_interval_result.Add(new ZIntervalResult(x, y, z, tmp[3], value_0, value_1));
@@ -882,7 +880,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 // same as &&.
                 if (j > 0 & j < (numsim - 1))
                 {
-                    value = wt1 * data[j] + wt2 * data[j + 1];
+                    value = wt2 * data[j] + wt1 * data[j + 1];
                 }
                 else
                 {

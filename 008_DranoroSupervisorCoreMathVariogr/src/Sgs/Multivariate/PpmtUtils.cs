@@ -93,7 +93,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
 			// Value within the data range:
 			else
 			{
-				int j = GslibUtils.Locate(vrg, nd, 0, nd - 1, vrgs);  // in GSLIB, it starts from 1
+				int j = Gslib.GslibUtils.Locate(vrg, nd, 0, nd - 1, vrgs);  // in GSLIB, it starts from 1
 				// The clamp keeps j and j+1 inside the table whatever Locate returns at the ends.
 				j = System.Math.Max(System.Math.Min(nd - 2, j), 0);
 				// Inside the table, the value is interpolated linearly in gaussian space between

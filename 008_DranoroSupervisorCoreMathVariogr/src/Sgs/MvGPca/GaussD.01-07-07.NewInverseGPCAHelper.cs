@@ -173,7 +173,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
         /// </summary>
         public double[,] GetSimFactors(int isim, int nvars, string domain)
         {
-            var sfileName = BasePath + SgsStorageFoder.TempCoordinatesFolderPath;
+            var sfileName = BasePath + SgsStorageFoder.CoordinatesFolderPath;
             var sfileName1 = BasePath + SgsStorageFoder.TempSimFolderPath; 
             var filename = Path.Combine(sfileName, "XYZDom" + domain);
             
@@ -208,7 +208,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
         public IEnumerable<MultivariateDatum> AddCoorToFactors(int isim, int nvars, string domain) 
         {
             List<MultivariateDatum> backTransform = new List<MultivariateDatum>(); 
-            var sfileName = BasePath + SgsStorageFoder.TempCoordinatesFolderPath;
+            var sfileName = BasePath + SgsStorageFoder.CoordinatesFolderPath;
             var filename = Path.Combine(sfileName, "XYZDom"+ domain);
             double[,] tempsimFactors = GetSimFactors(isim, nvars, domain);
             // This local shadows the simLength field. It takes the row count of the factor matrix

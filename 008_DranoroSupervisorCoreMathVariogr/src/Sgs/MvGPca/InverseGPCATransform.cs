@@ -911,11 +911,11 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
 
                 var tempreader = new BinaryReader(File.Open(fileN, FileMode.Open));
 
-                for (var j = 0; j < simLength; j++)
+                for (var j = 0; j < key.Length; j++)
                 {
                     // Marks are only ever set to -1 and never cleared, so a location flagged by
                     // any factor stays flagged.
-                    if (binreaders[i].ReadDouble() < -98.9999)
+                    if (tempreader.ReadDouble() < -98.9999)
                     {
                         key[j] = -1;
                     }

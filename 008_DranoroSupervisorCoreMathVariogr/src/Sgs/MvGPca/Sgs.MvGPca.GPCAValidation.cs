@@ -67,7 +67,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
         public static void OneSimFactorsWithCoordinates(int isim, int nvar, string domain)
         {
             var path1 = BasePath + SgsStorageFoder.TempSimFolderPath; 
-            var path2 = BasePath + SgsStorageFoder.TempCoordinatesFolderPath;
+            var path2 = BasePath + SgsStorageFoder.CoordinatesFolderPath;
 
             StreamWriter file = new StreamWriter(Path.Combine(path1,"factorsim" + isim.ToString() + ".csv"));
             file.Write("X,Y,Z");
@@ -112,7 +112,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
         public static void OneSimWithCoordinates(int isim, int nvar, String domain)
         {
             var path = BasePath + SgsStorageFoder.SimFolderPath;
-            var sfileName = BasePath + SgsStorageFoder.TempCoordinatesFolderPath;
+            var sfileName = BasePath + SgsStorageFoder.CoordinatesFolderPath;
             
 
             StreamWriter file = new StreamWriter(Path.Combine(path, "Sim" + isim.ToString() + ".csv"));

@@ -40,9 +40,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
                 System.IO.Directory.CreateDirectory(folder);
             }
             XYZfolder = SgsStorageFoder.CoordinatesFolderPath; 
-            if (!System.IO.Directory.Exists(XYZfolder))
+            if (!System.IO.Directory.Exists(basePath + XYZfolder))
             {
-                System.IO.Directory.CreateDirectory(XYZfolder);
+                System.IO.Directory.CreateDirectory(basePath + XYZfolder);
             }
                 
             // The sample must not be empty, because First() throws. Every datum's Value is taken
