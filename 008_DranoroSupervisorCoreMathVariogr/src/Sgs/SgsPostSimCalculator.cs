@@ -1070,7 +1070,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             + "x" + System.Convert.ToString(reBlockparm.ReblockSize.InY) + "x" + System.Convert.ToString(reBlockparm.ReblockSize.InZ);
             string reblockFileName = "Reblock_" + strReblockName + "_s" + Convert.ToString(isim);
             string fileName = Path.Combine(resultPath, reblockFileName);
-            string outasciiCoorPath = SgsStorageFoder.CoordinatesFolderPath;
+            string outasciiCoorPath = string.IsNullOrEmpty (model.BasePath) ? SgsStorageFoder.BasePath + SgsStorageFoder.CoordinatesFolderPath : model.BasePath + SgsStorageFoder.CoordinatesFolderPath;
             string outasciiCoorName = "BlockCoordinatesReblock_" + strReblockName;
             string Coorfile = Path.Combine(outasciiCoorPath, outasciiCoorName);
             if (!File.Exists(Coorfile)) { throw new ArgumentException("Coordinates file does not exist!"); }
@@ -1096,7 +1096,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
 
         public static void OutputOneReblockWithCoor2(int isim, SimReblockParams reBlockparm, string assayName, string outputfile)
         {
-            string resultPath = SgsStorageFoder.ReblockFolderPath;
+            string resultPath = string.IsNullOrEmpty (model.BasePath) ? SgsStorageFoder.BasePath + SgsStorageFoder.ReblockFolderPath : model.BasePath + SgsStorageFoder.ReblockFolderPath;
             string strReblockName = System.Convert.ToString(reBlockparm.ReblockSize.InX)
                 + "x" + System.Convert.ToString(reBlockparm.ReblockSize.InY) + "x" + System.Convert.ToString(reBlockparm.ReblockSize.InZ);
             string reblockFileName = "Reblock_" + strReblockName + "_s" + Convert.ToString(isim);

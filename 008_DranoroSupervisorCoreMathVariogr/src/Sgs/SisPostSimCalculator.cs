@@ -431,7 +431,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             string strReblock = Convert.ToString(reBlockparm.ReblockSize.InX) + "x" + Convert.ToString(reBlockparm.ReblockSize.InY) + "x" + Convert.ToString(reBlockparm.ReblockSize.InZ);
             string strReblockIsim = "Reblock" + "_" + strReblock + "_s" + Convert.ToString(isim);
             string combPath = Path.Combine(basePath, strReblockIsim);
-            string coorPath = Path.Combine(SisStorageFoder.CoordinatesFolderPath, "BlockCoordinatesReblock_" + strReblock);
+            string coorPath = Path.Combine(string.IsNullOrEmpty(model.BasePath) ? SisStorageFoder.BasePath + SisStorageFoder.CoordinatesFolderPath : model.BasePath + SisStorageFoder.CoordinatesFolderPath, "BlockCoordinatesReblock_" + strReblock);
             if (!File.Exists(coorPath))
             {
                 throw new ArgumentException("Coordinates file does not exist!");
@@ -456,7 +456,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
         }
         public static void OutputOneReblockWithCoor2(int isim, SimReblockParams reBlockparm, string assayName, string outputfile)
         {
-            string basePath = SisStorageFoder.ReblockFolderPath;
+            string basePath = string.IsNullOrEmpty(model.BasePath) ? SisStorageFoder.BasePath + SisStorageFoder.ReblockFolderPath : model.BasePath + SisStorageFoder.ReblockFolderPath;
             string strReblock = Convert.ToString(reBlockparm.ReblockSize.InX) + "x" + Convert.ToString(reBlockparm.ReblockSize.InY) + "x" + Convert.ToString(reBlockparm.ReblockSize.InZ);
             string strReblockIsim = "Reblock_" + strReblock + "_s" + Convert.ToString(isim);
             string combPath = Path.Combine(basePath, strReblockIsim);

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Dranoro.Supervisor.Core.Math.Utils;
+using Dranoro.Supervisor.Core.Math.Variography.Gslib;
+using Dranoro.Supervisor.Core.Math.Variography.Sgs;
+using Xunit;
+
+namespace ScientificComputing.Tests.Sgs
+{
+    /// <summary>
+    /// The post-simulation, PPMT and GPCA classes keep their state in static fields, so the Sgs
+    /// tests run one at a time.
+    /// </summary>
+    [CollectionDefinition("Sgs", DisableParallelization = true)]
+    public class SgsCollection
+    {
+    }
+
+    /// <summary>
+    /// A temporary folder per test. The base path handed to the jobs lies one level below it, so
+    /// that whatever the jobs write beside it is removed too.
+    /// </summary>
+    public abstract class TempFolderTest : IDisposable
+    {
+        readonly string _root = Path.Combine(Path.GetTempPath(), "sgs-" + Guid.NewGuid().ToString("N"));
+
+        protected TempFolderTest()
+        {
+            Dir = Path.Combine(_root, "b");
+            Directory.CreateDirectory(Dir);
+        }
+
+        protected string Dir { get; }
+
+        public void Dispose()
+        {
+            Directory.Delete(_root, true);
+        }
+    }
+
+    /// <summary>
+    /// Grid G of the Sgs sheet and the caller's part of one SGS run: 20 x 20 x 1 nodes of 5 x 5 x 10,
+    /// 41 samples in domain "1" (the last, 7.0, on the node centre (12.5, 12.5, 5)), 4 realisations.
+    /// </summary>
+    internal static class SgsRun
+    {
+        internal const int Numsim = 4;
+
+        internal static readonly SimReblockParams Reblock = new SimReblockParams(new Size3<double>(10, 10, 10));
+
+        internal static List<SgsDatum> Samples()
+        {
+            var rnd = new Random(7);
+            var samples = Enumerable.Range(0, 40)
+                .Select(i => new SgsDatum("H" + i, rnd.NextDouble() * 100, rnd.NextDouble() * 100, 5, System.Math.Exp(0.5 * GslibUtils.Gauinv(rnd.NextDouble())), "1"))
+                .ToList();
+            samples.Add(new SgsDatum("H40", 12.5, 12.5, 5, 7.0, "1"));
+            return samples;
+        }
+
+        internal static GslibVariogram Variogram()
+        {
+            var vario = new GslibVariogram { Nugget = 0.1 };
+            vario.Add(new GslibStructure(GslibStructureType.Spherical, 0.9, 0, 0, 0, 40, 40, 10));
+            return vario;
+        }
+
+        internal static ModelParams Model(string dir, int ktype = 0, IEnumerable<SgsDatum> samples = null)
+        {
+            var mp = new ModelParams(Numsim, 69069, ktype, new Point3d(0, 0, 0), new Point3d(100, 100, 10), new Size3<double>(5, 5, 10),
+                new Size3<int>(1, 1, 1), 1000, samples ?? Samples(), 0, null);
+            mp.BasePath = dir;
+            return mp;
+        }
+
+        /// <summary>
+        /// Steps 2.1 and 2.2 of the sheet's call order: the domain's nodes, sorted by IJK, with their
+        /// centres, stored as IJK and XYZ files.
+        /// </summary>
+        internal static double[] SetGrid(dynamic model, ModelParams mp, string d)
+        {
+            double[] irock = model.CopyDomainGrid(mp, d);
+            var xc = new double[irock.Length];
+            var yc = new double[irock.Length];
+            var zc = new double[irock.Length];
+            for (var i = 0; i < irock.Length; i++)
+            {
+                model.CellCentre((int)irock[i], out xc[i], out yc[i], out zc[i]);
+            }
+            model.irockKJI = irock;
+            model.Xc = xc;
+            model.Yc = yc;
+            model.Zc = zc;
+            model.BinaryStoreIJK(irock, d);
+            model.BinaryStoreXYZ(irock, d);
+            return irock;
+        }
+
+        /// <summary>
+        /// One SGS run over every domain, then the merge; returns the model parameters.
+        /// </summary>
+        internal static ModelParams Run(string dir, int sstrat = 0, int ktype = 0)
+        {
+            var mp = Model(dir, ktype);
+            var model = new SgsModelHelper(mp);
+            foreach (var d in mp.DomainName)
+            {
+                SetGrid(model, mp, d);
+                var ds = mp.Sample.Where(s => s.Domain == d).ToList();
+                var data = new Data(ds);
+                var trans = new SgsGaussianTransform(new SgsTransformParams(LowTailType.Linear, 1, 0, UpTailType.Linear, 1, 10), ds);
+                trans.GaussianTransformSample(ref data.vr);
+                var search = new SgsSearchHelper(new SgsSearchParams(1, 16, 12, 1.0, 50, 50, 10, 0, 0, 0, 0, 0, 0, sstrat), model);
+                search.Setsupr(0, ref data.x, ref data.y, ref data.z, ref data.vr);
+                search.Picksup();
+                search.Ctable(model, Variogram());
+                model.DataIndex(data, model);
+                var krige = new SgsKrigingHelper(model, search, Variogram());
+                using (model.MeanVarianceWriter = new StreamWriter(Path.Combine(dir, "meanvariance.csv")))
+                {
+                    for (var isim = 0; isim < mp.Numsim; isim++)
+                    {
+                        SgsCalculator.Sgsim(isim, data, model, search, krige, trans, d);
+                    }
+                }
+            }
+            Assert.True(SgsValidation.SisValidationHelper(mp));
+            return mp;
+        }
+    }
+}

@@ -1,0 +1,242 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Dranoro.Supervisor.Core.Math.Utils;
+using Dranoro.Supervisor.Core.Math.Variography.Gslib;
+using Dranoro.Supervisor.Core.Math.Variography.Sgs;
+using Xunit;
+
+namespace ScientificComputing.Tests.Sgs
+{
+    [Collection("Sgs")]
+    public class SgsTests : TempFolderTest
+    {
+        static readonly SimReblockParams Rb = SgsRun.Reblock;
+
+        /// <summary>
+        /// The sorted realisations of each block, read back one realisation at a time.
+        /// </summary>
+        static double[][] SortedBlockValues()
+        {
+            var sims = Enumerable.Range(0, SgsRun.Numsim).Select(k => SgsPostSimCalculator.GetOneReblockSim(k, Rb).ToList()).ToList();
+            return Enumerable.Range(0, sims[0].Count).Select(b => sims.Select(s => s[b].Ave).OrderBy(v => v).ToArray()).ToArray();
+        }
+
+        ModelParams RunAndReblock()
+        {
+            var mp = SgsRun.Run(Dir);
+            SgsPostSimCalculator.PreCalculation(mp, Rb);
+            return mp;
+        }
+
+        [Fact]
+        public void ModelParams_GivesEachNodeTheDomainOfItsNearestSamples()
+        {
+            var samples = new[] { new SgsDatum(5, 5, 5, 1, "A"), new SgsDatum(25, 5, 5, 1, "A"), new SgsDatum(75, 5, 5, 1, "B"), new SgsDatum(95, 5, 5, 1, "B") };
+
+            var mp = new ModelParams(1, 1, 0, new Point3d(0, 0, 0), new Point3d(100, 10, 10), new Size3<double>(10, 10, 10), new Size3<int>(1, 1, 1), 1000, samples, 0, null);
+
+            Assert.Equal(new[] { "A", "B" }, mp.DomainName);
+            Assert.Equal(new[] { 10, 1, 1 }, new[] { mp.NxNyNz.InX, mp.NxNyNz.InY, mp.NxNyNz.InZ });
+            Assert.Equal(new[] { 5.0, 5, 5 }, new[] { mp.Centroid.X, mp.Centroid.Y, mp.Centroid.Z });
+            Assert.Equal(Enumerable.Range(0, 10).Select(i => (double)i), mp.InputModel.Select(n => n.IJK));
+            Assert.Equal("AAAAABBBBB", string.Concat(mp.InputModel.Select(n => n.Domain)));
+        }
+
+        [Fact]
+        public void GaussianTransform_GivesNormalScoresAndTakesThemBack()
+        {
+            var samples = new[] { 1.0, 2, 3, 4 }.Select(v => new SgsDatum(0, 0, 0, v)).ToList();
+            var trans = new SgsGaussianTransform(new SgsTransformParams(LowTailType.Linear, 1, 0, UpTailType.Linear, 1, 5), samples);
+            var vr = samples.Select(s => s.Value).ToArray();
+
+            trans.GaussianTransformSample(ref vr);
+
+            Assert.Equal(new[] { -1.1503, -0.3186, 0.3186, 1.1503 }, vr.Select(v => System.Math.Round(v, 4)));
+            Assert.Equal(3, trans.BackTrans(vr[2]), 6);
+            Assert.Equal(2.5, trans.BackTrans(0), 6);
+        }
+
+        [Theory]
+        [InlineData(0)]
+        [InlineData(1)]
+        public void Sgsim_SimulatesEveryNodeAndHonoursTheDatumOnANode(int sstrat)
+        {
+            SgsRun.Run(Dir, sstrat);
+
+            for (var k = 0; k < SgsRun.Numsim; k++)
+            {
+                var sim = SgsValidation.GetOneSimWithCoor(k).ToList();
+                Assert.Equal(400, sim.Count);
+                Assert.DoesNotContain(sim, p => p.OneSimGrade < -98);
+                Assert.Equal(7.0, sim.Single(p => p.Xc == 12.5 && p.Yc == 12.5).OneSimGrade, 6);
+            }
+        }
+
+        /// <summary>
+        /// One datum of score 1.5 at 10 m from the node, spherical variogram of sill 1 and range 40:
+        /// C = 0.6328125; simple kriging gives (1.5 C, sqrt(1 - C^2)), ordinary kriging (1.5, sqrt(2(1 - C))).
+        /// </summary>
+        [Theory]
+        [InlineData(0, 0.94922, 0.77431)]
+        [InlineData(1, 1.5, 0.85696)]
+        public void KrigeKSOLSIM_GivesTheKrigingMeanAndDeviation(int ktype, double mean, double sd)
+        {
+            var datum = new SgsDatum(2.5, 2.5, 5, 1.5, "1");
+            var mp = SgsRun.Model(Dir, ktype, new[] { datum });
+            var model = new SgsModelHelper(mp);
+            SgsRun.SetGrid(model, mp, "1");
+            var vario = new GslibVariogram();
+            vario.Add(new GslibStructure(GslibStructureType.Spherical, 1, 0, 0, 0, 40, 40, 40));
+            var search = new SgsSearchHelper(new SgsSearchParams(1, 16, 12, 1.0, 50, 50, 10, 0, 0, 0, 0, 0, 0, 0), model);
+            search.Ctable(model, vario);
+            var krige = new SgsKrigingHelper(model, search, vario);
+
+            var result = krige.KrigeKSOLSIM(new[] { 2, 0, 0 }, new[] { 2.5 }, new[] { 2.5 }, new[] { 5.0 }, new[] { 1.5 },
+                new[] { 12.5, 2.5, 5.0 }, new[] { 0.0 }, 1, null, null, null, null, null);
+
+            Assert.Equal(mean, result[0], 5);
+            Assert.Equal(sd, result[1], 5);
+        }
+
+        [Fact]
+        public void Validation_MergesTheRealisationsAndExportsThem()
+        {
+            var mp = SgsRun.Run(Dir);
+
+            var all = SgsValidation.AllSimWithCoordinates().ToList();
+            Assert.Equal(400, all.Count);
+            for (var k = 0; k < SgsRun.Numsim; k++)
+            {
+                Assert.Equal(400, SgsValidation.GetOneSimWithCoor(k).Count());
+                Assert.Equal(SgsValidation.BinaryGetOneSimNoCoordinates(k), all.Select(p => p.AllSimGrade[k]));
+            }
+            var one = Path.Combine(Dir, "one.csv");
+            var allFile = Path.Combine(Dir, "all.csv");
+            SgsValidation.OutputOneSimWithCoor(0, one);
+            SgsValidation.OutputAllSimWithCoordinates(mp, allFile);
+            Assert.Equal(401, File.ReadAllLines(one).Length);
+            Assert.Equal(401, File.ReadAllLines(allFile).Length);
+        }
+
+        [Fact]
+        public void PreCalculation_ReblocksEachRealisation()
+        {
+            RunAndReblock();
+
+            var points = SgsValidation.GetOneSimWithCoor(0).Where(p => p.Xc < 10 && p.Yc < 10).ToList();
+            var blocks = SgsPostSimCalculator.GetOneReblockSim(0, Rb).ToList();
+
+            Assert.Equal(100, blocks.Count);
+            Assert.Equal(new[] { 5.0, 5, 5 }, new[] { blocks[0].Xco, blocks[0].Yco, blocks[0].Zco });
+            Assert.Equal(4, points.Count);
+            Assert.Equal(points.Average(p => p.OneSimGrade), blocks[0].Ave, 6);
+            Assert.Equal(1, blocks[0].Prob, 6);
+        }
+
+        [Fact]
+        public void EtypeAndConditionalVariance_SummariseTheBlockRealisations()
+        {
+            RunAndReblock();
+            var values = SortedBlockValues();
+
+            var etype = SgsPostSimCalculator.Etype(Rb).ToList();
+            var variance = SgsPostSimCalculator.ConditionalVariance(Rb).ToList();
+
+            Assert.Equal(100, etype.Count);
+            for (var b = 0; b < values.Length; b++)
+            {
+                var mean = values[b].Average();
+                Assert.Equal(mean, etype[b].Etype, 6);
+                Assert.Equal(values[b].Average(v => v * v) - mean * mean, variance[b].ConditionalVariance, 6);
+            }
+        }
+
+        [Fact]
+        public void ProbAboveCutoff_CountsTheRealisationsAboveTheCutoff()
+        {
+            var mp = RunAndReblock();
+            var v = SortedBlockValues()[0];
+            var cutoff = (v[0] + v[1]) / 2;
+
+            var result = SgsPostSimCalculator.ProbAboveCutoff(mp, Rb, cutoff).First();
+            SgsPostSimCalculator.ProbAboveCutoffBlockDigLine(Dir, SgsRun.Numsim, "10x10x10", cutoff, out var meanAbove, out var meanBelow, out var prob, out _);
+            SgsPostSimCalculator.ProbAboveCutoffPointDigLine(Dir, SgsRun.Numsim, cutoff, out _, out _, out var pointProb);
+
+            Assert.Equal(0.75, result.ProbAbove, 6);
+            Assert.Equal((v[1] + v[2] + v[3]) / 3, result.MeanAbove, 6);
+            Assert.Equal(v[0], result.MeanBelow, 6);
+            Assert.Equal(0.75, prob[0], 6);
+            Assert.Equal(result.MeanAbove, meanAbove[0], 6);
+            Assert.Equal(v[0], meanBelow[0], 6);
+            var points = Enumerable.Range(0, SgsRun.Numsim).Select(SgsValidation.BinaryGetOneSimNoCoordinates).ToList();
+            Assert.Equal(Enumerable.Range(0, 400).Select(i => points.Count(p => p[i] >= cutoff) / 4.0), pointProb);
+        }
+
+        [Fact]
+        public void ZPercentileAndSymmetricalInterval_InterpolateBetweenTheSortedRealisations()
+        {
+            var mp = RunAndReblock();
+            var values = SortedBlockValues();
+
+            var p40 = SgsPostSimCalculator.ZPercentile(mp, Rb, 40).ToList();
+            var interval = SgsPostSimCalculator.SymmetricalInterval(mp, Rb, 60).ToList();
+
+            for (var b = 0; b < values.Length; b++)
+            {
+                var v = values[b];
+                Assert.Equal(0.9 * v[1] + 0.1 * v[2], p40[b].Zvalue, 5);
+                Assert.Equal(v[0], interval[b].Zlower, 5);
+                Assert.Equal(0.3 * v[2] + 0.7 * v[3], interval[b].Zupper, 5);
+            }
+        }
+
+        [Theory]
+        [InlineData(false, 400)]
+        [InlineData(true, 100)]
+        public void OptimumDigLine_FlagsTheUnitsWorthDigging(bool useReblock, int rows)
+        {
+            var mp = RunAndReblock();
+
+            var columns = SgsPostSimCalculator.OptimumDigLine(0, Dir, mp.Centroid, mp.GridSpacing, mp.NxNyNz, SgsRun.Numsim, useReblock, "10x10x10", 1e21, 3, 1, 0);
+
+            Assert.Equal(SgsPostSimCalculator.DigLineColumnNames, columns.Keys);
+            Assert.Equal(rows, columns["InDigLine"].Length);
+            Func<string, int, double> at = (name, i) => double.Parse(columns[name][i]);
+            var checkedRows = 0;
+            for (var i = 0; i < rows; i++)
+            {
+                if (!(at("AboveMean", i) > at("BelowMean", i)))
+                {
+                    continue;
+                }
+                var threshold = (3 - at("BelowMean", i)) / (at("AboveMean", i) - at("BelowMean", i));
+                Assert.Equal(threshold, at("ThresholdProb", i), 6);
+                Assert.Equal(at("AboveMeanProb", i) > at("ThresholdProb", i) ? "1" : "0", columns["InDigLine"][i]);
+                checkedRows++;
+            }
+            Assert.True(checkedRows > 0);
+        }
+
+        [Fact]
+        public void OutputReblock_WritesTheBlockRealisationsWithCoordinates()
+        {
+            var mp = RunAndReblock();
+            var file = Path.Combine(Dir, "reblock.csv");
+
+            SgsPostSimCalculator.OutputAllReblockSimWithCoordinates(mp, Rb, file);
+            SgsPostSimCalculator.OutputOneReblockWithCoor(0, Rb, "Au", file + "1");
+            SgsPostSimCalculator.OutputOneReblockWithCoor2(0, Rb, "Au", file + "2");
+
+            var lines = File.ReadAllLines(file);
+            Assert.Equal("XC,YC,ZC,Domain,Sim1,Varsim1,Sim2,Varsim2,Sim3,Varsim3,Sim4,Varsim4,Etype,Fill", lines[0]);
+            var first = SgsPostSimCalculator.GetOneReblockSim(0, Rb).First().Ave;
+            foreach (var written in new[] { lines, File.ReadAllLines(file + "1"), File.ReadAllLines(file + "2") })
+            {
+                Assert.Equal(101, written.Length);
+                Assert.Equal(first, double.Parse(written[1].Split(',')[4]), 6);
+            }
+        }
+    }
+}
