@@ -129,5 +129,58 @@ namespace ScientificComputing.Tests.Sgs
             Assert.True(SgsValidation.SisValidationHelper(mp));
             return mp;
         }
+
+        /// <summary>
+        /// The sorted realisations of each block, read back one realisation at a time.
+        /// </summary>
+        internal static double[][] SortedBlockValues(Func<int, SimReblockParams, IEnumerable<ReblockResult>> reblockSim)
+        {
+            var sims = Enumerable.Range(0, Numsim).Select(k => reblockSim(k, Reblock).ToList()).ToList();
+            return Enumerable.Range(0, sims[0].Count).Select(b => sims.Select(s => s[b].Ave).OrderBy(v => v).ToArray()).ToArray();
+        }
+
+        /// <summary>
+        /// Dig line with cutoff 3, risk aversion 1 and no resource preservation: a unit with a mean
+        /// above the cutoff larger than the one below has the threshold (3 - below) / (above - below)
+        /// and is dug when its probability above the cutoff exceeds it.
+        /// </summary>
+        internal static void AssertDigLine(Dictionary<string, string[]> columns, int rows)
+        {
+            Assert.Equal(SgsPostSimCalculator.DigLineColumnNames, columns.Keys);
+            Assert.Equal(rows, columns["InDigLine"].Length);
+            Func<string, int, double> at = (name, i) => double.Parse(columns[name][i]);
+            var checkedRows = 0;
+            for (var i = 0; i < rows; i++)
+            {
+                if (!(at("AboveMean", i) > at("BelowMean", i)))
+                {
+                    continue;
+                }
+                var threshold = (3 - at("BelowMean", i)) / (at("AboveMean", i) - at("BelowMean", i));
+                Assert.Equal(threshold, at("ThresholdProb", i), 6);
+                Assert.Equal(at("AboveMeanProb", i) > at("ThresholdProb", i) ? "1" : "0", columns["InDigLine"][i]);
+                checkedRows++;
+            }
+            Assert.True(checkedRows > 0);
+        }
+
+        /// <summary>
+        /// With 4 realisations (plotting positions .125, .375, .625, .875) and v the sorted values of
+        /// a block: P40 = 0.9 v[1] + 0.1 v[2]; the 60 % interval runs from v[0] (below the first
+        /// position) to 0.3 v[2] + 0.7 v[3].
+        /// </summary>
+        internal static void AssertPercentiles(double[][] values, IEnumerable<ZPercentileResult> p40, IEnumerable<ZIntervalResult> interval60)
+        {
+            var p = p40.ToList();
+            var z = interval60.ToList();
+            Assert.Equal(values.Length, p.Count);
+            for (var b = 0; b < values.Length; b++)
+            {
+                var v = values[b];
+                Assert.Equal(0.9 * v[1] + 0.1 * v[2], p[b].Zvalue, 5);
+                Assert.Equal(v[0], z[b].Zlower, 5);
+                Assert.Equal(0.3 * v[2] + 0.7 * v[3], z[b].Zupper, 5);
+            }
+        }
     }
 }

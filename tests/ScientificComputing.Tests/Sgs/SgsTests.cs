@@ -14,15 +14,6 @@ namespace ScientificComputing.Tests.Sgs
     {
         static readonly SimReblockParams Rb = SgsRun.Reblock;
 
-        /// <summary>
-        /// The sorted realisations of each block, read back one realisation at a time.
-        /// </summary>
-        static double[][] SortedBlockValues()
-        {
-            var sims = Enumerable.Range(0, SgsRun.Numsim).Select(k => SgsPostSimCalculator.GetOneReblockSim(k, Rb).ToList()).ToList();
-            return Enumerable.Range(0, sims[0].Count).Select(b => sims.Select(s => s[b].Ave).OrderBy(v => v).ToArray()).ToArray();
-        }
-
         ModelParams RunAndReblock()
         {
             var mp = SgsRun.Run(Dir);
@@ -139,7 +130,7 @@ namespace ScientificComputing.Tests.Sgs
         public void EtypeAndConditionalVariance_SummariseTheBlockRealisations()
         {
             RunAndReblock();
-            var values = SortedBlockValues();
+            var values = SgsRun.SortedBlockValues(SgsPostSimCalculator.GetOneReblockSim);
 
             var etype = SgsPostSimCalculator.Etype(Rb).ToList();
             var variance = SgsPostSimCalculator.ConditionalVariance(Rb).ToList();
@@ -157,7 +148,7 @@ namespace ScientificComputing.Tests.Sgs
         public void ProbAboveCutoff_CountsTheRealisationsAboveTheCutoff()
         {
             var mp = RunAndReblock();
-            var v = SortedBlockValues()[0];
+            var v = SgsRun.SortedBlockValues(SgsPostSimCalculator.GetOneReblockSim)[0];
             var cutoff = (v[0] + v[1]) / 2;
 
             var result = SgsPostSimCalculator.ProbAboveCutoff(mp, Rb, cutoff).First();
@@ -178,18 +169,9 @@ namespace ScientificComputing.Tests.Sgs
         public void ZPercentileAndSymmetricalInterval_InterpolateBetweenTheSortedRealisations()
         {
             var mp = RunAndReblock();
-            var values = SortedBlockValues();
+            var values = SgsRun.SortedBlockValues(SgsPostSimCalculator.GetOneReblockSim);
 
-            var p40 = SgsPostSimCalculator.ZPercentile(mp, Rb, 40).ToList();
-            var interval = SgsPostSimCalculator.SymmetricalInterval(mp, Rb, 60).ToList();
-
-            for (var b = 0; b < values.Length; b++)
-            {
-                var v = values[b];
-                Assert.Equal(0.9 * v[1] + 0.1 * v[2], p40[b].Zvalue, 5);
-                Assert.Equal(v[0], interval[b].Zlower, 5);
-                Assert.Equal(0.3 * v[2] + 0.7 * v[3], interval[b].Zupper, 5);
-            }
+            SgsRun.AssertPercentiles(values, SgsPostSimCalculator.ZPercentile(mp, Rb, 40), SgsPostSimCalculator.SymmetricalInterval(mp, Rb, 60));
         }
 
         [Theory]
@@ -201,22 +183,7 @@ namespace ScientificComputing.Tests.Sgs
 
             var columns = SgsPostSimCalculator.OptimumDigLine(0, Dir, mp.Centroid, mp.GridSpacing, mp.NxNyNz, SgsRun.Numsim, useReblock, "10x10x10", 1e21, 3, 1, 0);
 
-            Assert.Equal(SgsPostSimCalculator.DigLineColumnNames, columns.Keys);
-            Assert.Equal(rows, columns["InDigLine"].Length);
-            Func<string, int, double> at = (name, i) => double.Parse(columns[name][i]);
-            var checkedRows = 0;
-            for (var i = 0; i < rows; i++)
-            {
-                if (!(at("AboveMean", i) > at("BelowMean", i)))
-                {
-                    continue;
-                }
-                var threshold = (3 - at("BelowMean", i)) / (at("AboveMean", i) - at("BelowMean", i));
-                Assert.Equal(threshold, at("ThresholdProb", i), 6);
-                Assert.Equal(at("AboveMeanProb", i) > at("ThresholdProb", i) ? "1" : "0", columns["InDigLine"][i]);
-                checkedRows++;
-            }
-            Assert.True(checkedRows > 0);
+            SgsRun.AssertDigLine(columns, rows);
         }
 
         [Fact]

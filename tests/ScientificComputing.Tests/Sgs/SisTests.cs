@@ -1,0 +1,141 @@
+using System.IO;
+using System.Linq;
+using Dranoro.Supervisor.Core.Math.Variography.Gslib;
+using Dranoro.Supervisor.Core.Math.Variography.Sgs;
+using Xunit;
+
+namespace ScientificComputing.Tests.Sgs
+{
+    [Collection("Sgs")]
+    public class SisTests : TempFolderTest
+    {
+        static readonly SimReblockParams Rb = SgsRun.Reblock;
+
+        static SisparmHelper Parm(double[] cdf, double[] thresholds, SgsDatum[] samples)
+        {
+            var tail = new SisTailModelParms(SisLowTailType.Linear, 1, SisMiddleType.Linear, 1, SisUpTailType.Linear, 1, null, null, 0, 10);
+            return new SisparmHelper(new SisParams(cdf, thresholds, tail, samples));
+        }
+
+        /// <summary>
+        /// One SIS run on grid G with three thresholds, then the merge.
+        /// </summary>
+        ModelParams Run()
+        {
+            var mp = SgsRun.Model(Dir);
+            var samples = mp.Sample.ToArray();
+            var thresholds = new[] { 0.8, 1.0, 1.3 };
+            var parm = Parm(thresholds.Select(t => samples.Count(s => s.Value <= t) / (double)samples.Length).ToArray(), thresholds, samples);
+            var varios = thresholds.Select(t => SgsRun.Variogram()).ToArray();
+            var model = new SisModelHelper(mp);
+            foreach (var d in mp.DomainName)
+            {
+                SgsRun.SetGrid(model, mp, d);
+                var data = new Data(samples.Where(s => s.Domain == d));
+                var search = new SisSearchHelper(new SisSearchParams(1, 16, 12, 1.0, 50, 50, 10, 0, 0, 0, 0, 0, 0, 0), model);
+                search.Setsupr(0, ref data.x, ref data.y, ref data.z, ref data.vr);
+                search.Picksup();
+                search.Ctable(model, varios);
+                model.DataIndex(data, model);
+                var krige = new SisKrigingHelper(model, search, parm, varios);
+                for (var n = 0; n < mp.Numsim; n++)
+                {
+                    SisCalculator.Sisim(n, data, model, search, krige, varios, parm, d);
+                }
+            }
+            Assert.True(SisValidation.SisValidationHelper(mp));
+            return mp;
+        }
+
+        ModelParams RunAndReblock()
+        {
+            var mp = Run();
+            SisPostSimCalculator.PreCalculation(mp, Rb);
+            return mp;
+        }
+
+        [Fact]
+        public void Sisim_SimulatesEveryNodeWithinTheDataBounds()
+        {
+            Run();
+
+            var all = SisValidation.AllSimWithCoordinates().ToList();
+            for (var k = 0; k < SgsRun.Numsim; k++)
+            {
+                var sim = SisValidation.GetOneSimWithCoor(k).ToList();
+                Assert.Equal(400, sim.Count);
+                Assert.All(sim, p => Assert.InRange(p.OneSimGrade, 0, 10));
+                Assert.Equal(7.0, sim.Single(p => p.Xc == 12.5 && p.Yc == 12.5).OneSimGrade, 6);
+                Assert.Equal(SisValidation.BinaryGetOneSimNoCoordinates(k), all.Select(p => p.AllSimGrade[k]));
+            }
+        }
+
+        /// <summary>
+        /// One datum 1.5 at 10 m from the node (C = 0.6328125), thresholds {1, 2} with global CDF
+        /// {0.4, 0.8}: simple kriging gives 0.4 (1 - C) and C + 0.8 (1 - C), ordinary kriging 0 and 1.
+        /// </summary>
+        [Theory]
+        [InlineData(0, 0.14688, 0.92656)]
+        [InlineData(1, 0, 1)]
+        public void KrigeKSOLSIM_GivesTheProbabilityOfEachThreshold(int ktype, double below1, double below2)
+        {
+            var datum = new SgsDatum(2.5, 2.5, 5, 1.5, "1");
+            var mp = SgsRun.Model(Dir, ktype, new[] { datum });
+            var model = new SisModelHelper(mp);
+            SgsRun.SetGrid(model, mp, "1");
+            var vario = new GslibVariogram();
+            vario.Add(new GslibStructure(GslibStructureType.Spherical, 1, 0, 0, 0, 40, 40, 40));
+            var varios = new[] { vario, vario };
+            var search = new SisSearchHelper(new SisSearchParams(1, 16, 12, 1.0, 50, 50, 10, 0, 0, 0, 0, 0, 0, 0), model);
+            search.Ctable(model, varios);
+            var krige = new SisKrigingHelper(model, search, Parm(new[] { 0.4, 0.8 }, new[] { 1.0, 2.0 }, new[] { datum }), varios);
+
+            var p = Enumerable.Range(0, 2).Select(icut => krige.KrigeKSOLSIM(icut, new[] { 2, 0, 0 }, new[] { 2.5 }, new[] { 2.5 }, new[] { 5.0 }, new[] { 1.5 },
+                new[] { 12.5, 2.5, 5.0 }, new[] { 0.0 }, 1, null, null, null, null, null)).ToArray();
+
+            Assert.Equal(below1, p[0], 5);
+            Assert.Equal(below2, p[1], 5);
+        }
+
+        [Fact]
+        public void PreCalculation_ReblocksEachRealisationAndExportsIt()
+        {
+            RunAndReblock();
+            var file = Path.Combine(Dir, "reblock.csv");
+
+            var points = SisValidation.GetOneSimWithCoor(0).Where(p => p.Xc < 10 && p.Yc < 10).ToList();
+            var blocks = SisPostSimCalculator.GetOneReblockSim(0, Rb).ToList();
+            SisPostSimCalculator.OutputOneReblockWithCoor(0, Rb, "Au", file + "1");
+            SisPostSimCalculator.OutputOneReblockWithCoor2(0, Rb, "Au", file + "2");
+
+            Assert.Equal(100, blocks.Count);
+            Assert.Equal(new[] { 5.0, 5, 5 }, new[] { blocks[0].Xco, blocks[0].Yco, blocks[0].Zco });
+            Assert.Equal(points.Average(p => p.OneSimGrade), blocks[0].Ave, 6);
+            Assert.Equal(1, blocks[0].Prob, 6);
+            foreach (var written in new[] { File.ReadAllLines(file + "1"), File.ReadAllLines(file + "2") })
+            {
+                Assert.Equal(101, written.Length);
+                Assert.Equal(blocks[0].Ave, double.Parse(written[1].Split(',')[4]), 6);
+            }
+        }
+
+        [Fact]
+        public void ZPercentileAndSymmetricalInterval_InterpolateBetweenTheSortedRealisations()
+        {
+            var mp = RunAndReblock();
+
+            SgsRun.AssertPercentiles(SgsRun.SortedBlockValues(SisPostSimCalculator.GetOneReblockSim),
+                SisPostSimCalculator.ZPercentile(mp, Rb, 40), SisPostSimCalculator.SymmetricalInterval(mp, Rb, 60));
+        }
+
+        [Theory]
+        [InlineData(false, 400)]
+        [InlineData(true, 100)]
+        public void OptimumDigLine_FlagsTheUnitsWorthDigging(bool useReblock, int rows)
+        {
+            var mp = RunAndReblock();
+
+            SgsRun.AssertDigLine(SisPostSimCalculator.OptimumDigLine(0, Dir, mp.Centroid, mp.GridSpacing, mp.NxNyNz, SgsRun.Numsim, useReblock, "10x10x10", 1e21, 3, 1, 0), rows);
+        }
+    }
+}
