@@ -112,7 +112,7 @@ namespace ScientificComputing.Tests.Sgs
                 var data = new Data(ds);
                 var trans = new SgsGaussianTransform(new SgsTransformParams(LowTailType.Linear, 1, 0, UpTailType.Linear, 1, 10), ds);
                 trans.GaussianTransformSample(ref data.vr);
-                var search = new SgsSearchHelper(new SgsSearchParams(1, 16, 12, 1.0, 50, 50, 10, 0, 0, 0, 0, 0, 0, sstrat), model);
+                var search = new SgsSearchHelper(Search(sstrat), model);
                 search.Setsupr(0, ref data.x, ref data.y, ref data.z, ref data.vr);
                 search.Picksup();
                 search.Ctable(model, Variogram());
@@ -128,6 +128,39 @@ namespace ScientificComputing.Tests.Sgs
             }
             Assert.True(SgsValidation.SisValidationHelper(mp));
             return mp;
+        }
+
+        internal static SgsSearchParams Search(int sstrat)
+        {
+            return new SgsSearchParams(1, 16, 12, 1.0, 50, 50, 10, 0, 0, 0, 0, 0, 0, sstrat);
+        }
+
+        internal static SisSearchParams SisSearch()
+        {
+            return new SisSearchParams(1, 16, 12, 1.0, 50, 50, 10, 0, 0, 0, 0, 0, 0, 0);
+        }
+
+        /// <summary>
+        /// No nugget, one spherical structure of sill 1 and range 40.
+        /// </summary>
+        internal static GslibVariogram Spherical40()
+        {
+            var vario = new GslibVariogram();
+            vario.Add(new GslibStructure(GslibStructureType.Spherical, 1, 0, 0, 0, 40, 40, 40));
+            return vario;
+        }
+
+        /// <summary>
+        /// Kriges the node (12.5, 2.5, 5), IJK (2, 0, 0), from one datum of value 1.5 at (2.5, 2.5, 5),
+        /// 10 m away; the SIS helper takes the threshold index first.
+        /// </summary>
+        internal static dynamic KrigeOneDatum(dynamic krige, int? icut = null)
+        {
+            int[] ixyz = { 2, 0, 0 };
+            double[] x = { 2.5 }, y = { 2.5 }, z = { 5.0 }, vr = { 1.5 }, centre = { 12.5, 2.5, 5.0 }, datclose = { 0.0 };
+            return icut.HasValue
+                ? krige.KrigeKSOLSIM(icut.Value, ixyz, x, y, z, vr, centre, datclose, 1, null, null, null, null, null)
+                : krige.KrigeKSOLSIM(ixyz, x, y, z, vr, centre, datclose, 1, null, null, null, null, null);
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Dranoro.Supervisor.Core.Math.Utils;
-using Dranoro.Supervisor.Core.Math.Variography.Gslib;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs;
 using Xunit;
 
@@ -78,14 +77,10 @@ namespace ScientificComputing.Tests.Sgs
             var mp = SgsRun.Model(Dir, ktype, new[] { datum });
             var model = new SgsModelHelper(mp);
             SgsRun.SetGrid(model, mp, "1");
-            var vario = new GslibVariogram();
-            vario.Add(new GslibStructure(GslibStructureType.Spherical, 1, 0, 0, 0, 40, 40, 40));
-            var search = new SgsSearchHelper(new SgsSearchParams(1, 16, 12, 1.0, 50, 50, 10, 0, 0, 0, 0, 0, 0, 0), model);
-            search.Ctable(model, vario);
-            var krige = new SgsKrigingHelper(model, search, vario);
+            var search = new SgsSearchHelper(SgsRun.Search(0), model);
+            search.Ctable(model, SgsRun.Spherical40());
 
-            var result = krige.KrigeKSOLSIM(new[] { 2, 0, 0 }, new[] { 2.5 }, new[] { 2.5 }, new[] { 5.0 }, new[] { 1.5 },
-                new[] { 12.5, 2.5, 5.0 }, new[] { 0.0 }, 1, null, null, null, null, null);
+            double[] result = SgsRun.KrigeOneDatum(new SgsKrigingHelper(model, search, SgsRun.Spherical40()));
 
             Assert.Equal(mean, result[0], 5);
             Assert.Equal(sd, result[1], 5);

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using Dranoro.Supervisor.Core.Math.Variography.Gslib;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs;
 using Xunit;
 
@@ -32,7 +31,7 @@ namespace ScientificComputing.Tests.Sgs
             {
                 SgsRun.SetGrid(model, mp, d);
                 var data = new Data(samples.Where(s => s.Domain == d));
-                var search = new SisSearchHelper(new SisSearchParams(1, 16, 12, 1.0, 50, 50, 10, 0, 0, 0, 0, 0, 0, 0), model);
+                var search = new SisSearchHelper(SgsRun.SisSearch(), model);
                 search.Setsupr(0, ref data.x, ref data.y, ref data.z, ref data.vr);
                 search.Picksup();
                 search.Ctable(model, varios);
@@ -83,15 +82,12 @@ namespace ScientificComputing.Tests.Sgs
             var mp = SgsRun.Model(Dir, ktype, new[] { datum });
             var model = new SisModelHelper(mp);
             SgsRun.SetGrid(model, mp, "1");
-            var vario = new GslibVariogram();
-            vario.Add(new GslibStructure(GslibStructureType.Spherical, 1, 0, 0, 0, 40, 40, 40));
-            var varios = new[] { vario, vario };
-            var search = new SisSearchHelper(new SisSearchParams(1, 16, 12, 1.0, 50, 50, 10, 0, 0, 0, 0, 0, 0, 0), model);
+            var varios = new[] { SgsRun.Spherical40(), SgsRun.Spherical40() };
+            var search = new SisSearchHelper(SgsRun.SisSearch(), model);
             search.Ctable(model, varios);
             var krige = new SisKrigingHelper(model, search, Parm(new[] { 0.4, 0.8 }, new[] { 1.0, 2.0 }, new[] { datum }), varios);
 
-            var p = Enumerable.Range(0, 2).Select(icut => krige.KrigeKSOLSIM(icut, new[] { 2, 0, 0 }, new[] { 2.5 }, new[] { 2.5 }, new[] { 5.0 }, new[] { 1.5 },
-                new[] { 12.5, 2.5, 5.0 }, new[] { 0.0 }, 1, null, null, null, null, null)).ToArray();
+            var p = Enumerable.Range(0, 2).Select(icut => (double)SgsRun.KrigeOneDatum(krige, icut)).ToArray();
 
             Assert.Equal(below1, p[0], 5);
             Assert.Equal(below2, p[1], 5);
