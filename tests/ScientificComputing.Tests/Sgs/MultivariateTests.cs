@@ -90,23 +90,6 @@ namespace ScientificComputing.Tests.Sgs
             }
         }
 
-        [Theory]
-        [InlineData(0, 0.94922, 0.77431)]
-        [InlineData(1, 1.5, 0.85696)]
-        public void KrigeKSOLSIM_GivesTheKrigingMeanAndDeviation(int ktype, double mean, double sd)
-        {
-            var mp = SgsRun.Model(Dir, ktype, new[] { new SgsDatum(2.5, 2.5, 5, 1.5, "1") });
-            var model = new MultivariateSgsModelHelper(mp);
-            SgsRun.SetGrid(model, mp, "1");
-            var search = new MultivariateSgsSearchHelper(SgsRun.Search(0), model);
-            search.Ctable(model, SgsRun.Spherical40());
-
-            double[] result = SgsRun.KrigeOneDatum(new MultivariateSgsKrigingHelper(model, search, SgsRun.Spherical40()));
-
-            Assert.Equal(mean, result[0], 5);
-            Assert.Equal(sd, result[1], 5);
-        }
-
         [Fact]
         public void PostSim_GivesPercentilesIntervalsAndEtypeOfEachAssay()
         {

@@ -1,9 +1,8 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Dranoro.Supervisor.Core.Math.Utils;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs;
+using Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate;
 using Xunit;
 
 namespace ScientificComputing.Tests.Sgs
@@ -67,20 +66,23 @@ namespace ScientificComputing.Tests.Sgs
         /// <summary>
         /// One datum of score 1.5 at 10 m from the node, spherical variogram of sill 1 and range 40:
         /// C = 0.6328125; simple kriging gives (1.5 C, sqrt(1 - C^2)), ordinary kriging (1.5, sqrt(2(1 - C))).
+        /// The SGS kriging helper and its multivariate copy alike.
         /// </summary>
         [Theory]
-        [InlineData(0, 0.94922, 0.77431)]
-        [InlineData(1, 1.5, 0.85696)]
-        public void KrigeKSOLSIM_GivesTheKrigingMeanAndDeviation(int ktype, double mean, double sd)
+        [InlineData(false, 0, 0.94922, 0.77431)]
+        [InlineData(false, 1, 1.5, 0.85696)]
+        [InlineData(true, 0, 0.94922, 0.77431)]
+        [InlineData(true, 1, 1.5, 0.85696)]
+        public void KrigeKSOLSIM_GivesTheKrigingMeanAndDeviation(bool multivariate, int ktype, double mean, double sd)
         {
-            var datum = new SgsDatum(2.5, 2.5, 5, 1.5, "1");
-            var mp = SgsRun.Model(Dir, ktype, new[] { datum });
-            var model = new SgsModelHelper(mp);
+            var mp = SgsRun.Model(Dir, ktype, new[] { new SgsDatum(2.5, 2.5, 5, 1.5, "1") });
+            dynamic model = multivariate ? (object)new MultivariateSgsModelHelper(mp) : new SgsModelHelper(mp);
             SgsRun.SetGrid(model, mp, "1");
-            var search = new SgsSearchHelper(SgsRun.Search(0), model);
+            dynamic search = multivariate ? (object)new MultivariateSgsSearchHelper(SgsRun.Search(0), model) : new SgsSearchHelper(SgsRun.Search(0), model);
             search.Ctable(model, SgsRun.Spherical40());
+            dynamic krige = multivariate ? (object)new MultivariateSgsKrigingHelper(model, search, SgsRun.Spherical40()) : new SgsKrigingHelper(model, search, SgsRun.Spherical40());
 
-            double[] result = SgsRun.KrigeOneDatum(new SgsKrigingHelper(model, search, SgsRun.Spherical40()));
+            double[] result = SgsRun.KrigeOneDatum(krige);
 
             Assert.Equal(mean, result[0], 5);
             Assert.Equal(sd, result[1], 5);
