@@ -515,7 +515,7 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
         private static string CreateCaldemexResponseErrorString<E>(BaseResponse<E> response)
         {
             // When the service gives error text, the code follows it in brackets, as in "Timed out
-            // (CouldNotConnectToServer)". Null or empty text leaves only the code name.
+            // (InternetDetectionFailed)". Null or empty text leaves only the code name.
             return (!String.IsNullOrEmpty(response.Error)) ? String.Format("{0} ({1})", response.Error, response.ErrorCode)
                                                            : response.ErrorCode.ToString();
         }
