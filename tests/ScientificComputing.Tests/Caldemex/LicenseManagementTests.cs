@@ -43,16 +43,18 @@ namespace ScientificComputing.Tests.Caldemex
 
         private void SignIn() => Assert.True(client.AuthenticateLogin(LicenceServerFixture.UserName, LicenceServerFixture.Password, false).IsAuthenticated);
 
+        private LicenseFile SelfMadeLicence() => SelfMadeLicence(client.MachineIdentifierHash);
+
         /// <summary>
-        /// A floating licence for this machine, signed with a key of its own, not the service's.
+        /// A floating licence for the machine, signed with a key of its own, not the service's.
         /// </summary>
-        private LicenseFile SelfMadeLicence()
+        internal static LicenseFile SelfMadeLicence(string machineIdentifierHash)
         {
             CheckOutDetails details = new CheckOutDetails
             {
                 CheckOutId = SelfMadeId,
                 LicenseType = LicenseTypeEnum.Floating,
-                MachineIdentifierHash = client.MachineIdentifierHash,
+                MachineIdentifierHash = machineIdentifierHash,
                 ProductCode = "SPV",
                 ProductVersion = "3.2",
                 NextRefreshRequiredAfterUTC = DateTime.UtcNow.AddDays(1)

@@ -1,16 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization;
-using System.Security.Cryptography;
 using CALDEMEX.Client;
-using CALDEMEX.Common.Constants;
 using Dranoro.Supervisor.Core.Licensing;
 using Dranoro.Supervisor.Core.Licensing.CALDEMEX;
 using ScientificComputing.Tests.Caldemex;
 using Xunit;
-using CheckOutDetails = CALDEMEX.Client.Contracts.ResponseTypes.CheckOutDetails;
-using LicenseFile = CALDEMEX.Client.Contracts.ResponseTypes.LicenseFile;
 
 namespace ScientificComputing.Tests.Licensing
 {
@@ -115,20 +110,7 @@ namespace ScientificComputing.Tests.Licensing
         public void Activate_SelfMadeLicenceFile_IsNotAuthentic()
         {
             provider.Initialise();
-            CheckOutDetails details = new CheckOutDetails
-            {
-                CheckOutId = Guid.NewGuid(),
-                LicenseType = LicenseTypeEnum.Floating,
-                MachineIdentifierHash = provider.ActivationConfig.ActivationToken,
-                ProductCode = "SPV",
-                ProductVersion = "3.2"
-            };
-            using (MemoryStream stream = new MemoryStream())
-            using (RSACryptoServiceProvider ownKey = new RSACryptoServiceProvider(1024))
-            {
-                new DataContractSerializer(typeof(CheckOutDetails)).WriteObject(stream, details);
-                provider.ActivationConfig.ActivationKey = new LicenseFile(details, Convert.ToBase64String(ownKey.SignData(stream.ToArray(), "SHA256")), true).ToXml();
-            }
+            provider.ActivationConfig.ActivationKey = LicenseManagementTests.SelfMadeLicence(provider.ActivationConfig.ActivationToken).ToXml();
 
             ActivateResponse response = provider.Activate();
             Assert.Equal(LicenseProviderResponseCode.LicenseInvalid, response.ResponseCode);
