@@ -31,8 +31,8 @@ namespace StatisticsExample
         private static void Main(string[] args)
         {
             string path = args.Length > 0 ? args[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "samples.csv");
-            List<Sample> samples = ReadSamples(path);
-            Console.WriteLine("{0} samples from {1} holes in {2}", samples.Count, samples.Select(s => s.Hole).Distinct().Count(), path);
+            List<KnaData> samples = ReadSamples(path);
+            Console.WriteLine("{0} samples from {1} holes in {2}", samples.Count, samples.Select(s => s.DrillHoleId).Distinct().Count(), path);
 
             PrintHistogram(samples);
             PrintStatistics(samples);
@@ -40,12 +40,12 @@ namespace StatisticsExample
             PrintCrossValidation(samples);
         }
 
-        private static void PrintHistogram(List<Sample> samples)
+        private static void PrintHistogram(List<KnaData> samples)
         {
-            double min = samples.Min(s => s.Grade);
-            double max = samples.Max(s => s.Grade);
+            double min = samples.Min(s => s.Value);
+            double max = samples.Max(s => s.Value);
             var builder = new HistogramBuilder(new DefaultHistogramBinCalculator(min, max, HistogramUtils.CalcIntervalCount(samples.Count)));
-            samples.ForEach(s => builder.Add(s.Grade));
+            samples.ForEach(s => builder.Add(s.Value));
 
             Console.WriteLine();
             Console.WriteLine("Histogram of grade");
@@ -57,10 +57,10 @@ namespace StatisticsExample
             }
         }
 
-        private static void PrintStatistics(List<Sample> samples)
+        private static void PrintStatistics(List<KnaData> samples)
         {
             var processor = DatumOpProcessorFactory.Create(DatumOpSet.CreateWithAllUnweightedOps());
-            processor.Process(samples.Select(s => new Datum(s.Grade)).ToList());
+            processor.Process(samples.Select(s => new Datum(s.Value)).ToList());
             var stats = new StatResults(processor.Results, DatumType.Unweighted);
 
             Console.WriteLine();
@@ -73,9 +73,9 @@ namespace StatisticsExample
             Console.WriteLine(Format("  skewness {0:F4}, kurtosis {1:F4}", stats.Skewness, stats.Kurtosis));
         }
 
-        private static void PrintGradeTonnage(List<Sample> samples)
+        private static void PrintGradeTonnage(List<KnaData> samples)
         {
-            var blocks = samples.Select(s => Tuple.Create(new[] { s.Grade }, new BlockInfo(BlockVolume, BlockDensity)));
+            var blocks = samples.Select(s => Tuple.Create(new[] { s.Value }, new BlockInfo(BlockVolume, BlockDensity)));
             var report = GradeTonnageReportCalculator.Calculate(new[] { 0.0, 0.5, 1.0, 1.5, 2.0 }, blocks, true);
 
             Console.WriteLine();
@@ -92,9 +92,9 @@ namespace StatisticsExample
         /// Kriges each sample from up to 8 others within 60 m, on a variogram of nugget 0.2 and one
         /// spherical structure of sill 0.8 and range 60 m.
         /// </summary>
-        private static void PrintCrossValidation(List<Sample> samples)
+        private static void PrintCrossValidation(List<KnaData> samples)
         {
-            var data = new CrossValDataSet(samples.Select(s => new KnaData(s.Hole, s.X, s.Y, s.Z, s.Grade)).ToList());
+            var data = new CrossValDataSet(samples);
             var parameters = new CrossValParameters
             {
                 BlockParams = new KnaBlockParams(new Point3d(0, 0, 0), new Size3<int>(1, 1, 1), new Size3<double>(1, 1, 1)),
@@ -125,20 +125,13 @@ namespace StatisticsExample
             }
         }
 
-        private static List<Sample> ReadSamples(string path)
+        private static List<KnaData> ReadSamples(string path)
         {
             // The first line holds the column names.
             return File.ReadAllLines(path).Skip(1)
                 .Where(line => line.Trim().Length > 0)
                 .Select(line => line.Split(','))
-                .Select(f => new Sample
-                {
-                    Hole = f[0],
-                    X = Parse(f[1]),
-                    Y = Parse(f[2]),
-                    Z = Parse(f[3]),
-                    Grade = Parse(f[4])
-                })
+                .Select(f => new KnaData(f[0], Parse(f[1]), Parse(f[2]), Parse(f[3]), Parse(f[4])))
                 .ToList();
         }
 
@@ -151,14 +144,5 @@ namespace StatisticsExample
         {
             return string.Format(CultureInfo.InvariantCulture, format, args);
         }
-    }
-
-    internal class Sample
-    {
-        public string Hole { get; set; }
-        public double X { get; set; }
-        public double Y { get; set; }
-        public double Z { get; set; }
-        public double Grade { get; set; }
     }
 }
