@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Dranoro.Supervisor.Core.Math.Utils;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate;
 using Xunit;
@@ -20,9 +19,7 @@ namespace ScientificComputing.Tests.Sgs
         ModelParams SimulateFactors(out int nsf)
         {
             PpmtCalculator.Calculator(PpmtTests.Samples(), new PpmtParms(1, 20, 50, false, 10, 5) { BasePath = Dir }, out var factors);
-            var mp = new ModelParams(SgsRun.Numsim, 69069, 0, new Point3d(0, 0, 0), new Point3d(100, 100, 10), new Size3<double>(5, 5, 10),
-                new Size3<int>(1, 1, 1), 1000, factors.Select(f => new SgsDatum(f.BHID, f.X, f.Y, f.Z, 0.0, f.Domain)), 0, null);
-            mp.BasePath = Dir;
+            var mp = SgsRun.Model(Dir, 0, factors.Select(f => new SgsDatum(f.BHID, f.X, f.Y, f.Z, 0.0, f.Domain)));
             var model = new MultivariateSgsModelHelper(mp);
             model.AsciiStoreCombinationMat(2, SgsRun.Numsim, out nsf, 1234);
             var d = mp.DomainName[0];

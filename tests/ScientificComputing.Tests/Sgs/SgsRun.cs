@@ -141,16 +141,6 @@ namespace ScientificComputing.Tests.Sgs
         }
 
         /// <summary>
-        /// No nugget, one spherical structure of sill 1 and range 40.
-        /// </summary>
-        internal static GslibVariogram Spherical40()
-        {
-            var vario = new GslibVariogram();
-            vario.Add(new GslibStructure(GslibStructureType.Spherical, 1, 0, 0, 0, 40, 40, 40));
-            return vario;
-        }
-
-        /// <summary>
         /// Kriges the node (12.5, 2.5, 5), IJK (2, 0, 0), from one datum of value 1.5 at (2.5, 2.5, 5),
         /// 10 m away; the SIS helper takes the threshold index first.
         /// </summary>

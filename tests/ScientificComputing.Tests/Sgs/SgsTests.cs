@@ -3,6 +3,7 @@ using System.Linq;
 using Dranoro.Supervisor.Core.Math.Utils;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate;
+using ScientificComputing.Tests.Variography;
 using Xunit;
 
 namespace ScientificComputing.Tests.Sgs
@@ -79,8 +80,8 @@ namespace ScientificComputing.Tests.Sgs
             dynamic model = multivariate ? (object)new MultivariateSgsModelHelper(mp) : new SgsModelHelper(mp);
             SgsRun.SetGrid(model, mp, "1");
             dynamic search = multivariate ? (object)new MultivariateSgsSearchHelper(SgsRun.Search(0), model) : new SgsSearchHelper(SgsRun.Search(0), model);
-            search.Ctable(model, SgsRun.Spherical40());
-            dynamic krige = multivariate ? (object)new MultivariateSgsKrigingHelper(model, search, SgsRun.Spherical40()) : new SgsKrigingHelper(model, search, SgsRun.Spherical40());
+            search.Ctable(model, KrigingTests.Spherical(40));
+            dynamic krige = multivariate ? (object)new MultivariateSgsKrigingHelper(model, search, KrigingTests.Spherical(40)) : new SgsKrigingHelper(model, search, KrigingTests.Spherical(40));
 
             double[] result = SgsRun.KrigeOneDatum(krige);
 

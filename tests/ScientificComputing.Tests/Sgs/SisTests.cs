@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs;
+using ScientificComputing.Tests.Variography;
 using Xunit;
 
 namespace ScientificComputing.Tests.Sgs
@@ -82,7 +83,7 @@ namespace ScientificComputing.Tests.Sgs
             var mp = SgsRun.Model(Dir, ktype, new[] { datum });
             var model = new SisModelHelper(mp);
             SgsRun.SetGrid(model, mp, "1");
-            var varios = new[] { SgsRun.Spherical40(), SgsRun.Spherical40() };
+            var varios = new[] { KrigingTests.Spherical(40), KrigingTests.Spherical(40) };
             var search = new SisSearchHelper(SgsRun.SisSearch(), model);
             search.Ctable(model, varios);
             var krige = new SisKrigingHelper(model, search, Parm(new[] { 0.4, 0.8 }, new[] { 1.0, 2.0 }, new[] { datum }), varios);
