@@ -17,5 +17,17 @@ namespace ScientificComputing.Tests.CoreData
             Assert.All(unweighted, d => Assert.True(d.IsWeighted));
             Assert.All(unweighted, d => Assert.Equal(0.25, d.Weight));
         }
+
+        [Fact]
+        public void BlockInfo_TonnesFromVolumeAndDensity_DefaultDensityWhenNoneGiven()
+        {
+            var dense = new BlockInfo(10, 2.5);
+            Assert.Equal(25, dense.Tonnes);
+            Assert.True(dense.HasDensity);
+
+            var plain = new BlockInfo(10);
+            Assert.Equal(10, plain.Tonnes);
+            Assert.False(plain.HasDensity);
+        }
     }
 }
