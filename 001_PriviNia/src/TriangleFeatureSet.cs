@@ -1,9 +1,7 @@
-using System;
 using System.Drawing;
 using System.Numerics;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
-using Direct3D;
 
 namespace PriviNia
 {
@@ -70,7 +68,7 @@ namespace PriviNia
 		/// Hands each visible triangle to the device, with the summed vertex normals and the mean
 		/// vertex colour. Alpha is kept only while blending is enabled; textures add nothing.
 		/// </summary>
-		internal override unsafe void Draw([MarshalAs(UnmanagedType.U1)] bool presentation, Graph graph)
+		internal override void Draw([MarshalAs(UnmanagedType.U1)] bool presentation, Graph graph)
 		{
 			if (!Visible || Deleted || graph.InDeviceLostMode())
 			{
@@ -81,24 +79,15 @@ namespace PriviNia
 				LodDraw(presentation, graph);
 				return;
 			}
-			Direct3DDevice device = Direct3DDevice.FromPointer((IntPtr)graph.GraphControl.Device);
 			DataExtents extents = graph.GraphControl.DataExtentsSettings;
-			Camera camera = graph.CameraSettings;
-			device.World = Transform != null ? *(Matrix4x4*)Transform.MatrixHandle : Matrix4x4.Identity;
-			bool blend = BlendSettings != null && BlendSettings.Enabled;
 			int step = (!presentation && preview && previewDecimation > 0) ? previewDecimation : 1;
-			for (int index = 0; index < items.Count; index += step)
+			DrawItems(graph, step, (device, feature) =>
 			{
-				TriangleFeature t = (TriangleFeature)items[index];
-				if (!t.Visible || t.Deleted || (clip && !camera.IsVisible(t)))
-				{
-					continue;
-				}
+				TriangleFeature t = (TriangleFeature)feature;
 				Vector3 normal = new Vector3((float)(t.N1.X + t.N2.X + t.N3.X), (float)(t.N1.Y + t.N2.Y + t.N3.Y), (float)(t.N1.Z + t.N2.Z + t.N3.Z));
-				Color color = Color.FromArgb(blend ? (t.C1.A + t.C2.A + t.C3.A) / 3 : 255, (t.C1.R + t.C2.R + t.C3.R) / 3, (t.C1.G + t.C2.G + t.C3.G) / 3, (t.C1.B + t.C2.B + t.C3.B) / 3);
+				Color color = Blend(Color.FromArgb((t.C1.A + t.C2.A + t.C3.A) / 3, (t.C1.R + t.C2.R + t.C3.R) / 3, (t.C1.G + t.C2.G + t.C3.G) / 3, (t.C1.B + t.C2.B + t.C3.B) / 3));
 				device.DrawTriangle(extents.Local(t.V1.X, t.V1.Y, t.V1.Z), extents.Local(t.V2.X, t.V2.Y, t.V2.Z), extents.Local(t.V3.X, t.V3.Y, t.V3.Z), normal, color);
-			}
-			device.World = Matrix4x4.Identity;
+			});
 		}
 
 		public Texture Tx
