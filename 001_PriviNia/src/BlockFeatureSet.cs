@@ -86,7 +86,6 @@ namespace PriviNia
         {
             if (LOD && lodFeatureItemsCount == 0)
                 return;
-            Camera camera = graph.GraphControl.CameraSettings;
             TriangleFeatureSet triangleFeatureSet = new TriangleFeatureSet(Texture, TextureScale);
             triangleFeatureSet.Clip = false;
             triangleFeatureSet.LOD = false;
@@ -95,15 +94,7 @@ namespace PriviNia
             triangleFeatureSet.Deleted = deleted;
             triangleFeatureSet.Transform = worldTransform;
             triangleFeatureSet.BlendSettings = blending;
-            int count = LOD ? lodFeatureItemsCount : items.Count;
-            for (int i = 0; i < count; i += decimationFactor)
-            {
-                BlockFeature block = (BlockFeature)items[LOD ? lodFeatureItems[i] : i];
-                if (block.Visible && !block.Deleted && (!clip || camera.IsVisible(block)))
-                {
-                    Prepare(triangleFeatureSet, block);
-                }
-            }
+            DrawItems(graph, decimationFactor, (device, feature) => Prepare(triangleFeatureSet, (BlockFeature)feature));
             triangleFeatureSet.Draw(true, graph);
             ((IDisposable)triangleFeatureSet).Dispose();
         }
