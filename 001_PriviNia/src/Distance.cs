@@ -48,7 +48,7 @@ namespace PriviNia
         internal unsafe void MouseUp(MouseEventArgs e)
         {
             Direct3DDevice device = Direct3DDevice.FromPointer((IntPtr)graphCtrl.Device);
-            if (e.Button != MouseButtons.Left || device == null)
+            if (e.Button != MouseButtons.Left)
             {
                 return;
             }

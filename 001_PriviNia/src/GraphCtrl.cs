@@ -1445,7 +1445,7 @@ namespace PriviNia
             features.Dispose();
             if (DeviceHandle != null)
             {
-                Direct3DDevice.FromPointer((IntPtr)Device)?.Dispose();
+                Direct3DDevice.FromPointer((IntPtr)Device).Dispose();
                 Module1.a((void*)DeviceHandle);
                 DeviceHandle = null;
             }
