@@ -11,21 +11,6 @@ namespace ScientificComputing.Tests.PriviNia
     [Collection("PriviNia")]
     public class DecorationTests
     {
-        private static int Count(Bitmap bitmap, Color color)
-        {
-            return (from y in Enumerable.Range(0, bitmap.Height)
-                    from x in Enumerable.Range(0, bitmap.Width)
-                    where bitmap.GetPixel(x, y).ToArgb() == color.ToArgb()
-                    select x).Count();
-        }
-
-        // The "2-D Top" view of white anchor points at (0,0,0) and the far corner.
-        private static Scene TwoDTop(double x, double y, params Feature[] features)
-        {
-            Feature[] anchors = { new PointFeature(0, 0, 0, Color.White, 1f), new PointFeature(x, y, 0, Color.White, 1f) };
-            return new Scene(300, 200, anchors.Concat(features).ToArray()).Show().TwoDTop();
-        }
-
         [Fact]
         public void J22_3dAxesDrawTheirGridWhenVisible()
         {
@@ -35,16 +20,16 @@ namespace ScientificComputing.Tests.PriviNia
                 Assert.Equal(10f, axes.GetAxis(AxisKind.XY_Middle).ComputeAutoSpacing(47, 0));
                 Assert.Equal(new[] { 100.0, 1 }, new[] { scene.Ctrl.Axis2dSettings.RoundToLog(250, 0), scene.Ctrl.Axis2dSettings.RoundToLog(0, 0) });
                 axes.LineColor = Color.Lime;
-                Assert.Equal(0, Count(scene.Snapshot(), Color.Lime));
+                Assert.Equal(0, Scene.Count(scene.Snapshot(), Color.Lime, 0, 200, 0, 200));
                 axes.Visible = true;
-                Assert.True(Count(scene.Snapshot(), Color.Lime) > 0);
+                Assert.True(Scene.Count(scene.Snapshot(), Color.Lime, 0, 200, 0, 200) > 0);
             }
         }
 
         [Fact]
         public void J23_2dAxesDrawLinesAtMultiplesOfTheSpacingInTheWindow()
         {
-            using (Scene scene = TwoDTop(250, 100))
+            using (Scene scene = Scene.Anchored(250, 100).Show().TwoDTop())
             {
                 scene.Ctrl.Axis2dSettings.Visible = true;
                 scene.Ctrl.Axis2dSettings.LineColor = Color.Lime;
@@ -58,11 +43,11 @@ namespace ScientificComputing.Tests.PriviNia
         [Fact]
         public void J24_LookAtCrosshairRunsThroughTheLookAtPoint()
         {
-            using (Scene scene = TwoDTop(30, 20))
+            using (Scene scene = Scene.Anchored(30, 20).Show().TwoDTop())
             {
                 LookAt lookAt = scene.Ctrl.LookAtSettings;
                 lookAt.LineColor = Color.Magenta;
-                Assert.Equal(0, Count(scene.Snapshot(), Color.Magenta));
+                Assert.Equal(0, Scene.Count(scene.Snapshot(), Color.Magenta, 0, 300, 0, 200));
                 lookAt.Visible = true;
                 Assert.True(Scene.Near(scene.Snapshot(), 165, 100, Color.Magenta));
             }
@@ -74,7 +59,7 @@ namespace ScientificComputing.Tests.PriviNia
             Vector3d up = new Vector3d(0, 0, 1);
             Color color = Color.FromArgb(200, 100, 50);
             TriangleFeature triangle = new TriangleFeature(new Vertex3d(0, 0, 0), new Vertex3d(30, 0, 0), new Vertex3d(0, 20, 0), up, up, up, color, color, color, null, null, null, null, 1f);
-            using (Scene scene = TwoDTop(30, 20, triangle))
+            using (Scene scene = Scene.Anchored(30, 20, triangle).Show().TwoDTop())
             {
                 Light light = scene.Ctrl.LightSettings;
                 light.Enabled = true;

@@ -8,17 +8,6 @@ namespace ScientificComputing.Tests.PriviNia
     [Collection("PriviNia")]
     public class PrimitiveTests
     {
-        /// <summary>
-        /// The "2-D Top" scene on a white 300×200 control: white 1-px anchors at (0,0,0) and
-        /// (30,20,0) fit 33×22 units, so (x, y) lands at (150+(x−15)·9.0909, 100−(y−10)·9.0909).
-        /// </summary>
-        private static Scene TwoDTop(params Feature[] features)
-        {
-            Scene scene = new Scene(300, 200, new Feature[] { new PointFeature(0, 0, 0, Color.White, 1f), new PointFeature(30, 20, 0, Color.White, 1f) }.Concat(features).ToArray());
-            scene.Ctrl.BackColor = Color.White;
-            return scene;
-        }
-
         private static Bitmap Paint(Scene scene)
         {
             return scene.Show().TwoDTop().Snapshot();
@@ -37,7 +26,7 @@ namespace ScientificComputing.Tests.PriviNia
         [Fact]
         public void J12_PointSetDrawsItsPoints()
         {
-            using (Scene scene = TwoDTop())
+            using (Scene scene = Scene.Anchored(30, 20))
             {
                 PointFeatureSet points = new PointFeatureSet();
                 points.Items.Add(new PointFeature(15, 10, 0, Color.Blue, 5f));
@@ -50,7 +39,7 @@ namespace ScientificComputing.Tests.PriviNia
         public void J13_LinesAndPolylinesDrawInTheirStyles()
         {
             LineFeature dashed = new LineFeature(0, 10, 0, 30, 10, 0, Color.Green, 3f, true, LineStyleEnum.Dash, 1f);
-            using (Scene scene = TwoDTop(new LineFeature(0, 10, 0, 30, 10, 0, Color.Green, 3f, true, LineStyleEnum.Solid, 1f)))
+            using (Scene scene = Scene.Anchored(30, 20, new LineFeature(0, 10, 0, 30, 10, 0, Color.Green, 3f, true, LineStyleEnum.Solid, 1f)))
             {
                 Bitmap picture = Paint(scene);
                 Assert.True(Scene.Near(picture, 50, 100, Color.Green) && Scene.Near(picture, 250, 100, Color.Green));
@@ -61,7 +50,7 @@ namespace ScientificComputing.Tests.PriviNia
                 Assert.Contains(Color.White.ToArgb(), row);
             }
             // One world unit wide, not fixed: about 9 px, so 4 px right of the line is still red.
-            using (Scene scene = TwoDTop(Polyline(new PolylineFeature(Color.Red, 1f, false, LineStyleEnum.Solid, 1f), 5, 5, 15, 15, 25, 5)))
+            using (Scene scene = Scene.Anchored(30, 20, Polyline(new PolylineFeature(Color.Red, 1f, false, LineStyleEnum.Solid, 1f), 5, 5, 15, 15, 25, 5)))
             {
                 Bitmap picture = Paint(scene);
                 Assert.True(Scene.Near(picture, 104.5, 100, Color.Red) && Scene.Near(picture, 150, 54.5, Color.Red));
@@ -72,7 +61,7 @@ namespace ScientificComputing.Tests.PriviNia
         [Fact]
         public void J14_PolygonsFillAndOutline()
         {
-            using (Scene scene = TwoDTop(Polyline(new PolygonFeature(true, Color.Black, 1f, true, LineStyleEnum.Solid, 1f, true, Color.Yellow), 10, 5, 20, 5, 20, 15, 10, 15)))
+            using (Scene scene = Scene.Anchored(30, 20, Polyline(new PolygonFeature(true, Color.Black, 1f, true, LineStyleEnum.Solid, 1f, true, Color.Yellow), 10, 5, 20, 5, 20, 15, 10, 15)))
             {
                 Bitmap picture = Paint(scene);
                 Assert.Equal(Color.Yellow.ToArgb(), picture.GetPixel(150, 100).ToArgb());
@@ -83,51 +72,46 @@ namespace ScientificComputing.Tests.PriviNia
         [Fact]
         public void J15_CirclesArcsAndEllipsesFollowTheirGeometry()
         {
-            using (Scene scene = TwoDTop(new CircleFeature(15, 10, 0, 5f, Color.Blue, 1f, true, LineStyleEnum.Solid, 1f)))
+            using (Scene scene = Scene.Anchored(30, 20, new CircleFeature(15, 10, 0, 5f, Color.Blue, 1f, true, LineStyleEnum.Solid, 1f)))
             {
                 Bitmap picture = Paint(scene);
                 Assert.True(Scene.Near(picture, 195.5, 100, Color.Blue) && Scene.Near(picture, 150, 54.5, Color.Blue));
                 Assert.Equal(Color.White.ToArgb(), picture.GetPixel(150, 100).ToArgb());
             }
-            using (Scene scene = TwoDTop(new ArcFeature(15, 10, 0, 10f, 10f, 0f, 90f, 0f, Color.Red, 1f, true, LineStyleEnum.Solid, 1f)))
+            using (Scene scene = Scene.Anchored(30, 20, new ArcFeature(15, 10, 0, 10f, 10f, 0f, 90f, 0f, Color.Red, 1f, true, LineStyleEnum.Solid, 1f)))
             {
                 Bitmap picture = Paint(scene);
                 Assert.True(Scene.Near(picture, 195.5, 100, Color.Red));
                 Assert.False(Scene.Near(picture, 104.5, 100, Color.Red));
             }
-            using (Scene scene = TwoDTop(new EllipseFeature(15, 10, 0, 20f, 10f, 0f, Color.Green, 1f, true, LineStyleEnum.Solid, 1f), new EllipseFeature(15, 10, 0, 20f, 10f, 90f, Color.Magenta, 1f, true, LineStyleEnum.Solid, 1f)))
+            using (Scene scene = Scene.Anchored(30, 20, new EllipseFeature(15, 10, 0, 20f, 10f, 0f, Color.Green, 1f, true, LineStyleEnum.Solid, 1f), new EllipseFeature(15, 10, 0, 20f, 10f, 90f, Color.Magenta, 1f, true, LineStyleEnum.Solid, 1f)))
             {
                 Bitmap picture = Paint(scene);
                 Assert.True(Scene.Near(picture, 240.9, 100, Color.Green) && Scene.Near(picture, 150, 9.1, Color.Magenta));
             }
         }
 
-        private static int Count(Bitmap picture, Color color, int x0, int x1, int y0, int y1)
-        {
-            return Enumerable.Range(x0, x1 - x0).Sum(x => Enumerable.Range(y0, y1 - y0).Count(y => picture.GetPixel(x, y).ToArgb() == color.ToArgb()));
-        }
-
         [Fact]
         public void J16_TextHangsFromItsPointAndLabelsNeedTheDevice()
         {
             Font font = new Font("Arial", 20f);
-            using (Scene scene = TwoDTop(new Text2dFeature(15, 10, 0, Color.Black, "WWWW", font)))
+            using (Scene scene = Scene.Anchored(30, 20, new Text2dFeature(15, 10, 0, Color.Black, "WWWW", font)))
             {
                 // A label built before the first paint has no device to build on.
                 scene.Ctrl.AllFeatures.Items.Add(new Text3dFeature(new Graph(scene.Ctrl), "WWWW", 0, 15, 0, null, 1f, Color.Red, font, 1f, 1f));
                 Bitmap picture = Paint(scene);
-                Assert.True(Count(picture, Color.Black, 150, 250, 100, 140) > 50);
-                Assert.Equal(0, Count(picture, Color.Black, 0, 140, 0, 200));
-                Assert.Equal(0, Count(picture, Color.Red, 0, 300, 0, 200));
+                Assert.True(Scene.Count(picture, Color.Black, 150, 250, 100, 140) > 50);
+                Assert.Equal(0, Scene.Count(picture, Color.Black, 0, 140, 0, 200));
+                Assert.Equal(0, Scene.Count(picture, Color.Red, 0, 300, 0, 200));
                 scene.Ctrl.AllFeatures.Items.Add(new Text3dFeature(new Graph(scene.Ctrl), "WWWW", 0, 15, 0, null, 1f, Color.Blue, font, 1f, 1f));
-                Assert.True(Count(scene.Snapshot(), Color.Blue, 14, 140, 54, 100) > 50);
+                Assert.True(Scene.Count(scene.Snapshot(), Color.Blue, 14, 140, 54, 100) > 50);
             }
         }
 
         [Fact]
         public void J17_BlocksAreSolidBoxes()
         {
-            using (Scene scene = TwoDTop(new BlockFeature(15, 10, 0, 10f, 10f, 10f, Color.Blue, null, 1f)))
+            using (Scene scene = Scene.Anchored(30, 20, new BlockFeature(15, 10, 0, 10f, 10f, 10f, Color.Blue, null, 1f)))
             {
                 Bitmap picture = Paint(scene);
                 Assert.Equal(Color.Blue.ToArgb(), picture.GetPixel(150, 100).ToArgb());

@@ -32,6 +32,18 @@ namespace ScientificComputing.Tests.PriviNia
             Form.Controls.Add(Ctrl);
         }
 
+        /// <summary>
+        /// The "2-D Top" scene on a white 300×200 control, before TwoDTop: white 1-px anchors at
+        /// (0,0,0) and (x,y,0). Anchors at (0,0,0) and (30,20,0) fit 33×22 units, so (x, y) lands
+        /// at (150+(x−15)·9.0909, 100−(y−10)·9.0909).
+        /// </summary>
+        internal static Scene Anchored(double x, double y, params Feature[] features)
+        {
+            Scene scene = new Scene(300, 200, new Feature[] { new PointFeature(0, 0, 0, Color.White, 1f), new PointFeature(x, y, 0, Color.White, 1f) }.Concat(features).ToArray());
+            scene.Ctrl.BackColor = Color.White;
+            return scene;
+        }
+
         internal Scene Show()
         {
             Form.Show();
@@ -81,6 +93,14 @@ namespace ScientificComputing.Tests.PriviNia
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// The number of pixels of one colour with x0 ≤ x &lt; x1 and y0 ≤ y &lt; y1.
+        /// </summary>
+        internal static int Count(Bitmap bitmap, Color color, int x0, int x1, int y0, int y1)
+        {
+            return Enumerable.Range(x0, x1 - x0).Sum(x => Enumerable.Range(y0, y1 - y0).Count(y => bitmap.GetPixel(x, y).ToArgb() == color.ToArgb()));
         }
 
         /// <summary>
