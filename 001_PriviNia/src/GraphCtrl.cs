@@ -1378,16 +1378,16 @@ namespace PriviNia
         }
 
         /// <summary>
-        /// Begins a frame: applies a changed projection, hands the camera's matrices and the light
-        /// to the device and clears the back buffer.
+        /// Begins a frame: applies the camera's projection (raising ProjectionTypeChanged when its type
+        /// changed), hands the camera's matrices and the light to the device and clears the back buffer.
         /// </summary>
         private unsafe bool c([MarshalAs(UnmanagedType.U1)] bool presentation)
         {
             Direct3DDevice device = Direct3DDevice.FromPointer((IntPtr)Device);
+            camera.ApplyProjection();
             if (camera.Projection != appliedProjection)
             {
                 appliedProjection = camera.Projection;
-                camera.ApplyProjection();
                 ProjectionTypeChanged?.Invoke(this, EventArgs.Empty);
             }
             device.View = *(Matrix4x4*)camera.ViewMatrixPtr();

@@ -99,6 +99,23 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
+        public void ResetViewAfterAWheelZoomRestoresTheTwoDPicture()
+        {
+            using (Scene scene = new Scene(300, 200, new PointFeature(0, 0, 0, Color.Blue, 5f), new PointFeature(20, 10, 0, Color.Red, 5f)).Show().TwoDTop())
+            {
+                scene.Ctrl.NavigationEnabled = true;
+                Assert.True(Scene.Count(scene.Snapshot(), Color.Red, 0, 300, 0, 200) > 0);
+                for (int notch = 0; notch < 3; notch++)
+                {
+                    Raise(scene.Ctrl, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 150, 100, 120));
+                }
+                Assert.Equal(0, Scene.Count(scene.Snapshot(), Color.Red, 0, 300, 0, 200));
+                scene.Ctrl.ResetView();
+                Assert.True(Scene.Count(scene.Snapshot(), Color.Red, 0, 300, 0, 200) > 0);
+            }
+        }
+
+        [Fact]
         public void J19_LeftDragOrbitsAndDrawsPreviews()
         {
             using (Scene scene = Start())
