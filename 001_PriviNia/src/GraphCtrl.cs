@@ -76,7 +76,7 @@ namespace PriviNia
 
         private bool rightButtonDown;
 
-        // The projection the device was last given; a change is applied at the next frame.
+        // The projection type at the last frame begin; the next frame raises ProjectionTypeChanged on a change.
         private ProjectionType appliedProjection;
 
         internal event DrawPresentationDelegate DrawPresentation;

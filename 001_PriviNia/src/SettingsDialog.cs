@@ -1311,8 +1311,8 @@ internal partial class SettingsDialog: System.Windows.Forms.Form {
       UpdateEnabledStates();
    }
    /// <summary>
-   /// Writes every value that Load reads back to the graph, then applies the projection and
-   /// redraws. The auto-spacing flags go before the spacings, because each spacing setter
+   /// Writes every value that Load reads back to the graph, then redraws; the frame applies the
+   /// camera's projection. The auto-spacing flags go before the spacings, because each spacing setter
    /// recomputes the grid from the flags. A spacing that does not parse is left as it was.
    /// </summary>
    private void buttonOK_Click(object sender, System.EventArgs e) {
@@ -1401,7 +1401,6 @@ internal partial class SettingsDialog: System.Windows.Forms.Form {
       graph.CameraSettings.NearPlaneZ = (float)numericUpDownCameraNearPlane.Value;
       graph.CameraSettings.FarPlaneZ = (float)numericUpDownCameraFarPlane.Value;
       graph.CameraSettings.FovAngle = (float)numericUpDownCameraFOV.Value;
-      graph.CameraSettings.ApplyProjection();
       graph.Refresh();
    }
    private void checkBoxLightEnabled_CheckedChanged(object sender, System.EventArgs e) {
