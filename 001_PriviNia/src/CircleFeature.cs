@@ -70,7 +70,16 @@ namespace PriviNia
 			featureSet.BlendSettings = base.BlendSettings;
 
 			// draw feature set
-			featureSet.Draw(presentation, graph);
+			try
+			{
+				featureSet.Draw(presentation, graph);
+			}
+			finally
+			{
+				// detach this circle so disposing the set frees only its own tables
+				featureSet.Items.Clear();
+				featureSet.Dispose();
+			}
 		}
 
 		/// <summary>
