@@ -680,9 +680,7 @@ namespace PriviNia
                                                           this.ClientRectangle.Size,
                                                           CopyPixelOperation.SourceCopy);
 
-                    // Bitmap オブジェクトから HBITMAP ハンドルを取得する
-                    IntPtr pointer = screenShot_bitmap.GetHbitmap();
-                    Clipboard.SetImage(Image.FromHbitmap(pointer));
+                    Clipboard.SetImage(screenShot_bitmap);
                 }
                 catch (Exception ex)
                 {
