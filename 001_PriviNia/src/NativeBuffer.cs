@@ -42,6 +42,7 @@ internal class NativeBuffer : IDisposable
             // be kept.
             Module1.a(block);
             Module1.a((void*)block);
+            NativeHandle = null;
         }
     }
 
@@ -79,8 +80,8 @@ internal class NativeBuffer : IDisposable
     }
 
     /// <summary>
-    /// Free runs only on an explicit dispose. Calling dispose twice would free the same block
-    /// twice, because NativeHandle is never cleared.
+    /// Free runs only on an explicit dispose. Calling dispose twice frees the block only once,
+    /// because NativeHandle is cleared after the block is released.
     /// </summary>
     protected virtual void Dispose2(bool disposing)
     {
