@@ -37,9 +37,8 @@ namespace CALDEMEX.Client
 
         public static T DeserializeJson<T>(string json) where T : new()
         {
-            // Encoding.Default is the system ANSI code page, so non-ASCII JSON may not round-trip
-            // through the UTF-8-reading serializer.
-            byte[] bytes = Encoding.Default.GetBytes(json);
+            // Encoded as UTF-8 to match the UTF-8-reading serializer.
+            byte[] bytes = Encoding.UTF8.GetBytes(json);
             MemoryStream memoryStream = new MemoryStream();
             using (StreamWriter streamWriter = new StreamWriter(memoryStream))
             {
