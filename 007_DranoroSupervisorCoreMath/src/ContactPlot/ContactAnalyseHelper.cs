@@ -81,8 +81,8 @@ namespace Dranoro.Supervisor.Core.Math.ContactPlot
             return boundary;
         }
         /// <summary>
-        /// Needs at least one sample on each side; otherwise only binsize is set and the previous
-        /// plot fields remain.
+        /// Needs at least one sample on each side; otherwise only binsize is set and the plot
+        /// fields are cleared.
         /// </summary>
         private void ContactPlot(IntermediateData _intermediateDat, InputParms _inputParms, double[] di, double[] dj)
         {
@@ -93,6 +93,15 @@ namespace Dranoro.Supervisor.Core.Math.ContactPlot
 
             if (n1 == 0 || n2 == 0)
             {
+                _linearRegLeft = null;
+                _linearRegRight = null;
+                _leftPoints = null;
+                _rightPoints = null;
+                _leftMean = null;
+                _rightMean = null;
+                _leftMed = null;
+                _rightMed = null;
+                _boundary = null;
                 return;
             }
 
@@ -374,9 +383,9 @@ namespace Dranoro.Supervisor.Core.Math.ContactPlot
         {
             int n = d.Length;
 
-            //intercept will got up by 100 times the range, down by intercept
-            double top = intercept * 100;
-            double bottom = intercept * 100 * -1;
+            //intercept is bracketed by the extreme offsets of the data from the line
+            double top = z.Select((v, i) => v - slope * d[i]).Max();
+            double bottom = z.Select((v, i) => v - slope * d[i]).Min();
             // Target is 5% of the points lying beyond the line, rounded; e.g. 250 points gives 12
             // or 13.
             int target = System.Convert.ToInt32(0.05 * n);
@@ -723,12 +732,12 @@ namespace Dranoro.Supervisor.Core.Math.ContactPlot
                 NumberInBini[i] = NumberInBini[i] - NumberInBini[i - 1];
                 NumberInBinj[i] = NumberInBinj[i] - NumberInBinj[i - 1];
             }
-            // Adds one to the first empty bin, or to the last bin when none is empty.
+            // Adds one to the bin holding the last sample, or to the last bin when none is found.
             bool done = true;
             k = 0;
             while (done & k < inputParms.NumberOfBin)
             {
-                if (NumberInBini[k] < 1)
+                if (di[n1 - 1] <= maxDist * (k + 1))
                 {
                     NumberInBini[k]++;
                     done = false;
@@ -743,7 +752,7 @@ namespace Dranoro.Supervisor.Core.Math.ContactPlot
             done = true;
             while (done & l < inputParms.NumberOfBin)
             {
-                if (NumberInBinj[l] < 1)
+                if (dj[n2 - 1] <= maxDist * (l + 1))
                 {
                     NumberInBinj[l]++;
                     done = false;

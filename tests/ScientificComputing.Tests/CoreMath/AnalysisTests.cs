@@ -87,5 +87,42 @@ namespace ScientificComputing.Tests.CoreMath
                 Assert.Equal(expected[i], actual.Variables[i], 9);
             }
         }
+
+        [Fact]
+        public void ContactAnalysis_BinsTheLastSampleByItsDistanceAndClearsARunWithNoContact()
+        {
+            var helper = new ContactAnalyseHelper();
+            var parms = new InputParms(2, new[] { "L", "R" }, 5, "L", "R", 5);
+            var contact = new[] { new ContactPlotDatum("A", 0, 0, -1, 1, "L"), new ContactPlotDatum("A", 0, 0, 0, 2, "L"),
+                new ContactPlotDatum("A", 0, 0, 5, 3, "R"), new ContactPlotDatum("A", 0, 0, 6, 4, "R") };
+
+            var result = helper.Calculation(new ContactPlotData(contact), parms).Single();
+            Assert.Equal(new[] { 0, 0, 1, 1, 0 }, result.LMean.InBin);
+            Assert.Equal(new[] { 0.0, 0, 2, 1, 0 }, result.LMean.Centre);
+
+            result = helper.Calculation(new ContactPlotData(new[] { new ContactPlotDatum("B", 0, 0, 0, 1, "L") }), parms).Single();
+            Assert.Null(result.LRLeft);
+            Assert.Null(result.LMean);
+            Assert.Null(result.Boundary);
+        }
+
+        [Fact]
+        public void ContactAnalysis_EnvelopesLeaveFivePercentOfManySamplesOutsideANegativeIntercept()
+        {
+            // 250 samples a side, 1 to 5 from the contact; left grades rise as 2d - 1, give or take 0.5.
+            var samples = Enumerable.Range(0, 250).Select(k => new ContactPlotDatum("A", 0, 0, -0.016 * (249 - k), 1 + 0.032 * (249 - k) + 0.5 * System.Math.Sin(k), "L"))
+                .Concat(Enumerable.Range(0, 250).Select(k => new ContactPlotDatum("A", 0, 0, 2 + 0.016 * k, 3 + 0.5 * System.Math.Sin(k), "R"))).ToList();
+
+            var result = new ContactAnalyseHelper().Calculation(new ContactPlotData(samples),
+                new InputParms(2, new[] { "L", "R" }, 5, "L", "R", 5)).Single();
+
+            var centre = result.LRLeft.LeftCentre;
+            Assert.True(centre[1].Y < 0);
+            // Offsets of the points from the fitted line through the contact, which the envelopes share.
+            var slope = (centre[0].Y - centre[1].Y) / 5;
+            var offsets = result.LPoint.Distance.Select((d, i) => result.LPoint.Zvalues[i] + slope * d).ToList();
+            Assert.Equal(12, offsets.Count(o => o > result.LRLeft.Left95[1].Y));
+            Assert.Equal(12, offsets.Count(o => o < result.LRLeft.Left05[1].Y));
+        }
     }
 }
