@@ -82,6 +82,22 @@ namespace Dranoro.Supervisor.Core.Math.ContactPlot
         }
 
         /// <summary>
+        /// return a sum(X^p) over pairs where both X and the other value are in range
+        /// </summary>
+        private static double Sum_PairPower(double[] arr, double[] other, double p, double low, double up)
+        {
+            double r = 0;
+            for (int i = 0; i < arr.Length; i++)
+            {
+                if (arr[i] > low && arr[i] < up && other[i] > low && other[i] < up)
+                {
+                    r += System.Math.Pow(arr[i], p);
+                }
+            }
+            return r;
+        }
+
+        /// <summary>
         /// Simple linear regression function * 
         /// </summary>
 
@@ -97,10 +113,10 @@ namespace Dranoro.Supervisor.Core.Math.ContactPlot
                     N++;
                 }
             }
-            double num1 = Sum_ArrPower(Y, 1d, low, up);
-            double num2 = Sum_ArrPower(X, 1d, low, up);
-            double num3 = Sum_ArrPower(X, 2d, low, up);
-            double num4 = Sum_ArrPower(X, 2d, low, up);
+            double num1 = Sum_PairPower(Y, X, 1d, low, up);
+            double num2 = Sum_PairPower(X, Y, 1d, low, up);
+            double num3 = Sum_PairPower(X, Y, 2d, low, up);
+            double num4 = Sum_PairPower(X, Y, 2d, low, up);
             double num5 = Sum_XYArr(X, Y, low, up);
             double num = (N * num5) - (num1 * num2);
             // den = N*sum(X^2) - (sum X)^2. For example, X = 1,2,3 gives 3*14 - 36 = 6.

@@ -124,5 +124,14 @@ namespace ScientificComputing.Tests.CoreMath
             Assert.Equal(12, offsets.Count(o => o > result.LRLeft.Left95[1].Y));
             Assert.Equal(12, offsets.Count(o => o < result.LRLeft.Left05[1].Y));
         }
+
+        [Fact]
+        public void LinearRegression_LeavesOutEveryPairWithAValueOutsideTheLimits()
+        {
+            var line = LinearRegressionHelper.LinearRegression(new[] { 1.0, 2, 3, 10 }, new[] { 1.0, 2, 3, 50 }, 0, 20);
+
+            Assert.Equal(1, line.RegressionCoeffientM, 9);
+            Assert.Equal(0, line.RegressionConstantC, 9);
+        }
     }
 }
