@@ -25,6 +25,10 @@ namespace Dranoro.Supervisor.Core.Math.Histogram
             {
                 return AfterLastBin;
             }
+            if (double.IsNaN(value) || BinCount == 0)
+            {
+                return InvalidValue;
+            }
             var index = (int)((value - Min) / BinWidth);
             // A value equal to Max would compute to index BinCount, so it is clamped into the last
             // bin.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dranoro.Supervisor.Core.Math.ContactPlot;
+using Dranoro.Supervisor.Core.Math.Histogram;
 using Dranoro.Supervisor.Core.Math.LogRatioTransform;
 using Dranoro.Supervisor.Core.Math.MultipleLinearRegression;
 using Xunit;
@@ -132,6 +133,17 @@ namespace ScientificComputing.Tests.CoreMath
 
             Assert.Equal(1, line.RegressionCoeffientM, 9);
             Assert.Equal(0, line.RegressionConstantC, 9);
+        }
+
+        [Theory]
+        [InlineData(0, 10, double.NaN)]
+        [InlineData(5, 5, 5)]
+        public void Histogram_TellsAValueWithNoBinIsInvalid(double min, double max, double value)
+        {
+            var builder = new HistogramBuilder(new DefaultHistogramBinCalculator(min, max, 5));
+
+            Assert.Equal(HistogramBuilder.InvalidValue, builder.Add(value));
+            Assert.Equal(0, builder.Histogram.TotalCount);
         }
     }
 }
