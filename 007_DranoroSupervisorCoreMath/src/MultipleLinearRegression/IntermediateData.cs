@@ -69,7 +69,7 @@ namespace Dranoro.Supervisor.Core.Math.MultipleLinearRegression
                     GetXLinear(_values, _params, out _meanX);
                     MeanX = _meanX;
                     // ConstantA is set to 0 before any Y is read; GetLnY may raise it to shift
-                    // negative values.
+                    // zero or negative values.
                     ConstantA = 0;
                     if (_params.NonLinearLeastSquare)
                     {
@@ -216,11 +216,10 @@ namespace Dranoro.Supervisor.Core.Math.MultipleLinearRegression
             {
                 _lowest = System.Math.Min(_lowest, _value[_params.IndexOfY]);
             }
-            if (_lowest < 0)
+            if (_lowest <= 0)
             {
                 // Shifts every Y so the smallest becomes positive before the log: a lowest value
-                // of -3.7 gives 3 + 10 = 13. A zero Y with no negatives still gives log(0) =
-                // -infinity.
+                // of -3.7 gives 3 + 10 = 13. A lowest value of zero gives 0 + 10 = 10.
                 ConstantA = System.Math.Floor(System.Math.Abs(_lowest)) + 10;
             }                                                     
                 int i = 0;

@@ -145,5 +145,19 @@ namespace ScientificComputing.Tests.CoreMath
             Assert.Equal(HistogramBuilder.InvalidValue, builder.Add(value));
             Assert.Equal(0, builder.Histogram.TotalCount);
         }
+
+        [Fact]
+        public void ExponentialRegression_ShiftsYWhoseLowestValueIsZero()
+        {
+            // ln(y + 10) = ln 10 + (0, 2, 3, 7): the points of the linear test above, less 1.
+            var rows = new[] { 0.0, 2, 3, 7 }.Select((t, x) => new[] { x, 10 * System.Math.Exp(t) - 10 }).ToList();
+            var parms = new RegressionParams(new[] { 0 }, 1);
+
+            var model = RegressionCalculators.LinearLeastSquareCalculators(new RegressionData(rows, parms), parms);
+
+            Assert.Equal(10, model.ExpoIntercept);
+            Assert.Equal(System.Math.Log(10) - 0.3, model.Coefficients[0], 9);
+            Assert.Equal(2.2, model.Coefficients[1], 9);
+        }
     }
 }
