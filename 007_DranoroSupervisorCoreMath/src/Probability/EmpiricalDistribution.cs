@@ -286,9 +286,9 @@ namespace Dranoro.Supervisor.Core.Math.Probability
             // The first target is the first sample's own weight, and the rest step evenly up to
             // the total weight. E.g. weights 1,1,1,1 with 4 intervals give targets 1, 2, 3, 4.
             var previousCumulativeWeight = (decimal)allSamples.First().Weight;
-            // intervalCount of 1 makes this divide by zero; the caller sends that case to the
-            // naive path only when there are no samples.
-            var weightIncrement = (sumOfWeights - previousCumulativeWeight) / (decimal)(intervalCount - 1);
+            // intervalCount of 1 has no step between targets; the caller sends that case here
+            // whenever there is at least one sample.
+            var weightIncrement = intervalCount > 1 ? (sumOfWeights - previousCumulativeWeight) / (decimal)(intervalCount - 1) : 0m;
             var targetCumulativeWeight = previousCumulativeWeight;
             var cumulativeWeight = 0.0m;
 
@@ -297,7 +297,7 @@ namespace Dranoro.Supervisor.Core.Math.Probability
                 cumulativeWeight += (decimal)currentDatum.Weight;
                 // A while loop rather than an if, because one heavy sample can pass several
                 // targets and must emit a point for each of them.
-                while (cumulativeWeight >= targetCumulativeWeight)
+                while (_distribution.Count < intervalCount && cumulativeWeight >= targetCumulativeWeight)
                 {
                     _distribution.Add(GetInterpolatedValue(
                             cumulativeWeight - (decimal)currentDatum.Weight,

@@ -207,5 +207,17 @@ namespace ScientificComputing.Tests.CoreMath
                 new[] { 0.0 }, new[] { Tuple.Create(new double[0], new BlockInfo(1)) }, true));
             Assert.Empty(GradeTonnageReportCalculator.Calculate(new[] { 0.0 }, new Tuple<double[], BlockInfo>[0], true).Results);
         }
+
+        [Fact]
+        public void EmpiricalDistribution_BuildsWithOneIntervalOrWithWeightOnlyOnTheFirstSample()
+        {
+            var one = EmpiricalDistribution.CreateDistribution(Values(1, 2, 3, 4), 1);
+            Assert.Equal(new[] { 1.0 }, one.Select(p => p.SamplePoint));
+            Assert.Equal(new[] { 0.25m }, one.Select(p => p.Probability));
+
+            var firstOnly = EmpiricalDistribution.CreateDistribution(new[] { new Datum(1, 1), new Datum(2, 0), new Datum(3, 0) }, 3);
+            Assert.Equal(new[] { 1.0, 1, 1 }, firstOnly.Select(p => p.SamplePoint));
+            Assert.Equal(new[] { 1m, 1m, 1m }, firstOnly.Select(p => p.Probability));
+        }
     }
 }
