@@ -219,5 +219,13 @@ namespace ScientificComputing.Tests.CoreMath
             Assert.Equal(new[] { 1.0, 1, 1 }, firstOnly.Select(p => p.SamplePoint));
             Assert.Equal(new[] { 1m, 1m, 1m }, firstOnly.Select(p => p.Probability));
         }
+
+        [Fact]
+        public void WeightedLogStatistics_LeaveOutTheWeightsOfSkippedValues()
+        {
+            var stats = BatchStats(new[] { new Datum(-1, 1), new Datum(System.Math.E, 1), new Datum(System.Math.Exp(3), 1) }, DatumType.Weighted);
+            Assert.Equal(2, stats.LogMean, 9);
+            Assert.Equal(System.Math.Exp(2), stats.GeometricMean, 9);
+        }
     }
 }

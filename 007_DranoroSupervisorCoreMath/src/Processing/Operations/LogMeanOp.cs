@@ -10,6 +10,7 @@ namespace Dranoro.Supervisor.Core.Math.Processing.Operations
     internal class LogMeanOp : DatumOp
     {
         private double _accumulation;
+        private double _logWeightsSum;
 
         public LogMeanOp(DatumType type)
             : base(type)
@@ -57,6 +58,7 @@ namespace Dranoro.Supervisor.Core.Math.Processing.Operations
         public override void Reset()
         {
             _accumulation = 0.0d;
+            _logWeightsSum = 0.0d;
         }
 
         protected override void DoProcess(double value)
@@ -79,13 +81,14 @@ namespace Dranoro.Supervisor.Core.Math.Processing.Operations
             }
 
             _accumulation += (System.Math.Log(value) * weight);
+            _logWeightsSum += weight;
         }
 
         private double GetDivisor()
         {
             return (Type == DatumType.Unweighted
                         ? CurrentResults.Get(DatumOpType.LogCount, Type)
-                        : CurrentResults.Get(DatumOpType.WeightsSum, Type));
+                        : _logWeightsSum);
         }
     }
 }
