@@ -226,6 +226,7 @@ namespace ScientificComputing.Tests.CoreMath
             var stats = BatchStats(new[] { new Datum(-1, 1), new Datum(System.Math.E, 1), new Datum(System.Math.Exp(3), 1) }, DatumType.Weighted);
             Assert.Equal(2, stats.LogMean, 9);
             Assert.Equal(System.Math.Exp(2), stats.GeometricMean, 9);
+            Assert.Equal(2, stats.LogVariance, 9);
         }
     }
 }

@@ -14,6 +14,8 @@ namespace Dranoro.Supervisor.Core.Math.Processing.Operations
 
         private double _accumulation;
 
+        private double _logWeightsSum;
+
         public LogVarianceOp(DatumType type) : base(type)
         {
             _divisorOpType = (type == DatumType.Unweighted ? DatumOpType.Count : DatumOpType.WeightsSum);
@@ -69,6 +71,7 @@ namespace Dranoro.Supervisor.Core.Math.Processing.Operations
         public override void Reset()
         {
             _accumulation = 0.0d;
+            _logWeightsSum = 0.0d;
         }
 
         protected override void DoProcess(double value)
@@ -91,13 +94,14 @@ namespace Dranoro.Supervisor.Core.Math.Processing.Operations
             }
 
             _accumulation += (System.Math.Pow(System.Math.Log(value), 2) * weight);
+            _logWeightsSum += weight;
         }
 
         private double GetDivisor()
         {
             return (Type == DatumType.Unweighted
                         ? CurrentResults.Get(DatumOpType.LogCount, Type)
-                        : CurrentResults.Get(DatumOpType.WeightsSum, Type));
+                        : _logWeightsSum);
         }
     }
 }
