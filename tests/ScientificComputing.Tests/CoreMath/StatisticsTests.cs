@@ -228,5 +228,13 @@ namespace ScientificComputing.Tests.CoreMath
             Assert.Equal(System.Math.Exp(2), stats.GeometricMean, 9);
             Assert.Equal(2, stats.LogVariance, 9);
         }
+
+        [Fact]
+        public void WeightedMoments_EqualTheMomentsOfEachValueRepeatedByItsWeight()
+        {
+            var weighted = BatchStats(new[] { 2.0, 4, 4, 4, 5, 5, 7, 9 }.Select(v => new Datum(v, 2)).ToList(), DatumType.Weighted);
+            var repeated = BatchStats(Values(2, 2, 4, 4, 4, 4, 4, 4, 5, 5, 5, 5, 7, 7, 9, 9), DatumType.Unweighted);
+            Assert.Equal(repeated.Skewness, weighted.Skewness, 9);
+        }
     }
 }

@@ -106,8 +106,8 @@ namespace Dranoro.Supervisor.Core.Math.Processing.Operations
         protected override void DoProcess(double value, double weight)
         {
             double mean = CurrentResults.Get(DatumOpType.PopulationMean, Type);
-            // weight^1.5 is used so that the weight scales in the same way as (x - mean)^3 / s^3.
-            _accumulation += System.Math.Pow(value - mean, 3)*System.Math.Pow(weight, 1.5);
+            // Each point's contribution is scaled by its weight.
+            _accumulation += System.Math.Pow(value - mean, 3)*weight;
         }
     }
 }
