@@ -50,7 +50,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
         /// </summary>
         public double CalTransitionalRate(double minDistance, double maxDistance, double basePercentTopcut, double distance, double PercentTopcut)
         {
-         return   System.Math.Round(System.Math.Log((1.0 - PercentTopcut - basePercentTopcut) / (1.0 - basePercentTopcut)) / ((System.Math.Log((distance - minDistance)/ (maxDistance- minDistance)))),2);
+         return   System.Math.Round(System.Math.Log((PercentTopcut - basePercentTopcut) / (1.0 - basePercentTopcut)) / ((System.Math.Log((distance - minDistance)/ (maxDistance- minDistance)))),2);
         
         }
         public void InteractiveTopcutModelling(double sampleMax, double minDistance, double maxDistance, double basePercentTopcut, double globalTopcut, double transitionRate)

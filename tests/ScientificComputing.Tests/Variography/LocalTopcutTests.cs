@@ -104,7 +104,8 @@ namespace ScientificComputing.Tests.Variography
         [Fact]
         public void TransitionRate_SolvesTheCapCurveForItsExponent()
         {
-            Assert.Equal(1.00, new InteractiveTopcut().CalTransitionalRate(0, 100, 0.25, 50, 0.375));
+            // Halfway out, 0.375 = 0.25 + 0.75 * 0.5^t gives t = log2(6).
+            Assert.Equal(2.58, new InteractiveTopcut().CalTransitionalRate(0, 100, 0.25, 50, 0.375));
         }
     }
 }
