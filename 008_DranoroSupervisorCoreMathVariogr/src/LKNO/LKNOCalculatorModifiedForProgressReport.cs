@@ -294,16 +294,14 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
                 counter = r.IJK;
 
                 FindMatch = true;
-                while (FindMatch)
+                while (FindMatch && smallBlk.Count > 0)
                 {
                     FindMatch = false;
-                    // First throws when the list is empty. This is reached once every cell has
-                    // been matched and results still remain.
                     BlankCell gp = smallBlk.First();
 
                     // A match happens only when the front cell has this IJK. Results with no cell
-                    // at the front are dropped, and a cell whose IJK is lower than every remaining
-                    // result blocks all later matches.
+                    // at the front are dropped, and a cell whose IJK is lower than the current
+                    // result is discarded so that later cells can be checked.
                     if (gp.IJK == counter)
                     {
                         Utils.Point3d centroid = gp.Centroid;
@@ -323,6 +321,11 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
                         FindMatch = true;
                         smallBlk.RemoveAt(0);
 
+                    }
+                    else if (gp.IJK < counter)
+                    {
+                        FindMatch = true;
+                        smallBlk.RemoveAt(0);
                     }
                     // Stops the loop once every cell has been used.
                     if (smallBlk.Count < 1)

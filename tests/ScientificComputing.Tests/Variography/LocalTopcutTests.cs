@@ -107,5 +107,20 @@ namespace ScientificComputing.Tests.Variography
             // Halfway out, 0.375 = 0.25 + 0.75 * 0.5^t gives t = log2(6).
             Assert.Equal(2.58, new InteractiveTopcut().CalTransitionalRate(0, 100, 0.25, 50, 0.375));
         }
+
+        [Fact]
+        public void PostProcess_SkipsCellsThatHaveNoResult()
+        {
+            // Two sub-blocks in parent block 0 and one in parent block 1; only block 1 was estimated.
+            var cells = new[] { 3.0, 9, 18 }.Select(z => new BlankCell(new Point3d(6, 6, z), new Size3<double>(12, 12, 6), 1, "1", 0));
+            var model = new LKNOModelDefinition(new Point3d(0, 0, 0), new Size3<int>(1, 1, 2), new Size3<double>(12, 12, 12),
+                new Size3<int>(1, 1, 1), true, true, cells);
+
+            var r = LKNOCalculatorModifiedForProgressReport.PostProcess(new[] { new LKNOLocalTopcutResult { IJK = 1, Estimate = 2 } },
+                new LKNOBlankModHelper(model, "1")).Single();
+
+            Assert.Equal(18, r.Centroid.Z);
+            Assert.Equal(2, r.Estimate);
+        }
     }
 }
