@@ -426,7 +426,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
             {
                 resultIJK = res.IJK;
                 condition = true;
-                while (condition)
+                while (condition && blankmodel.Count > 0)
                 {
                     condition = false;
                     var blank = blankmodel.First();
