@@ -204,11 +204,11 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
 
 
                 // The remainder of the subblock size against each value read must be within eps of
-                // zero on every axis, or the model is rejected.
+                // zero or of that value on every axis, or the model is rejected.
                 SizeX = Size.InX % xMin;
                 SizeY = Size.InY % yMin;
                 SizeZ = Size.InZ % zMin;
-                if (SizeX > eps || SizeY > eps || SizeZ > eps)
+                if (System.Math.Min(SizeX, xMin - SizeX) > eps || System.Math.Min(SizeY, yMin - SizeY) > eps || System.Math.Min(SizeZ, zMin - SizeZ) > eps)
                 {
                     throw new System.Exception("Error input number of points. Subblock size must be a multiple of corresponding grid-spacing");
                 }
@@ -237,9 +237,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
         {
             // Truncation toward zero, with at least one node per axis. Example: an extent of 100
             // with a spacing of 5 gives 20 nodes, and an extent of 102 also gives 20.
-            int xc = System.Math.Max(1, (int)((_end.X - _origin.X) / GridSpacing.InX));
-            int yc = System.Math.Max(1, (int)((_end.Y - _origin.Y) / GridSpacing.InY));
-            int zc = System.Math.Max(1, (int)((_end.Z - _origin.Z) / GridSpacing.InZ));
+            int xc = System.Math.Max(1, (int)((_end.X - _origin.X) / GridSpacing.InX + eps));
+            int yc = System.Math.Max(1, (int)((_end.Y - _origin.Y) / GridSpacing.InY + eps));
+            int zc = System.Math.Max(1, (int)((_end.Z - _origin.Z) / GridSpacing.InZ + eps));
             // With a user's model the extent must divide evenly by the spacing, so every block
             // cell falls on a node. Only a fractional remainder above eps raises the error.
             if (IsUsersModel)

@@ -203,5 +203,20 @@ namespace ScientificComputing.Tests.Sgs
                 Assert.Equal(first, double.Parse(written[1].Split(',')[4]), 6);
             }
         }
+
+        /// <summary>
+        /// An extent of 0.3 with a spacing of 0.1 holds 3 nodes, though 0.3 / 0.1 is 2.9999999999999996
+        /// in doubles.
+        /// </summary>
+        [Fact]
+        public void ModelParams_CountsEveryNodeOfADecimalExtent()
+        {
+            var samples = new[] { new SgsDatum(0.12, 0.05, 0.05, 1, "A") };
+
+            var mp = new ModelParams(1, 1, 0, new Point3d(0, 0, 0), new Point3d(0.3, 0.1, 0.1), new Size3<double>(0.1, 0.1, 0.1), new Size3<int>(1, 1, 1), 1000, samples, 0, null);
+
+            Assert.Equal(new[] { 3, 1, 1 }, new[] { mp.NxNyNz.InX, mp.NxNyNz.InY, mp.NxNyNz.InZ });
+            Assert.Equal(3, mp.InputModel.Count());
+        }
     }
 }
