@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using Dranoro.Supervisor.Core.Math.MultipleLinearRegression;
 
 namespace  Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
@@ -89,7 +90,7 @@ namespace  Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 line = simulation.ReadString().Split(new[] { ',' });
                 for (int j = 0; j < nvars; j++)
                 {
-                    double.TryParse(line[j], out vr[j]);
+                    double.TryParse(line[j], NumberStyles.Float, CultureInfo.InvariantCulture, out vr[j]);
                 }
                 listResult.Add(new PostSimResult(bppmt.X[i], bppmt.Y[i], bppmt.Z[i], Domain, vr));
             }
@@ -369,9 +370,8 @@ namespace  Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
             }
             for (int i = 0; i < nvars; i++)
             {
-                // The files are checked using the name with a capital F, while the read below
-                // opens the same name with a small f. These only match on a file system that
-                // ignores letter case.
+                // The files are checked using the name with a capital F, and the read below
+                // opens the same name with a capital F.
                 file = "F" + Convert.ToString(i + 1) + "sim" + factor[i];
                 resultFactor = Path.Combine(tempSimFolderPath, file);
                 if (!File.Exists(resultFactor))
@@ -383,7 +383,7 @@ namespace  Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
             double[,] density = new double[nppmtRow, nvars];
             for (int i = 0; i < nvars; i++)
             {
-                file = "f" + Convert.ToString(i + 1) + "sim" + factor[i];
+                file = "F" + Convert.ToString(i + 1) + "sim" + factor[i];
                 resultFactor = Path.Combine(tempSimFolderPath, file);
                 using (BinaryReader rowdata = new BinaryReader(File.Open(resultFactor, FileMode.Open)))
                 {
@@ -468,9 +468,9 @@ namespace  Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 string line = "";
                 for (int j = 0; j < nvars - 1; j++)
                 {
-                    line = line + Convert.ToString(sim[i, j]) + ",";
+                    line = line + Convert.ToString(sim[i, j], CultureInfo.InvariantCulture) + ",";
                 }
-                line += Convert.ToString(sim[i, nvars - 1]);
+                line += Convert.ToString(sim[i, nvars - 1], CultureInfo.InvariantCulture);
                 anisim.Write(line);
             }
             anisim.Close();
