@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Dranoro.Supervisor.Core.Math.MultipleLinearRegression;
 using Dranoro.Supervisor.Core.Math.Utils;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs;
@@ -63,6 +65,23 @@ namespace ScientificComputing.Tests.Sgs
                 {
                     Assert.True(System.Math.Abs(expected[j] - rows[i][j]) <= tolerance, $"row {i}, variable {j}: {rows[i][j]}, expected {expected[j]}");
                 }
+            }
+        }
+
+        /// <summary>
+        /// Runs the job under a culture whose decimal separator is a comma, German.
+        /// </summary>
+        internal static T InDecimalCommaCulture<T>(Func<T> job)
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                return job();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
             }
         }
 
@@ -158,6 +177,37 @@ namespace ScientificComputing.Tests.Sgs
             PpmtUtils.Covariance(x, out var c);
 
             Assert.Equal(new[] { 1.0, 0, 0, 1 }, c.Cast<double>().Select(v => System.Math.Round(v, 9)));
+        }
+
+        /// <summary>
+        /// One realisation of fractional values, written and read back under a decimal comma by the
+        /// step API's writer and both readers.
+        /// </summary>
+        [Fact]
+        public void GetOneSimAllAssay_ReadsBackTheValuesWrittenUnderADecimalComma()
+        {
+            var mp = StoreFactorsAsRealisation(Dir, Forward(false));
+            var bp = new BppmtParms(2, 0, false, false);
+            var psv = new PpmtSimValidation(mp, bp, "A");
+            BppmtCalculator.BackTransFormSimulation(bp, psv, Dir);
+            var key = new int[psv.NumPoint];
+            BppmtUsedForProgressReport.AssingUnestimateLocations(2, ref key, Dir);
+            var bppmt = new BppmtHelper(bp, psv, Dir);
+            var x = new double[key.Length, 2];
+            for (var i = 0; i < key.Length; i++)
+            {
+                x[i, 0] = i + 0.25;
+                x[i, 1] = -i - 0.5;
+            }
+
+            var read = InDecimalCommaCulture(() =>
+            {
+                BppmtUsedForProgressReport.BinaryWriteOneSimAllVar(0, bppmt, x);
+                return new[] { BppmtUsedForProgressReport.GetOneSimAllAssay(0, bppmt), BppmtCalculator.GetOneSimAllAssay(0) };
+            });
+
+            var expected = Enumerable.Range(0, key.Length).Select(i => new[] { x[i, 0], x[i, 1] });
+            Assert.All(read, result => Assert.Equal(expected, result.Select(r => r.AllSimGrade)));
         }
     }
 }

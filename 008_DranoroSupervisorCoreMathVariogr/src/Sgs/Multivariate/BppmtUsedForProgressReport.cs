@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using Dranoro.Supervisor.Core.Math.MultipleLinearRegression;
 namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
 {
@@ -115,9 +116,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 string svarible = "";
                 for (int j = 0; j < bppmt.nvars - 1; j++)
                 {
-                    svarible = svarible + Convert.ToString(sim[i, j]) + ",";
+                    svarible = svarible + Convert.ToString(sim[i, j], CultureInfo.InvariantCulture) + ",";
                 }
-                svarible = svarible + Convert.ToString(sim[i, bppmt.nvars - 1]);
+                svarible = svarible + Convert.ToString(sim[i, bppmt.nvars - 1], CultureInfo.InvariantCulture);
                 bw.Write(svarible);
             }
             bw.Close();
@@ -347,7 +348,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 svarible = br.ReadString().Split(',');
                 for (int j = 0; j < bppmt.nvars; j++)
                 {
-                    Double.TryParse(svarible[j], out xr[j]);
+                    Double.TryParse(svarible[j], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out xr[j]);
                 }
                 PostSimResultList.Add(new PostSimResult(bppmt.X[i], bppmt.Y[i], bppmt.Z[i], bppmt.Domain, xr));
             }
