@@ -144,5 +144,32 @@ namespace ScientificComputing.Tests.Sgs
             Assert.All(first, r => Assert.Equal(new[] { r.Xco < 50 ? 1.0 : 3.0, 0.0 }, r.AllSimReblockResult));
             Assert.All(first, r => Assert.Equal(1, r.Prob));
         }
+
+        /// <summary>
+        /// Under a decimal comma, blocks of two points of 1 and two of 2 in the first variable keep
+        /// their mean of 1.5 from the reblock file to its readers.
+        /// </summary>
+        [Fact]
+        public void LogRatioReblock_KeepsTheBlockMeansUnderADecimalComma()
+        {
+            var mp = SgsRun.Model(Dir, 0, PpmtTests.Samples().Select(s => new SgsDatum(s.BHID, s.X, s.Y, s.Z, 0.0, s.Domain)));
+            var points = SgsRun.SetGrid(new MultivariateSgsModelHelper(mp), mp, "A").Length;
+            var psv = new PpmtSimValidation(mp, new BppmtParms(2, 0, false, false), "A");
+            var lines = new List<string> { "x,y,z,v1,v2" };
+            for (var isim = 0; isim < SgsRun.Numsim; isim++)
+            {
+                lines.AddRange(Enumerable.Range(0, points).Select(i => "0,0,0," + (i % 2 + 1) + ",0"));
+            }
+            File.WriteAllLines(Path.Combine(Dir, "BackCompositionalTransformedSimResult.csv"), lines);
+
+            var first = PpmtTests.InDecimalCommaCulture(() =>
+            {
+                MVLogRatioReblock.PreCalculation(mp, psv, Rb);
+                return MVLogRatioReblock.GetReblockOneSimOfAllAssays(0, 2, Rb).ToList();
+            });
+
+            Assert.Equal(100, first.Count);
+            Assert.All(first, r => Assert.Equal(new[] { 1.5, 0.0 }, r.AllSimReblockResult));
+        }
     }
 }

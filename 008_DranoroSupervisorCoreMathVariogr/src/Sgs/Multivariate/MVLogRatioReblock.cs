@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs;
 using System.IO;
+using System.Globalization;
 
 namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
 {
@@ -122,10 +123,10 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                     tok = swReblock.ReadLine().Split(',');
                     // A field that fails to parse is left as 0 rather than throwing. assayIndex is
                     // 1-based, so it must be between 1 and the number of variables.
-                    double.TryParse(tok[assayindex], out fac[0]);
+                    double.TryParse(tok[assayindex], NumberStyles.Float, CultureInfo.InvariantCulture, out fac[0]);
                     // The last field on each line is the sub-block share written by
                     // AsciiStoreReblockWithoutVariance.
-                    double.TryParse(tok[tok.Length - 1], out mvprob);
+                    double.TryParse(tok[tok.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out mvprob);
                     // Each binary record is "X,Y,Z,domain", written by CalBlockXcYcZco in the same
                     // block order as the rows of the simulation file.
                     tok = sw.ReadString().Split(',');
@@ -174,9 +175,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                     tok = swReblock.ReadLine().Split(',');
                     for (int j = 0; j < assayindex; j++)
                     {
-                        double.TryParse(tok[j], out facs[j]);
+                        double.TryParse(tok[j], NumberStyles.Float, CultureInfo.InvariantCulture, out facs[j]);
                     }
-                    double.TryParse(tok[assayindex], out mvprob);
+                    double.TryParse(tok[assayindex], NumberStyles.Float, CultureInfo.InvariantCulture, out mvprob);
                     tok = sw.ReadString().Split(',');
                     double.TryParse(tok[0], out Xl);
                     double.TryParse(tok[1], out Yl);
@@ -246,11 +247,11 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 strOut = "";
                 for (int j = 0; j < Numvar; j++)
                 {
-                    // Convert.ToString uses the current culture, so the decimal separator has to
-                    // match the culture of the reader's double.TryParse.
-                    strOut = strOut + Convert.ToString(average[i, j]) + ",";
+                    // Convert.ToString uses the invariant culture, so the decimal separator
+                    // matches the culture of the reader's double.TryParse.
+                    strOut = strOut + Convert.ToString(average[i, j], CultureInfo.InvariantCulture) + ",";
                 }
-                sw.WriteLine(strOut + prob[i].ToString());
+                sw.WriteLine(strOut + prob[i].ToString(CultureInfo.InvariantCulture));
             }
             sw.Close();
 
@@ -545,6 +546,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
 
                 AsciiStoreReblockWithoutVariance(isim, average, prob);
             }
+            sw.Close();
 
         }
 
