@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Dranoro.Supervisor.Core.Math.Utils;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate;
 using Xunit;
@@ -170,6 +171,20 @@ namespace ScientificComputing.Tests.Sgs
 
             Assert.Equal(100, first.Count);
             Assert.All(first, r => Assert.Equal(new[] { 1.5, 0.0 }, r.AllSimReblockResult));
+        }
+
+        /// <summary>
+        /// 0.3 is three nodes of 0.1, though 0.3 % 0.1 is 0.09999999999999998 in doubles.
+        /// </summary>
+        [Fact]
+        public void ReblockHelper_TakesADecimalMultipleOfTheNodeSize()
+        {
+            var mp = new ModelParams(1, 1, 0, new Point3d(0, 0, 0), new Point3d(1, 1, 1), new Size3<double>(0.1, 0.1, 0.1), new Size3<int>(1, 1, 1), 1000, new[] { new SgsDatum(0.05, 0.05, 0.05, 1, "A") }, 0, null);
+
+            var reblock = new MultivariateReblockHelper(mp, new SimReblockParams(new Size3<double>(0.3, 0.3, 0.3)));
+
+            Assert.Equal(27, reblock.nsublocko);
+            Assert.Equal(new[] { 4, 4, 4 }, new[] { reblock.nxo, reblock.nyo, reblock.nzo });
         }
     }
 }

@@ -84,9 +84,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
 
             // Rejects reblock sizes that are not whole multiples of the node size, so the
             // sub-block counts below are exact integers.
-            if ((reparm.ReblockSize.InX % model.xsiz != 0) ||
-                (reparm.ReblockSize.InY % model.ysiz != 0) ||
-                (reparm.ReblockSize.InZ % model.zsiz != 0))
+            if ((System.Math.Abs(reparm.ReblockSize.InX / model.xsiz - System.Math.Round(reparm.ReblockSize.InX / model.xsiz)) > Eps) ||
+                (System.Math.Abs(reparm.ReblockSize.InY / model.ysiz - System.Math.Round(reparm.ReblockSize.InY / model.ysiz)) > Eps) ||
+                (System.Math.Abs(reparm.ReblockSize.InZ / model.zsiz - System.Math.Round(reparm.ReblockSize.InZ / model.zsiz)) > Eps))
                 throw new System.ArgumentException("Reblock size must be multiple of the grid size");
 
             var nxsubsize = Convert.ToInt32(reparm.ReblockSize.InX / model.xsiz);
