@@ -209,5 +209,21 @@ namespace ScientificComputing.Tests.Sgs
             var expected = Enumerable.Range(0, key.Length).Select(i => new[] { x[i, 0], x[i, 1] });
             Assert.All(read, result => Assert.Equal(expected, result.Select(r => r.AllSimGrade)));
         }
+
+        /// <summary>
+        /// One datum (1, 1) projected on c = (1, 0): z = 1 and R = 2 Phi(1) - 1. With order 2 the
+        /// gradient is 5 R times the derivative of the second Legendre polynomial, 3 R, times
+        /// e^(-z^2 / 2) (y - c z) 2 / sqrt(2 pi).
+        /// </summary>
+        [Fact]
+        public void Gradient_TakesTheDerivativeOfTheProjectionPolynomial()
+        {
+            var r = 2 * PpmtUtils.SnormCdf(1) - 1;
+
+            PpmtUtils.Gradient(new double[,] { { 1, 0 } }, new double[,] { { 1, 1 } }, new[] { 1.0 }, 2, out var e);
+
+            Assert.Equal(0, e[0, 0], 12);
+            Assert.Equal(5 * r * 3 * r * System.Math.Exp(-0.5) * 2 / System.Math.Sqrt(2 * System.Math.PI), e[0, 1], 12);
+        }
     }
 }

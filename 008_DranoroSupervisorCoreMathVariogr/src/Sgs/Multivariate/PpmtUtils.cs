@@ -431,7 +431,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
 				j = i + 1;
 				for (k = 0; k < nd; k++)
 				{
-					Hs[k, i] = ((R[k, 0] * Hs[k, i - 1]) + j * H[k, i - 1]) * w[k];
+					Hs[k, i] = ((R[k, 0] * Hs[k, i - 1]) + j * H[k, i]) * w[k];
 				}
 			}
 			// Only column l-1 of H and of Hs enters the result.
