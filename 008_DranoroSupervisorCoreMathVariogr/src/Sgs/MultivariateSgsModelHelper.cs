@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Globalization;
 using Dranoro.Supervisor.Core.Math.Variography.Kna;
 using Dranoro.Supervisor.Core.Math.Utils;
 
@@ -197,7 +198,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 for (var ii = 0; ii < length; ii++)
                 {
                     //#Save the coordinates in this format: x, y, z
-                    bw.Write(xc[ii].ToString() + "," + yc[ii].ToString() + "," + zc[ii].ToString());
+                    bw.Write(xc[ii].ToString(CultureInfo.InvariantCulture) + "," + yc[ii].ToString(CultureInfo.InvariantCulture) + "," + zc[ii].ToString(CultureInfo.InvariantCulture));
                 }
                 bw.Close();
             }
@@ -221,7 +222,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 {
                     CellCentre((int)ijk[ii], out xc, out yc, out zc);
                     //#Save the coordinates in this format: x, y, z
-                    bw.Write(xc.ToString() + "," + yc.ToString() + "," + zc.ToString());
+                    bw.Write(xc.ToString(CultureInfo.InvariantCulture) + "," + yc.ToString(CultureInfo.InvariantCulture) + "," + zc.ToString(CultureInfo.InvariantCulture));
                 }
                 bw.Close();
             }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Dranoro.Supervisor.Core.Math.Utils;
@@ -185,6 +186,35 @@ namespace ScientificComputing.Tests.Sgs
 
             Assert.Equal(27, reblock.nsublocko);
             Assert.Equal(new[] { 4, 4, 4 }, new[] { reblock.nxo, reblock.nyo, reblock.nzo });
+        }
+
+        /// <summary>
+        /// Each stored record is "x,y,z"; under a decimal comma it still splits into the three
+        /// coordinates.
+        /// </summary>
+        [Fact]
+        public void BinaryStoreXYZ_WritesCoordinatesThatSplitBackUnderADecimalComma()
+        {
+            var samples = PpmtTests.Samples();
+            var model = new MultivariateSgsModelHelper(SgsRun.Model(Dir));
+
+            PpmtTests.InDecimalCommaCulture(() =>
+            {
+                model.BinaryStoreXYZ(samples.Select(s => s.X).ToArray(), samples.Select(s => s.Y).ToArray(), samples.Select(s => s.Z).ToArray(), "A");
+                return 0;
+            });
+
+            using (var reader = new BinaryReader(File.OpenRead(Path.Combine(Dir + SgsStorageFoder.CoordinatesFolderPath, "XYZDomA"))))
+            {
+                foreach (var s in samples)
+                {
+                    var xyz = reader.ReadString().Split(',');
+                    Assert.Equal(3, xyz.Length);
+                    Assert.Equal(s.X, double.Parse(xyz[0], CultureInfo.InvariantCulture), 9);
+                    Assert.Equal(s.Y, double.Parse(xyz[1], CultureInfo.InvariantCulture), 9);
+                    Assert.Equal(s.Z, double.Parse(xyz[2], CultureInfo.InvariantCulture), 9);
+                }
+            }
         }
     }
 }
