@@ -499,21 +499,21 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                             if (kkz > -1)
                             {
                                 iq = 3;
-                                if (iix <= -1 && jjy > -1)
+                                if (iix <= 0 && jjy > 0)
                                     iq = 0;
-                                if (iix > -1 && jjy >= -1)
+                                if (iix > 0 && jjy >= 0)
                                     iq = 1;
-                                if (iix < -1 && jjy <= -1)
+                                if (iix < 0 && jjy <= 0)
                                     iq = 2;
                             }
                             else
                             {
                                 iq = 7;
-                                if (iix <= -1 && jjy > -1)
+                                if (iix <= 0 && jjy > 0)
                                     iq = 4;
-                                if (iix > -1 && jjy >= -1)
+                                if (iix > 0 && jjy >= 0)
                                     iq = 5;
-                                if (iix < -1 && jjy <= -1)
+                                if (iix < 0 && jjy <= 0)
                                     iq = 6;
                             }
 
