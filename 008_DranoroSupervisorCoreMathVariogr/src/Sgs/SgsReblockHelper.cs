@@ -108,12 +108,12 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
 
        #region PRIVATE METHODS
         /// <summary>
-        /// The size check uses floating-point modulo, so sizes that are not exactly representable
-        /// multiples can be rejected.
+        /// The size check compares the size ratio to the nearest whole number within Eps, so
+        /// multiples that are not exactly representable in binary are still accepted.
         /// </summary>
         private void Intialise(SimReblockParams  reparm)
 		{
-            if (reparm.ReblockSize.InX % model.xsiz != 0 || reparm.ReblockSize.InY % model.ysiz != 0 || reparm.ReblockSize.InZ % model.zsiz != 0)
+            if (NotMultiple(reparm.ReblockSize.InX, model.xsiz) || NotMultiple(reparm.ReblockSize.InY, model.ysiz) || NotMultiple(reparm.ReblockSize.InZ, model.zsiz))
             {
                 throw new System.ArgumentException("Reblock size must be multiple of the grid size");
             }
@@ -151,6 +151,12 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             Numsim = model.Numsim;
 
        }
+
+        private bool NotMultiple(double size, double cell)
+        {
+            double ratio = size / cell;
+            return System.Math.Abs(ratio - System.Math.Round(ratio)) > Eps;
+        }
         #endregion
     }
 }

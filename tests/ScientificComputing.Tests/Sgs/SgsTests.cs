@@ -218,5 +218,19 @@ namespace ScientificComputing.Tests.Sgs
             Assert.Equal(new[] { 3, 1, 1 }, new[] { mp.NxNyNz.InX, mp.NxNyNz.InY, mp.NxNyNz.InZ });
             Assert.Equal(3, mp.InputModel.Count());
         }
+
+        /// <summary>
+        /// Blocks of 0.3 over a 1 m cube of 0.1 cells, whose remainder 0.3 % 0.1 is not exactly 0:
+        /// three cells a side, and 4 x 4 x 4 blocks cover the 10 x 10 x 10 cells.
+        /// </summary>
+        [Fact]
+        public void SgsReblockHelper_TakesABlockOfThreeTenthCells()
+        {
+            var mp = new ModelParams(1, 1, 0, new Point3d(0, 0, 0), new Point3d(1, 1, 1), new Size3<double>(0.1, 0.1, 0.1), new Size3<int>(1, 1, 1), 1000, new[] { new SgsDatum(0.5, 0.5, 0.5, 1, "1") }, 0, null);
+
+            var reblock = new SgsReblockHelper(mp, new SimReblockParams(new Size3<double>(0.3, 0.3, 0.3)));
+
+            Assert.Equal(new[] { 27, 64 }, new[] { reblock.nsublocko, reblock.nxyzo });
+        }
     }
 }
