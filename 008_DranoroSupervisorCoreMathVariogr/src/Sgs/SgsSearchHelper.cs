@@ -55,6 +55,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
         public int MAXCXY;
         public int MAXXYZ;
         private double[] dum = new double[1];
+        private Random _randno;
         public double[,,] CovTab;
         public int[] ixnode;
         public int[] iynode;
@@ -418,9 +419,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             out double[] cnodex, out double[] cnodey, out double[] cnodez, out double[] cnodev, out int ncnode)
         {
             ncnode = 0;
-            // A new Random with the same seed is made on every call, so every call draws the same
-            // acceptance sequence.
-            var randno = new Random(seed);
+            // One Random, seeded once, is shared across calls so that the acceptance sequence
+            // continues from call to call.
+            var randno = _randno ?? (_randno = new Random(seed));
             int[] nums = new int[8];
             int smlen = _model.irockKJI.Length;
 
@@ -473,16 +474,16 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                                 if (_Ixyz[2] - kztmp > -1)
                                 {
                                     kk = 3;
-                                    if (ii <= -1 && jj > -1) kk = 0;
-                                    if (ii > -1 && jj >= -1) kk = 1;
-                                    if (ii < -1 && jj <= -1) kk = 2;
+                                    if (ii <= 0 && jj > 0) kk = 0;
+                                    if (ii > 0 && jj >= 0) kk = 1;
+                                    if (ii < 0 && jj <= 0) kk = 2;
                                 }
                                 else
                                 {
                                     kk = 7;
-                                    if (ii <= -1 && jj > -1) kk = 4;
-                                    if (ii > -1 && jj >= -1) kk = 5;
-                                    if (ii < -1 && jj <= -1) kk = 6;
+                                    if (ii <= 0 && jj > 0) kk = 4;
+                                    if (ii > 0 && jj >= 0) kk = 5;
+                                    if (ii < 0 && jj <= 0) kk = 6;
                                 }
                                 nums[kk] = nums[kk] + 1;
 

@@ -232,5 +232,30 @@ namespace ScientificComputing.Tests.Sgs
 
             Assert.Equal(new[] { 27, 64 }, new[] { reblock.nsublocko, reblock.nxyzo });
         }
+
+        /// <summary>
+        /// With one node per octant, the four simulated nodes beside node (5, 5) lie in four
+        /// different octants, so all four are found; the SGS search helper and its multivariate copy.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void Srchnd_PutsTheFourNodesBesideTheNodeInFourOctants(bool multivariate)
+        {
+            var mp = SgsRun.Model(Dir);
+            dynamic model = multivariate ? (object)new MultivariateSgsModelHelper(mp) : new SgsModelHelper(mp);
+            double[] irock = SgsRun.SetGrid(model, mp, "1");
+            var octants = new SgsSearchParams(1, 16, 12, 1.0, 50, 50, 10, 0, 0, 0, 1, 0, 1, 0);
+            dynamic search = multivariate ? (object)new MultivariateSgsSearchHelper(octants, model) : new SgsSearchHelper(octants, model);
+            search.Ctable(model, KrigingTests.Spherical(40));
+            var sim = irock.Select(ijk => new[] { 85.0, 104, 106, 125 }.Contains(ijk) ? 3.0 : -99).ToArray();
+            int[] icnode;
+            double[] cnodex, cnodey, cnodez, cnodev;
+            int ncnode;
+
+            search.Srchnd(new[] { 5, 5, 0 }, sim, out icnode, out cnodex, out cnodey, out cnodez, out cnodev, out ncnode);
+
+            Assert.Equal(4, ncnode);
+        }
     }
 }
