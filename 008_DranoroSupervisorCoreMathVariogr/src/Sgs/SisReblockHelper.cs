@@ -184,9 +184,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
         /// </param>
         private void Intialise(SimReblockParams reparm)
         {
-            // Floating-point modulo, so sizes that are only nearly multiples, such as 0.3 against
-            // 0.1, can fail this check.
-            if ((reparm.ReblockSize.InX % this.model.xsiz) != 0 || (reparm.ReblockSize.InY % this.model.ysiz) != 0 || (reparm.ReblockSize.InZ % this.model.zsiz) != 0)
+            // Sizes are compared by their ratio within a small tolerance, so a size such as 0.3
+            // against 0.1 counts as a multiple.
+            if (!this.IsMultiple(reparm.ReblockSize.InX, this.model.xsiz) || !this.IsMultiple(reparm.ReblockSize.InY, this.model.ysiz) || !this.IsMultiple(reparm.ReblockSize.InZ, this.model.zsiz))
             {
                 throw new ArgumentException("Reblock size must be multiple of the grid size");
             }
@@ -233,6 +233,12 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             this.nxyo = this.nxo * this.nyo;
             this.nxyzo = this.nxyo * this.nzo;
             this.Numsim = this.model.Numsim;
+        }
+
+        private bool IsMultiple(double size, double step)
+        {
+            var ratio = size / step;
+            return Math.Abs(ratio - Math.Round(ratio)) <= this.Eps;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Dranoro.Supervisor.Core.Math.Utils;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs;
 using ScientificComputing.Tests.Variography;
 using Xunit;
@@ -133,6 +134,20 @@ namespace ScientificComputing.Tests.Sgs
             var mp = RunAndReblock();
 
             SgsRun.AssertDigLine(SisPostSimCalculator.OptimumDigLine(0, Dir, mp.Centroid, mp.GridSpacing, mp.NxNyNz, SgsRun.Numsim, useReblock, "10x10x10", 1e21, 3, 1, 0), rows);
+        }
+
+        /// <summary>
+        /// Blocks of 0.3 over a 1 m cube of 0.1 cells, whose remainder 0.3 % 0.1 is not exactly 0:
+        /// three cells a side, and 4 x 4 x 4 blocks cover the 10 x 10 x 10 cells.
+        /// </summary>
+        [Fact]
+        public void SisReblockHelper_TakesABlockOfThreeTenthCells()
+        {
+            var mp = new ModelParams(1, 1, 0, new Point3d(0, 0, 0), new Point3d(1, 1, 1), new Size3<double>(0.1, 0.1, 0.1), new Size3<int>(1, 1, 1), 1000, new[] { new SgsDatum(0.5, 0.5, 0.5, 1, "1") }, 0, null);
+
+            var reblock = new SisReblockHelper(mp, new SimReblockParams(new Size3<double>(0.3, 0.3, 0.3)));
+
+            Assert.Equal(new[] { 27, 64 }, new[] { reblock.nsublocko, reblock.nxyzo });
         }
     }
 }
