@@ -519,7 +519,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 // Finds the position of the flat node index in the sorted irockKJI array, which is
                 // how sim is indexed.
                 var igd = GslibUtils.Locate(this._model.irockKJI, n, 0, n - 1, ii);
-                if (sim[igd] <= UNEST_CONST)
+                if (this._model.irockKJI[igd] != ii || sim[igd] <= UNEST_CONST)
                 {
                     continue;
                 }

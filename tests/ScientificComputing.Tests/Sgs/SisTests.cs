@@ -149,5 +149,24 @@ namespace ScientificComputing.Tests.Sgs
 
             Assert.Equal(new[] { 27, 64 }, new[] { reblock.nsublocko, reblock.nxyzo });
         }
+
+        /// <summary>
+        /// Around node (5, 5), IJK 105, only node 106 is simulated, and node 107 is left out of the
+        /// domain's node list: the search finds node 106 alone, at x 32.5.
+        /// </summary>
+        [Fact]
+        public void Srchnd_SkipsANodeOutsideTheDomainsNodeList()
+        {
+            var mp = SgsRun.Model(Dir);
+            var model = new SisModelHelper(mp);
+            model.irockKJI = SgsRun.SetGrid(model, mp, "1").Where(ijk => ijk != 107).ToArray();
+            var search = new SisSearchHelper(SgsRun.SisSearch(), model);
+            search.Ctable(model, new[] { KrigingTests.Spherical(40), KrigingTests.Spherical(40) });
+            var sim = model.irockKJI.Select(ijk => ijk == 106 ? 3.0 : -99).ToArray();
+
+            search.Srchnd(new[] { 5, 5, 0 }, sim, out _, out var cnodex, out _, out _, out _, out _);
+
+            Assert.Equal(new[] { 32.5 }, cnodex);
+        }
     }
 }
