@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -97,9 +98,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 // becomes 0.
                 string[] line = coordinate.ReadString().Split(new[] { ',' });
                 double XC, YC, ZC;
-                double.TryParse(line[0], out XC);
-                double.TryParse(line[1], out YC);
-                double.TryParse(line[2], out ZC);
+                double.TryParse(line[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out XC);
+                double.TryParse(line[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out YC);
+                double.TryParse(line[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out ZC);
                 result.Add(new PostSimResult(XC, YC, ZC, line[3], a[i]));
             }
             coordinate.Close();
@@ -266,9 +267,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             {
                 string[] line = coordinate.ReadString().Split(new[] { ',' });
                 double XC, YC, ZC;
-                double.TryParse(line[0], out XC);
-                double.TryParse(line[1], out YC);
-                double.TryParse(line[2], out ZC);
+                double.TryParse(line[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out XC);
+                double.TryParse(line[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out YC);
+                double.TryParse(line[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out ZC);
                 var lineValue = new double[Numsim];
                 for (int j = 0; j < Numsim;j++)
                 {
@@ -433,9 +434,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     KJI[dex] = indexPoint;
                     Domain[dex] = fields[1].Trim();
 
-                    // Coordinates are written as strings using the current culture's number
+                    // Coordinates are written as strings using the invariant culture's number
                     // format, and the readers parse them with the same culture.
-                    ddline.Write(xValue + "," + yValue + "," + zValue + "," + fields[1].Trim());
+                    ddline.Write(xValue.ToString(CultureInfo.InvariantCulture) + "," + yValue.ToString(CultureInfo.InvariantCulture) + "," + zValue.ToString(CultureInfo.InvariantCulture) + "," + fields[1].Trim());
                 }
             }
             ddline.Close();

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Dranoro.Supervisor.Core.Math.Utils;
@@ -167,6 +168,28 @@ namespace ScientificComputing.Tests.Sgs
             search.Srchnd(new[] { 5, 5, 0 }, sim, out _, out var cnodex, out _, out _, out _, out _);
 
             Assert.Equal(new[] { 32.5 }, cnodex);
+        }
+
+        /// <summary>
+        /// Under a culture with a decimal comma, the merged node records still read back as X, Y, Z
+        /// and domain: the datum's node (12.5, 12.5, 5) in domain "1" keeps its 7.0.
+        /// </summary>
+        [Fact]
+        public void GetOneSimWithCoor_ReadsTheNodesBackUnderADecimalCommaCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Run();
+
+                var node = SisValidation.GetOneSimWithCoor(0).Single(p => p.Xc == 12.5 && p.Yc == 12.5);
+                Assert.Equal(new object[] { 5.0, "1", 7.0 }, new object[] { node.Zc, node.Domain, node.OneSimGrade });
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }
