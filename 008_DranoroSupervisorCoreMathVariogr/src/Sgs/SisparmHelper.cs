@@ -326,7 +326,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 if (vr[P2] < Threshold[nccdf - 1])
                     P2++;
 
-                if (P1 < 0 || P1 == (nccdf - 1) || P2 < 0 || P2 == (nccdf - 1))
+                if (P1 < 0 || P1 >= (nvr - 1) || P2 < 0 || P2 >= (nvr - 1))
                 {
                     cdfval = GslibUtils.Powint(Threshold[nccdf - 1], zMax, ccdf[nccdf - 1], 1.0, zval, 1.0);
 
@@ -344,7 +344,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         P2 = GslibUtils.Locate(vr, vr.Length, 0, vr.Length - 1, Threshold[nccdf - 1]);
                         if (vr[P2] < Threshold[nccdf - 1]) P2 = P2 + 1;
-                        if (P2 < 0 || P2 == nvr - 1)
+                        if (P2 < 0 || P2 >= nvr - 1)
                         {
                             zval = GslibUtils.Powint(ccdf[nccdf - 1], 1.0, Threshold[nccdf - 1], zMax, cdfval, 1.0);
                         }

@@ -191,5 +191,23 @@ namespace ScientificComputing.Tests.Sgs
                 CultureInfo.CurrentCulture = culture;
             }
         }
+
+        /// <summary>
+        /// Upper tail from the table 1, 2, 3 (global CDF 0.2, 0.5, 0.8), whose values all lie below
+        /// the last threshold, 4 (CDF 0.6): either way the line from (4, 0.6) to (zMax 10, 1) is used.
+        /// </summary>
+        [Theory]
+        [InlineData(5, 0, 5, 0.666667)]
+        [InlineData(-1, 0.9, 8.5, 0.9)]
+        public void Beyond_TakesTheLineAboveATableThatEndsBelowTheLastThreshold(double zval, double cdfval, double z, double cdf)
+        {
+            var tail = new SisTailModelParms(SisLowTailType.Linear, 1, SisMiddleType.Linear, 1, SisUpTailType.Table, 1, new[] { 1.0, 2, 3 }, new[] { 0.2, 0.5, 0.8 }, 0, 10);
+            var parm = new SisparmHelper(new SisParams(new[] { 0.3, 0.6 }, new[] { 1.5, 4 }, tail, new SgsDatum[0]));
+
+            parm.Beyond(new[] { 0.3, 0.6 }, ref zval, ref cdfval);
+
+            Assert.Equal(z, zval, 5);
+            Assert.Equal(cdf, cdfval, 5);
+        }
     }
 }
