@@ -235,6 +235,7 @@ namespace ScientificComputing.Tests.CoreMath
             var weighted = BatchStats(new[] { 2.0, 4, 4, 4, 5, 5, 7, 9 }.Select(v => new Datum(v, 2)).ToList(), DatumType.Weighted);
             var repeated = BatchStats(Values(2, 2, 4, 4, 4, 4, 4, 4, 5, 5, 5, 5, 7, 7, 9, 9), DatumType.Unweighted);
             Assert.Equal(repeated.Skewness, weighted.Skewness, 9);
+            Assert.Equal(repeated.Kurtosis, weighted.Kurtosis, 9);
         }
     }
 }

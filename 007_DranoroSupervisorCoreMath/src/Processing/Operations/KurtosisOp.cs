@@ -118,9 +118,8 @@ namespace Dranoro.Supervisor.Core.Math.Processing.Operations
         protected override void DoProcess(double value, double weight)
         {
             double mean = CurrentResults.Get(DatumOpType.PopulationMean, Type);
-            // Squaring the weight puts weight^2 next to s^4, which matches how skewness pairs
-            // weight^1.5 with s^3.
-            _accumulation += System.Math.Pow(value - mean, 4) * System.Math.Pow(weight, 2);
+            // Each point's contribution is scaled by its weight.
+            _accumulation += System.Math.Pow(value - mean, 4) * weight;
         }
     }
 }
