@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Dranoro.Supervisor.Core.Math.Utils;
@@ -1006,9 +1007,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             for (int i = 0; i < NumPoint; i++)
             {
                 string[] comArr = brCoor.ReadString().Split(',');
-                Double.TryParse(comArr[0], out _x);
-                Double.TryParse(comArr[1], out _y);
-                Double.TryParse(comArr[2], out _z);
+                Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _x);
+                Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _y);
+                Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _z);
                 KJI[i] = reblock.IJKGslibBlock(_x, _y, _z);
             }
             brCoor.Close();
