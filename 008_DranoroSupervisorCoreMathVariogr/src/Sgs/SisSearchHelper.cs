@@ -103,6 +103,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
 
         private double[] dum = new double[1];
 
+        private Random _rand;
+
         private int MAXKR1;
 
         private int MAXKR2;
@@ -481,9 +483,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             // with at most noct per octant and random thinning by prob.
             ncnode = 0;
             int ix, iy, iz;
-            // Reseeded on every call with the same seed, so the acceptance pattern is the same on
-            // each call.
-            Random rand = new Random(this.seed);
+            // One Random, seeded once, is shared across calls so that the acceptance sequence
+            // continues from call to call.
+            Random rand = this._rand ?? (this._rand = new Random(this.seed));
             var octr = new int[8];
             var n = this._model.irockKJI.Length;
             icnode = null;
@@ -532,17 +534,17 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     if (_Ixyz[2] - igz > -1)
                     {
                         ix = 3;
-                        if (dx <= -1 && dy > -1)
+                        if (dx <= 0 && dy > 0)
                         {
                             ix = 0;
                         }
 
-                        if (dx > -1 && dy >= -1)
+                        if (dx > 0 && dy >= 0)
                         {
                             ix = 1;
                         }
 
-                        if (dx < -1 && dy <= -1)
+                        if (dx < 0 && dy <= 0)
                         {
                             ix = 2;
                         }
@@ -550,17 +552,17 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     else
                     {
                         ix = 7;
-                        if (dx <= -1 && dy > -1)
+                        if (dx <= 0 && dy > 0)
                         {
                             ix = 4;
                         }
 
-                        if (dx > -1 && dy >= -1)
+                        if (dx > 0 && dy >= 0)
                         {
                             ix = 5;
                         }
 
-                        if (dx < -1 && dy <= -1)
+                        if (dx < 0 && dy <= 0)
                         {
                             ix = 6;
                         }

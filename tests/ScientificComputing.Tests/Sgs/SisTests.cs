@@ -209,5 +209,24 @@ namespace ScientificComputing.Tests.Sgs
             Assert.Equal(z, zval, 5);
             Assert.Equal(cdf, cdfval, 5);
         }
+
+        /// <summary>
+        /// With one node per octant, the four simulated nodes beside node (5, 5) lie in four
+        /// different octants, so all four are found.
+        /// </summary>
+        [Fact]
+        public void Srchnd_PutsTheFourNodesBesideTheNodeInFourOctants()
+        {
+            var mp = SgsRun.Model(Dir);
+            var model = new SisModelHelper(mp);
+            var irock = SgsRun.SetGrid(model, mp, "1");
+            var search = new SisSearchHelper(new SisSearchParams(1, 16, 12, 1.0, 50, 50, 10, 0, 0, 0, 1, 0, 1, 0), model);
+            search.Ctable(model, new[] { KrigingTests.Spherical(40), KrigingTests.Spherical(40) });
+            var sim = irock.Select(ijk => new[] { 85.0, 104, 106, 125 }.Contains(ijk) ? 3.0 : -99).ToArray();
+
+            search.Srchnd(new[] { 5, 5, 0 }, sim, out _, out _, out _, out _, out _, out var ncnode);
+
+            Assert.Equal(4, ncnode);
+        }
     }
 }
