@@ -461,7 +461,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         int indkji = GslibUtils.Locate(_model.irockKJI, smlen, 0, smlen - 1, actloc);
 
                         // Nodes still at UNEST_CONST (-99) are not yet simulated and are skipped.
-                        if (sim[indkji] > UNEST_CONST)
+                        if (_model.irockKJI[indkji] == actloc && sim[indkji] > UNEST_CONST)
                         {
                             //  accept this node within search circle :  Should it be used?
 
