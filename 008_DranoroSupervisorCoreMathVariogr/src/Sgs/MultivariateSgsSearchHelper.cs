@@ -95,6 +95,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
 
         // Not changed
         private double[] dum = new double[1];
+        private Random _rand;
 
         #endregion
 
@@ -449,9 +450,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             // Search backwards through the octant search array
             ncnode = 0;
             int iix, jjy, kkz;
-            // Reseeding from the same seed each call repeats the same random acceptance sequence
-            // at every block.
-            Random rand = new Random(this.seed);
+            // One Random, seeded once, is shared across calls so that the acceptance sequence
+            // continues from block to block.
+            Random rand = this._rand ?? (this._rand = new Random(this.seed));
             int[] sumoct = new int[8];
             int irocksize = this._model.irockKJI.Length;
             icnode = null;
@@ -487,7 +488,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     // sim is indexed by.
                     int Ldim_find_offset = GslibUtils.Locate(_model.irockKJI, irocksize, 0, irocksize - 1, cnode);
                    
-                    if (sim[Ldim_find_offset] > UNEST_CONST)
+                    if (_model.irockKJI[Ldim_find_offset] == cnode && sim[Ldim_find_offset] > UNEST_CONST)
                     {
                         if (noct > 0)
                         {

@@ -257,5 +257,32 @@ namespace ScientificComputing.Tests.Sgs
 
             Assert.Equal(4, ncnode);
         }
+
+        /// <summary>
+        /// Around node (5, 5), IJK 105, only node 106 is simulated, and node 107 is left out of the
+        /// domain's node list: the search finds node 106 alone, at x 32.5; the SGS search helper and
+        /// its multivariate copy.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void Srchnd_SkipsANodeOutsideTheDomainsNodeList(bool multivariate)
+        {
+            var mp = SgsRun.Model(Dir);
+            dynamic model = multivariate ? (object)new MultivariateSgsModelHelper(mp) : new SgsModelHelper(mp);
+            double[] irock = SgsRun.SetGrid(model, mp, "1");
+            var kept = irock.Where(ijk => ijk != 107).ToArray();
+            model.irockKJI = kept;
+            dynamic search = multivariate ? (object)new MultivariateSgsSearchHelper(SgsRun.Search(0), model) : new SgsSearchHelper(SgsRun.Search(0), model);
+            search.Ctable(model, KrigingTests.Spherical(40));
+            var sim = kept.Select(ijk => ijk == 106 ? 3.0 : -99).ToArray();
+            int[] icnode;
+            double[] cnodex, cnodey, cnodez, cnodev;
+            int ncnode;
+
+            search.Srchnd(new[] { 5, 5, 0 }, sim, out icnode, out cnodex, out cnodey, out cnodez, out cnodev, out ncnode);
+
+            Assert.Equal(new[] { 32.5 }, cnodex);
+        }
     }
 }
