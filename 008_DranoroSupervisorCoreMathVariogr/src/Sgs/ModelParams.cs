@@ -221,7 +221,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 double temp_x = xMin % num_point_x;
                 double temp_y = yMin % num_point_y;
                 double temp_z = zMin % num_point_z;
-                if (temp_x > eps || temp_y > eps || temp_z > eps) throw new System.Exception("Error in input number of points");
+                if (System.Math.Min(temp_x, num_point_x - temp_x) > eps || System.Math.Min(temp_y, num_point_y - temp_y) > eps || System.Math.Min(temp_z, num_point_z - temp_z) > eps) throw new System.Exception("Error in input number of points");
             }
         }
 
