@@ -138,8 +138,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
             }
             for (int i = 0; i < bppmt.nvars; i++)
             {
-                // The existence check uses an upper-case F while the read below uses a lower-case
-                // f; they match only on a file system that ignores case.
+                // The existence check and the read below both use the name with a capital F.
                 filename = @"F" + Convert.ToString(i + 1) + "sim" + drawn[i];
                 filepath = Path.Combine(filefolder, filename);
                 if (!File.Exists(filepath))
@@ -150,7 +149,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
             double[,] factors = new double[bppmt.numInputRow, bppmt.nvars];
             for (int i = 0; i < bppmt.nvars; i++)
             {
-                filename = @"f" + Convert.ToString(i + 1) + "sim" + drawn[i];
+                filename = @"F" + Convert.ToString(i + 1) + "sim" + drawn[i];
                 filepath = Path.Combine(filefolder, filename);
                 using (BinaryReader br = new BinaryReader(File.Open(filepath, FileMode.Open)))
                 {
