@@ -1077,7 +1077,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
 
             for (var i = 0; i < nvars; i++)
             {
-                var fileN = Path.Combine(BasePath + tempsimfolder, "f" + (i + 1) + "sim" + simIdx[i]);
+                var fileN = Path.Combine(BasePath + tempsimfolder, "F" + (i + 1) + "sim" + simIdx[i]);
 
                 binreaders[i] = new BinaryReader(File.Open(fileN, FileMode.Open));
             }
