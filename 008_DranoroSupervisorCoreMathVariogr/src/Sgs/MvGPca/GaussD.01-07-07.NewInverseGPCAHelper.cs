@@ -192,7 +192,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
             double[,] simFactors = new double[simLength, nvars];
             for (int k = 0; k < nvars; k++)
             {
-                readern = new BinaryReader(File.Open(Path.Combine(sfileName1, "f" + (k + 1).ToString() + "sim" + isim.ToString()), FileMode.Open));
+                readern = new BinaryReader(File.Open(Path.Combine(sfileName1, "F" + (k + 1).ToString() + "sim" + isim.ToString()), FileMode.Open));
 
                 for (int i = 0; i < simLength; i++)
                 {
