@@ -81,7 +81,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
             for (int i = 0; i < nvar; i++)
             {
 
-                string name = Path.Combine(path1, "f" + (i + 1).ToString() + "sim" + isim.ToString());
+                string name = Path.Combine(path1, "F" + (i + 1).ToString() + "sim" + isim.ToString());
 
                 binreaders[i] = new BinaryReader(File.Open(name, FileMode.Open));
             }
@@ -248,7 +248,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
 
             for (int j = 0; j < nvar; j++)
             {
-                reader = new BinaryReader(File.Open(Path.Combine(sfileName, "f" + (j + 1).ToString() + "sim" + isim.ToString()), FileMode.Open));
+                reader = new BinaryReader(File.Open(Path.Combine(sfileName, "F" + (j + 1).ToString() + "sim" + isim.ToString()), FileMode.Open));
                 for (int i = 0; i < simLength; i++)
                 {
                     simCoordinates[i, j] = reader.ReadDouble();
