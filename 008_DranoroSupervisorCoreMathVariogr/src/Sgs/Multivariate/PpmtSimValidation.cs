@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Globalization;
 
 namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
 {
@@ -196,9 +197,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                     var arrFromTxt = binaryReader.ReadString().Split(',');
                     // Fields that fail to parse are left at zero; a record with fewer than three
                     // fields throws.
-                    double.TryParse(arrFromTxt[0], out X[i]);
-                    double.TryParse(arrFromTxt[1], out Y[i]);
-                    double.TryParse(arrFromTxt[2], out Z[i]);
+                    double.TryParse(arrFromTxt[0], NumberStyles.Float, CultureInfo.InvariantCulture, out X[i]);
+                    double.TryParse(arrFromTxt[1], NumberStyles.Float, CultureInfo.InvariantCulture, out Y[i]);
+                    double.TryParse(arrFromTxt[2], NumberStyles.Float, CultureInfo.InvariantCulture, out Z[i]);
                 }
 
                 binaryReader.Close();
