@@ -2,6 +2,7 @@ using Dranoro.Supervisor.Core.Math.Utils;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Linq;
 
 namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
@@ -271,9 +272,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 {
                     tmp = simReader.ReadLine().Split(',');
 
-                    Double.TryParse(tmp[fieldIndex], out datatmp[0]);
+                    Double.TryParse(tmp[fieldIndex], NumberStyles.Float, CultureInfo.InvariantCulture, out datatmp[0]);
                     // The last field of a reblock line is the block proportion.
-                    Double.TryParse(tmp[tmp.Length - 1], out prob);
+                    Double.TryParse(tmp[tmp.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out prob);
 
                     tmp = coorReader.ReadString().Split(',');
                     Double.TryParse(tmp[0], out x);
@@ -342,11 +343,11 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
 
                     for (int j = 0; j < numvar; j++)
                     {
-                        Double.TryParse(tmp[j], out datatmp[j]);
+                        Double.TryParse(tmp[j], NumberStyles.Float, CultureInfo.InvariantCulture, out datatmp[j]);
                     }
                     // The proportion is taken from field numvar, which is correct only when the
                     // line holds exactly numvar averages.
-                    Double.TryParse(tmp[numvar], out prob);
+                    Double.TryParse(tmp[numvar], NumberStyles.Float, CultureInfo.InvariantCulture, out prob);
 
                     tmp = coorReader.ReadString().Split(',');
                     Double.TryParse(tmp[0], out x);
@@ -440,8 +441,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 for (int i = 0; i < numBlock; i++)
                 {
                     tmp = simReader.ReadLine().Split(',');
-                    Double.TryParse(tmp[fieldIndex], out alldata[i, isim]);
-                    Double.TryParse(tmp[tmp.Length - 1], out alldata[i, Numsim]);
+                    Double.TryParse(tmp[fieldIndex], NumberStyles.Float, CultureInfo.InvariantCulture, out alldata[i, isim]);
+                    Double.TryParse(tmp[tmp.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out alldata[i, Numsim]);
                 }
 
                 // Close all streams
@@ -526,7 +527,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
 
                 for (int i = 0; i < numBlock; i++)
                 {
-                    Double.TryParse(simReader.ReadLine().Split(',')[assayIndex - 1], out temp);
+                    Double.TryParse(simReader.ReadLine().Split(',')[assayIndex - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out temp);
 
                     // A value equal to the cut-off counts as above it.
                     if (temp >= cutoff)
@@ -697,7 +698,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 {
                     // important : get the assays then store
                     double temp;
-                    Double.TryParse(simReader.ReadLine().Split(',')[assayIndex - 1], out temp);
+                    Double.TryParse(simReader.ReadLine().Split(',')[assayIndex - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out temp);
                     alldata[i, isim] = temp;
                 }
                 simReader.Close();
@@ -808,7 +809,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 {
                     // important : get the assays then store
                     double temp;
-                    Double.TryParse(simReader.ReadLine().Split(',')[assayIndex - 1], out temp);
+                    Double.TryParse(simReader.ReadLine().Split(',')[assayIndex - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out temp);
                     alldata[i, isim] = temp;
                 }
                 simReader.Close();
@@ -1000,7 +1001,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                     tmp = simBinaryReader.ReadString().Split(',');
                     for (int j = 0; j < Numvar; j++)
                     {
-                        Double.TryParse(tmp[j], out ret[i, j]);
+                        Double.TryParse(tmp[j], NumberStyles.Float, CultureInfo.InvariantCulture, out ret[i, j]);
                     }
                 }
 
@@ -1037,7 +1038,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                     for (int i = 0; i < Numpoint; i++)
                     {
                         string[] tmp = simBinaryReader.ReadString().Split(',');
-                        Double.TryParse(tmp[assayIndex - 1], out ret[i]);
+                        Double.TryParse(tmp[assayIndex - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out ret[i]);
                     }
                     simBinaryReader.Close();
                 }
@@ -1223,9 +1224,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 towrite = "";
                 for (int jj = 0; jj < Numvar; jj++)
                 {
-                    towrite = towrite + Convert.ToString(average[k, jj]) + ",";
+                    towrite = towrite + Convert.ToString(average[k, jj], CultureInfo.InvariantCulture) + ",";
                 }
-                viz_write.WriteLine(towrite + prob[k].ToString());
+                viz_write.WriteLine(towrite + prob[k].ToString(CultureInfo.InvariantCulture));
             }
             viz_write.Close();
         }
@@ -1825,7 +1826,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
 
                     for (int jj = 0; jj < Numvar; jj++)
                     {
-                        Double.TryParse(tmp[jj], out temp);
+                        Double.TryParse(tmp[jj], NumberStyles.Float, CultureInfo.InvariantCulture, out temp);
 
                         // A single missing value in any simulation marks the block's sums as -99
                         // for that variable. Later valid values are then added onto -99, so this
@@ -2074,13 +2075,13 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                     {
                         tmp = simReader.ReadLine().Split(',');
 
-                        Double.TryParse(tmp[assayIndex - 1], out temp);
+                        Double.TryParse(tmp[assayIndex - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out temp);
 
 
                         if (isim == 0)
                         {
                             // The proportion is read only from the first simulation's file.
-                            Double.TryParse(tmp[tmp.Length - 1], out relativeDensity[i]);
+                            Double.TryParse(tmp[tmp.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out relativeDensity[i]);
                         }
 
                         // Values at or below -98 mark the block as unestimated for this draw.
