@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate;
 
 namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
@@ -223,9 +224,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
             for (int i = 0; i < simLength; i++)
             {
                 string[] str = reader.ReadString().Split(',');
-                double.TryParse(str[0], out x);
-                double.TryParse(str[1],  out y);
-                double.TryParse(str[2],  out z);
+                double.TryParse(str[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                double.TryParse(str[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                double.TryParse(str[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
                 for (int j = 0; j < nvars1; j++)
                 {
                     value[j] = tempsimFactors[i, j];
@@ -286,9 +287,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
             for (int i = 0; i < simLength; i++)
             {
                 str = reader.ReadString().Split(',');
-                double.TryParse(str[0], out Xc[i]);
-                double.TryParse(str[1], out Yc[i]);
-                double.TryParse(str[2], out Zc[i]);
+                double.TryParse(str[0], NumberStyles.Float, CultureInfo.InvariantCulture, out Xc[i]);
+                double.TryParse(str[1], NumberStyles.Float, CultureInfo.InvariantCulture, out Yc[i]);
+                double.TryParse(str[2], NumberStyles.Float, CultureInfo.InvariantCulture, out Zc[i]);
             }
             reader.Close();
         }
