@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate;
 
 namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
@@ -226,11 +227,11 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
             for (int i = 0; i < simLength; i++)
             {
                 str = reader.ReadString().Split(',');
-                // A field that fails to parse leaves the coordinate at 0. Parsing uses the current
-                // culture.
-                double.TryParse(str[0], out X[i]);
-                double.TryParse(str[1], out Y[i]);
-                double.TryParse(str[2], out Z[i]);
+                // A field that fails to parse leaves the coordinate at 0. Parsing uses the invariant
+                // culture, which the coordinates are written in.
+                double.TryParse(str[0], NumberStyles.Float, CultureInfo.InvariantCulture, out X[i]);
+                double.TryParse(str[1], NumberStyles.Float, CultureInfo.InvariantCulture, out Y[i]);
+                double.TryParse(str[2], NumberStyles.Float, CultureInfo.InvariantCulture, out Z[i]);
             }
             reader.Close();
         }
@@ -274,7 +275,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
                 q = reader.ReadString().Split(',');
                 for (int j = 0; j < nvar; j++)
                 {
-                    double.TryParse(q[j], out simCoordinates[i, j]);
+                    double.TryParse(q[j], NumberStyles.Float, CultureInfo.InvariantCulture, out simCoordinates[i, j]);
                 }
             }
             reader.Close();
