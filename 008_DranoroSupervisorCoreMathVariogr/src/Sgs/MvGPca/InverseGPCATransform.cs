@@ -1,6 +1,7 @@
 namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
 {
     using System;
+    using System.Globalization;
     using System.IO;
 
     using Supervisor.Core.Math.MultipleLinearRegression;
@@ -500,9 +501,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
                         for (var k = 0; k < nvars; k++)
                         {
                             // An unparsable field leaves 0. Values are formatted and parsed with
-                            // the current culture while the field separator is a comma, so that
-                            // culture's decimal separator must not be a comma.
-                            double.TryParse(buffer1[k], out temp[0, k]);
+                            // the invariant culture, whose decimal point cannot be taken for the
+                            // comma that separates the fields.
+                            double.TryParse(buffer1[k], NumberStyles.Float, CultureInfo.InvariantCulture, out temp[0, k]);
                         }
 
                         // Within one iteration, the rotation is undone first (row vector times the
@@ -519,11 +520,11 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
 
                             if (k < nvars - 1)
                             {
-                                istr += temp[0, k] + ",";
+                                istr += temp[0, k].ToString(CultureInfo.InvariantCulture) + ",";
                             }
                             else
                             {
-                                istr += temp[0, k];
+                                istr += temp[0, k].ToString(CultureInfo.InvariantCulture);
                             }
                         }
                     }
@@ -616,10 +617,10 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
                 {
                     // Columns follow factor order 1..nvars, which is the order the inverse matrix
                     // expects.
-                    temp += binreaders[k].ReadDouble() + ",";
+                    temp += binreaders[k].ReadDouble().ToString(CultureInfo.InvariantCulture) + ",";
                 }
 
-                temp += binreaders[nvars - 1].ReadDouble();
+                temp += binreaders[nvars - 1].ReadDouble().ToString(CultureInfo.InvariantCulture);
                 tempwriter.Write(temp);
             }
 
@@ -704,7 +705,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
 
                     for (var k = 0; k < nvars; k++)
                     {
-                        double.TryParse(buffer1[k], out temp[0, k]);
+                        double.TryParse(buffer1[k], NumberStyles.Float, CultureInfo.InvariantCulture, out temp[0, k]);
                     }
 
                     temp = MatrixOperations.MatMult(temp, invM);
@@ -719,11 +720,11 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
 
                         if (k < nvars - 1)
                         {
-                            istr += temp[0, k] + ",";
+                            istr += temp[0, k].ToString(CultureInfo.InvariantCulture) + ",";
                         }
                         else
                         {
-                            istr += temp[0, k];
+                            istr += temp[0, k].ToString(CultureInfo.InvariantCulture);
                         }
                     }
 
@@ -1016,7 +1017,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
                     istr0 = string.Empty;
                     for (k = 0; k < nvars; k++)
                     {
-                        double.TryParse(buffer1[k], out temp[0, k]);
+                        double.TryParse(buffer1[k], NumberStyles.Float, CultureInfo.InvariantCulture, out temp[0, k]);
                     }
 
                     temp = MatrixOperations.MatrixProduct(temp, invM);
@@ -1028,11 +1029,11 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
 
                         if (k < nvars - 1)
                         {
-                            istr0 += temp[0, k] + ",";
+                            istr0 += temp[0, k].ToString(CultureInfo.InvariantCulture) + ",";
                         }
                         else
                         {
-                            istr0 += temp[0, k];
+                            istr0 += temp[0, k].ToString(CultureInfo.InvariantCulture);
                         }
                       }
                 }
@@ -1088,10 +1089,10 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.MvGPca
                 var temp = "";
                 for (var k = 0; k < nvars - 1; k++)
                 {
-                    temp += binreaders[k].ReadDouble() + ",";
+                    temp += binreaders[k].ReadDouble().ToString(CultureInfo.InvariantCulture) + ",";
                 }
 
-                temp += binreaders[nvars - 1].ReadDouble();
+                temp += binreaders[nvars - 1].ReadDouble().ToString(CultureInfo.InvariantCulture);
                 tempwriter.Write(temp);
               }
 
