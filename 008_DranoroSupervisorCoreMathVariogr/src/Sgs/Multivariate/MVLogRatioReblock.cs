@@ -130,9 +130,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                     // Each binary record is "X,Y,Z,domain", written by CalBlockXcYcZco in the same
                     // block order as the rows of the simulation file.
                     tok = sw.ReadString().Split(',');
-                    double.TryParse(tok[0], out Xl);
-                    double.TryParse(tok[1], out Yl);
-                    double.TryParse(tok[2], out Zl);
+                    double.TryParse(tok[0], NumberStyles.Float, CultureInfo.InvariantCulture, out Xl);
+                    double.TryParse(tok[1], NumberStyles.Float, CultureInfo.InvariantCulture, out Yl);
+                    double.TryParse(tok[2], NumberStyles.Float, CultureInfo.InvariantCulture, out Zl);
                     // fac is one array reused for every block, so every result refers to the same
                     // array.
                     lst.Add(new ReblockResult(Xl, Yl, Zl, tok[3].Trim(), fac, mvprob));
@@ -179,9 +179,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                     }
                     double.TryParse(tok[assayindex], NumberStyles.Float, CultureInfo.InvariantCulture, out mvprob);
                     tok = sw.ReadString().Split(',');
-                    double.TryParse(tok[0], out Xl);
-                    double.TryParse(tok[1], out Yl);
-                    double.TryParse(tok[2], out Zl);
+                    double.TryParse(tok[0], NumberStyles.Float, CultureInfo.InvariantCulture, out Xl);
+                    double.TryParse(tok[1], NumberStyles.Float, CultureInfo.InvariantCulture, out Yl);
+                    double.TryParse(tok[2], NumberStyles.Float, CultureInfo.InvariantCulture, out Zl);
                     // facs is allocated once and reused, so every result shares the same array,
                     // which ends up holding the last block's values.
                     lst.Add(new ReblockResult(Xl, Yl, Zl, tok[3].Trim(), facs, mvprob));
@@ -289,7 +289,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 reblock.XcYcZcBlock(u, m, n, out X, out Y, out Z);
                 // Coordinates are stored as one length-prefixed string per block so they can be
                 // read back with BinaryReader.ReadString.
-                swOutD.Write(X.ToString() + "," + Y.ToString() + "," + Z.ToString() + "," + Domaino[i]);
+                swOutD.Write(X.ToString(CultureInfo.InvariantCulture) + "," + Y.ToString(CultureInfo.InvariantCulture) + "," + Z.ToString(CultureInfo.InvariantCulture) + "," + Domaino[i]);
                 swIJKD.Write(KJIo[i]);
             }
             swOutD.Close();
