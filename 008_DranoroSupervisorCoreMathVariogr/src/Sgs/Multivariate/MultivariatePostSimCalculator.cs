@@ -277,9 +277,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                     Double.TryParse(tmp[tmp.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out prob);
 
                     tmp = coorReader.ReadString().Split(',');
-                    Double.TryParse(tmp[0], out x);
-                    Double.TryParse(tmp[1], out y);
-                    Double.TryParse(tmp[2], out z);
+                    Double.TryParse(tmp[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                    Double.TryParse(tmp[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                    Double.TryParse(tmp[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
 
                     reblock_result.Add(new ReblockResult(x, y, z, tmp[3].Trim(), datatmp, prob));
                 }
@@ -350,9 +350,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                     Double.TryParse(tmp[numvar], NumberStyles.Float, CultureInfo.InvariantCulture, out prob);
 
                     tmp = coorReader.ReadString().Split(',');
-                    Double.TryParse(tmp[0], out x);
-                    Double.TryParse(tmp[1], out y);
-                    Double.TryParse(tmp[2], out z);
+                    Double.TryParse(tmp[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                    Double.TryParse(tmp[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                    Double.TryParse(tmp[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
 
                     reblock_result.Add(new ReblockResult(x, y, z, tmp[3].Trim(), datatmp, prob));
                 }
@@ -455,9 +455,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 for (int i = 0; i < numBlock; i++)
                 {
                     tmp = coorReader.ReadString().Split(',');
-                    Double.TryParse(tmp[0], out x);
-                    Double.TryParse(tmp[1], out y);
-                    Double.TryParse(tmp[2], out z);
+                    Double.TryParse(tmp[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                    Double.TryParse(tmp[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                    Double.TryParse(tmp[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
 
                     for (int isim = 0; isim < Numsim; isim++)
                     {
@@ -555,9 +555,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
             for (int i = 0; i < numBlock; i++)
             {
                 tmp = coorReader.ReadString().Split(',');
-                Double.TryParse(tmp[0], out x);
-                Double.TryParse(tmp[1], out y);
-                Double.TryParse(tmp[2], out z);
+                Double.TryParse(tmp[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                Double.TryParse(tmp[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                Double.TryParse(tmp[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
 
                 // If no draw reached the cut-off, the mean above is set to -99 rather than divided
                 // by zero.
@@ -719,9 +719,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
             for (int i = 0; i < numBlock; i++)
             {
                 tmp = coorReader.ReadString().Split(',');
-                Double.TryParse(tmp[0], out x);
-                Double.TryParse(tmp[1], out y);
-                Double.TryParse(tmp[2], out z);
+                Double.TryParse(tmp[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                Double.TryParse(tmp[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                Double.TryParse(tmp[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
 
                 for (int isim = 0; isim < numsim; isim++)
                 {
@@ -866,9 +866,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
             for (int i = 0; i < numBlock; i++)
             {
                 tmp = coorReader.ReadString().Split(',');
-                Double.TryParse(tmp[0], out x);
-                Double.TryParse(tmp[1], out y);
-                Double.TryParse(tmp[2], out z);
+                Double.TryParse(tmp[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                Double.TryParse(tmp[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                Double.TryParse(tmp[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
 
                 for (int isim = 0; isim < numsim; isim++)
                 {
@@ -1307,8 +1307,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
 
                 reblock.XcYcZcBlock(ixx, iyy, izz, out xlocblock, out ylocblock, out zlocblock);
 
-                wblockcoordinates.Write(Convert.ToString(xlocblock) + "," + Convert.ToString(ylocblock) + "," +
-                    Convert.ToString(zlocblock) + "," + Domaino[block]);
+                wblockcoordinates.Write(Convert.ToString(xlocblock, CultureInfo.InvariantCulture) + "," + Convert.ToString(ylocblock, CultureInfo.InvariantCulture) + "," +
+                    Convert.ToString(zlocblock, CultureInfo.InvariantCulture) + "," + Domaino[block]);
                 wblockijk.Write(KJIo[block]);
             }
 
