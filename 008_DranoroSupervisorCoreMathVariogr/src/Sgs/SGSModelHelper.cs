@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Dranoro.Supervisor.Core.Math.Variography.Kna;
@@ -171,8 +172,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
 
         public void BinaryStoreXYZ(double[] xc, double[] yc, double[] zc, string domain)
         {
-            // xc drives the count; yc and zc must be at least as long. Values use current-culture
-            // ToString, so the text format follows the machine's number format.
+            // xc drives the count; yc and zc must be at least as long. Values are written in the
+            // invariant culture, so a decimal comma never splits a record's fields.
             int intnum = xc.Length;
             string path = string.IsNullOrEmpty(BasePath) ? SgsStorageFoder.BasePath + SgsStorageFoder.CoordinatesFolderPath : BasePath + SgsStorageFoder.CoordinatesFolderPath;
             if (!Directory.Exists(path)) Directory.CreateDirectory(path);
@@ -184,7 +185,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             {
                 for (int i = 0; i < intnum; i++)
                 {
-                    cordiBinWriter.Write(xc[i].ToString() + "," + yc[i].ToString() + "," + zc[i].ToString());
+                    cordiBinWriter.Write(xc[i].ToString(CultureInfo.InvariantCulture) + "," + yc[i].ToString(CultureInfo.InvariantCulture) + "," + zc[i].ToString(CultureInfo.InvariantCulture));
                 }
                 cordiBinWriter.Close();
             }
@@ -205,7 +206,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     // Each stored index is a double truncated to int before being decoded into a
                     // cell centre.
                     CellCentre((int)ijk[i], out xc, out yc, out zc);
-                    cordiBinWriter.Write(xc.ToString() + "," + yc.ToString() + "," + zc.ToString());
+                    cordiBinWriter.Write(xc.ToString(CultureInfo.InvariantCulture) + "," + yc.ToString(CultureInfo.InvariantCulture) + "," + zc.ToString(CultureInfo.InvariantCulture));
                 }
                 cordiBinWriter.Close();
             }
