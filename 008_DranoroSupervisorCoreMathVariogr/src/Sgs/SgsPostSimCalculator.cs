@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Dranoro.Supervisor.Core.Data;
 using Dranoro.Supervisor.Core.Math.Utils;
@@ -1654,9 +1655,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 for (int i = 0; i < NumPoint; i++)
                 {
                     coor = file.ReadString().Split(',');
-                    double.TryParse(coor[0], out x);
-                    double.TryParse(coor[1], out y);
-                    double.TryParse(coor[2], out z);
+                    double.TryParse(coor[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                    double.TryParse(coor[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                    double.TryParse(coor[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
 
                     // Maps each point to the IJK of the block that contains it, in point-file
                     // order.

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
@@ -231,9 +232,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     double xc, yc, zc;
                     // TryParse leaves 0 when a field does not parse. Index 3 is the domain name
                     // written by the coordinate step.
-                    double.TryParse(getstrings[0], out xc);
-                    double.TryParse(getstrings[1], out yc);
-                    double.TryParse(getstrings[2], out zc);
+                    double.TryParse(getstrings[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xc);
+                    double.TryParse(getstrings[1], NumberStyles.Float, CultureInfo.InvariantCulture, out yc);
+                    double.TryParse(getstrings[2], NumberStyles.Float, CultureInfo.InvariantCulture, out zc);
                     double[] simvalues = new double[Numsim];
                     for (int isim = 0; isim < Numsim; isim++)
                     {
@@ -267,9 +268,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         string[] getstrings = XYZreader.ReadString().Split(',');
                         double xc, yc, zc;
-                        double.TryParse(getstrings[0], out xc);
-                        double.TryParse(getstrings[1], out yc);
-                        double.TryParse(getstrings[2], out zc);
+                        double.TryParse(getstrings[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xc);
+                        double.TryParse(getstrings[1], NumberStyles.Float, CultureInfo.InvariantCulture, out yc);
+                        double.TryParse(getstrings[2], NumberStyles.Float, CultureInfo.InvariantCulture, out zc);
 
                         ve.Add(new PostSimResult(xc, yc, zc, getstrings[3], simvalues[i]));
                     }
@@ -422,7 +423,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     model.XcYcZcPoint(ix, iy, iz, out xc, out yc, out zc);
                     KJI[i] = getpointposition;
                     Domain[i] = getstring[1].Trim();
-                    binfiler.Write( xc.ToString() + "," + yc.ToString() + "," + zc.ToString()+"," + getstring[1].Trim());//Output XC,YC,ZC and domain name
+                    binfiler.Write( xc.ToString(CultureInfo.InvariantCulture) + "," + yc.ToString(CultureInfo.InvariantCulture) + "," + zc.ToString(CultureInfo.InvariantCulture)+"," + getstring[1].Trim());//Output XC,YC,ZC and domain name
                 }
                 readBin.Close();
             }
