@@ -841,9 +841,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     while (rBinary.BaseStream.Position != rBinary.BaseStream.Length)
                     {
                         coor = rAscii.ReadString().Split(',');
-                        double.TryParse(coor[0], out x);
-                        double.TryParse(coor[1], out y);
-                        double.TryParse(coor[2], out z);
+                        double.TryParse(coor[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                        double.TryParse(coor[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                        double.TryParse(coor[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
                         result.Add(new ConditionalVarianceResult(x, y, z, coor[3].Trim(), rBinary.ReadDouble()));
                     }
                     rBinary.Close();
@@ -881,9 +881,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     while (rBinary.BaseStream.Position != rBinary.BaseStream.Length)
                     {
                         coor = rAscii.ReadString().Split(',');
-                        double.TryParse(coor[0], out x);
-                        double.TryParse(coor[1], out y);
-                        double.TryParse(coor[2], out z);
+                        double.TryParse(coor[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                        double.TryParse(coor[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                        double.TryParse(coor[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
                         result.Add(new EtypeResult(x, y, z, coor[3].Trim(), rBinary.ReadDouble()));
                     }
                     rBinary.Close();
@@ -925,9 +925,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                                 while (rBinary.BaseStream.Position != rBinary.BaseStream.Length)
                                 {
                                     coor = rAscii.ReadString().Split(',');
-                                    double.TryParse(coor[0], out x);
-                                    double.TryParse(coor[1], out y);
-                                    double.TryParse(coor[2], out z);
+                                    double.TryParse(coor[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                                    double.TryParse(coor[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                                    double.TryParse(coor[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
                                     writer.WriteLine(x.ToString() + "," + y.ToString() + "," + z.ToString() + "," + coor[3].Trim() + "," + rBinary.ReadDouble().ToString());
                                 }
                             }
@@ -968,9 +968,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                             double.TryParse(coor[2], out d3);
 
                             coor = rAscii.ReadString().Split(',');
-                            double.TryParse(coor[0], out x);
-                            double.TryParse(coor[1], out y);
-                            double.TryParse(coor[2], out z);
+                            double.TryParse(coor[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                            double.TryParse(coor[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                            double.TryParse(coor[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
 
                             list.Add(new ReblockResult(x, y, z, coor[3].Trim(), d1, d2, d3));
                         }
@@ -1191,9 +1191,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             for (int i = 0; i < NumBlock; i++)
             {
                 coorString = binaryReader.ReadString().Split(',');
-                double.TryParse(coorString[0], out xc);
-                double.TryParse(coorString[1], out yc);
-                double.TryParse(coorString[2], out zc);
+                double.TryParse(coorString[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xc);
+                double.TryParse(coorString[1], NumberStyles.Float, CultureInfo.InvariantCulture, out yc);
+                double.TryParse(coorString[2], NumberStyles.Float, CultureInfo.InvariantCulture, out zc);
 
                 // No realisation above cutoff gives a mean above of -99.
                 if (Numsimabovecutoff[i] < 1.0) { sumabove[i] = -99.0; }
@@ -1321,9 +1321,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             for (int n = 0; n < NumBlock; n++)
             {
                 coorString = binaryReader.ReadString().Split(',');
-                double.TryParse(coorString[0], out xc);
-                double.TryParse(coorString[1], out yc);
-                double.TryParse(coorString[2], out zc);
+                double.TryParse(coorString[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xc);
+                double.TryParse(coorString[1], NumberStyles.Float, CultureInfo.InvariantCulture, out yc);
+                double.TryParse(coorString[2], NumberStyles.Float, CultureInfo.InvariantCulture, out zc);
 
                 for (int i = 0; i < nsim; i++)
                 { yz[i] = simulatedz[n, i]; }
@@ -1427,9 +1427,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             for (int n = 0; n < NumBlock; n++)
             {
                 coorString = binaryReader.ReadString().Split(',');
-                double.TryParse(coorString[0], out xc);
-                double.TryParse(coorString[1], out yc);
-                double.TryParse(coorString[2], out zc);
+                double.TryParse(coorString[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xc);
+                double.TryParse(coorString[1], NumberStyles.Float, CultureInfo.InvariantCulture, out yc);
+                double.TryParse(coorString[2], NumberStyles.Float, CultureInfo.InvariantCulture, out zc);
 
                 for (int i = 0; i < Numsim; i++)
                 { yz[i] = simulatedvar[n, i]; }
@@ -1691,7 +1691,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
 
                 // One length-prefixed string per block, "x,y,z,domain". All readers split it on
                 // commas and take index 3 as the domain.
-                writer_coor.Write(x.ToString() + "," + y.ToString() + "," + z.ToString() + "," + Domaino[i]);
+                writer_coor.Write(x.ToString(CultureInfo.InvariantCulture) + "," + y.ToString(CultureInfo.InvariantCulture) + "," + z.ToString(CultureInfo.InvariantCulture) + "," + Domaino[i]);
                 writer_ijk.Write(KJIo[i]);
             }
             writer_coor.Close();
