@@ -421,9 +421,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         for (int n = 0; n < NumBlock; n++)
                         {
                             coorString = binaryReader.ReadString().Split(',');
-                            double.TryParse(coorString[0], out xc);
+                            double.TryParse(coorString[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xc);
                             // Fill, the third field, is read from the first realisation only.
-                            if (isim == 0) { double.TryParse(coorString[2], out relativeDensity[n]); }
+                            if (isim == 0) { double.TryParse(coorString[2], NumberStyles.Float, CultureInfo.InvariantCulture, out relativeDensity[n]); }
                             // -98 separates the -99 unestimated marker from real grades.
                             if (xc > -98)
                             {
@@ -963,9 +963,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         while (reader.BaseStream.Position != reader.BaseStream.Length)
                         {
                             coor = reader.ReadString().Split(',');
-                            double.TryParse(coor[0], out d1);
-                            double.TryParse(coor[1], out d2);
-                            double.TryParse(coor[2], out d3);
+                            double.TryParse(coor[0], NumberStyles.Float, CultureInfo.InvariantCulture, out d1);
+                            double.TryParse(coor[1], NumberStyles.Float, CultureInfo.InvariantCulture, out d2);
+                            double.TryParse(coor[2], NumberStyles.Float, CultureInfo.InvariantCulture, out d3);
 
                             coor = rAscii.ReadString().Split(',');
                             double.TryParse(coor[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
@@ -1041,10 +1041,10 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 {
                     coor = reader[isim].ReadString().Split(',');
                     // Fill is taken from the last realisation.
-                    if (isim == Numsim - 1) { double.TryParse(coor[2], out xc[2 * Numsim]); }
-                    double.TryParse(coor[0], out xc[2 * isim]);
+                    if (isim == Numsim - 1) { double.TryParse(coor[2], NumberStyles.Float, CultureInfo.InvariantCulture, out xc[2 * Numsim]); }
+                    double.TryParse(coor[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xc[2 * isim]);
                     resultmean = resultmean + xc[2 * isim];
-                    double.TryParse(coor[1], out xc[2 * isim + 1]);
+                    double.TryParse(coor[1], NumberStyles.Float, CultureInfo.InvariantCulture, out xc[2 * isim + 1]);
                 }
 
                 // The block coordinate record is copied as-is, giving the XC, YC, ZC and Domain
@@ -1168,7 +1168,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         for (int n = 0; n < NumBlock; n++)
                         {
                             // Only the block value (field 0) is used for the cutoff statistics.
-                            double.TryParse(reader.ReadString().Split(',')[0], out xs);
+                            double.TryParse(reader.ReadString().Split(',')[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xs);
                             if (xs >= cutoff)
                             {
                                 Numsimabovecutoff[n] = Numsimabovecutoff[n] + 1.0;
@@ -1305,7 +1305,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         for (int n = 0; n < NumBlock; n++)
                         {
-                            double.TryParse(reader.ReadString().Split(',')[0], out xs);
+                            double.TryParse(reader.ReadString().Split(',')[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xs);
                             simulatedz[n, isim] = xs;
                         }
                     }
@@ -1379,7 +1379,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         for (int n = 0; n < NumBlock; n++)
                         {
-                            double.TryParse(reader.ReadString().Split(',')[0], out xs);
+                            double.TryParse(reader.ReadString().Split(',')[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xs);
                             simulatedvar[n, isim] = xs;
                         }
                     }
@@ -1600,9 +1600,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 {
                     // Each block becomes one length-prefixed string, "average,variance,fill".
                     // Readers take index 0 for the value and index 2 for the fill. The numbers are
-                    // written with the current culture's ToString and read back with TryParse in
+                    // written with the invariant culture's ToString and read back with TryParse in
                     // the same culture.
-                    writer.Write(average[i].ToString() + "," + variance[i].ToString() + "," + prob[i].ToString());
+                    writer.Write(average[i].ToString(CultureInfo.InvariantCulture) + "," + variance[i].ToString(CultureInfo.InvariantCulture) + "," + prob[i].ToString(CultureInfo.InvariantCulture));
                 }
                 writer.Close();
             }
@@ -2249,7 +2249,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         for (int n = 0; n < NumBlock; n++)
                         {
-                            double.TryParse(binaryReader.ReadString().Split(',')[0], out ax);
+                            double.TryParse(binaryReader.ReadString().Split(',')[0], NumberStyles.Float, CultureInfo.InvariantCulture, out ax);
                             if (ax > unest) { simulatedz[n] = simulatedz[n] + ax; simulatedz2[n] = simulatedz2[n] + ax * ax; }
                             else { simulatedz[n] = -99; simulatedz2[n] = -99; }
                         }
@@ -2300,7 +2300,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         for (int n = 0; n < NumBlock; n++)
                         {
-                            double.TryParse(reader.ReadString().Split(',')[0], out ax);
+                            double.TryParse(reader.ReadString().Split(',')[0], NumberStyles.Float, CultureInfo.InvariantCulture, out ax);
                             // The block etype accumulates the sum of realisation values.
                             if (ax > unest) { simulated[n] = simulated[n] + ax; } else { simulated[n] = -99.0; }
                         }

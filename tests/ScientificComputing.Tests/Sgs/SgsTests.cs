@@ -284,5 +284,29 @@ namespace ScientificComputing.Tests.Sgs
 
             Assert.Equal(new[] { 32.5 }, cnodex);
         }
+
+        /// <summary>
+        /// Under a culture with a decimal comma, the node records, the block centres and the block
+        /// records still read back as numbers: the datum's node (12.5, 12.5, 5) in domain "1" keeps
+        /// its 7.0, and the first 5 x 10 x 10 block, centred on (2.5, 5, 5), averages its two nodes.
+        /// </summary>
+        [Fact]
+        public void PreCalculation_ReadsThePointsAndBlocksBackUnderADecimalCommaCulture()
+        {
+            var rb = new SimReblockParams(new Size3<double>(5, 10, 10));
+
+            PpmtTests.InDecimalCommaCulture(() =>
+            {
+                SgsPostSimCalculator.PreCalculation(SgsRun.Run(Dir), rb);
+                var points = SgsValidation.GetOneSimWithCoor(0).ToList();
+                var node = points.Single(p => p.Xc == 12.5 && p.Yc == 12.5);
+                var block = SgsPostSimCalculator.GetOneReblockSim(0, rb).First();
+
+                Assert.Equal(new object[] { 5.0, "1", 7.0 }, new object[] { node.Zc, node.Domain, node.OneSimGrade });
+                Assert.Equal(new[] { 2.5, 5, 5 }, new[] { block.Xco, block.Yco, block.Zco });
+                Assert.Equal(points.Where(p => p.Xc < 5 && p.Yc < 10).Average(p => p.OneSimGrade), block.Ave, 6);
+                return 0;
+            });
+        }
     }
 }
