@@ -173,9 +173,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     while (bArib.BaseStream.Position != bArib.BaseStream.Length)
                     {
                         comArr = brCoor.ReadString().Split(',');
-                        Double.TryParse(comArr[0], out _x);
-                        Double.TryParse(comArr[1], out _y);
-                        Double.TryParse(comArr[2], out _z);
+                        Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _x);
+                        Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _y);
+                        Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _z);
                         cond.Add(new ConditionalVarianceResult(_x, _y, _z, comArr[3].Trim(), bArib.ReadDouble()));
                     }
                     bArib.Close();
@@ -211,9 +211,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     while (bArib.BaseStream.Position != bArib.BaseStream.Length)
                     {
                         comArr = brCoor.ReadString().Split(',');
-                        Double.TryParse(comArr[0], out _x);
-                        Double.TryParse(comArr[1], out _y);
-                        Double.TryParse(comArr[2], out _z);
+                        Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _x);
+                        Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _y);
+                        Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _z);
                         perc.Add(new EtypeResult(_x, _y, _z, comArr[3].Trim(), bArib.ReadDouble()));
                     }
                     bArib.Close();
@@ -253,9 +253,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                                 while (bArib.BaseStream.Position != bArib.BaseStream.Length)
                                 {
                                     comArr = brCoor.ReadString().Split(',');
-                                    Double.TryParse(comArr[0], out _x);
-                                    Double.TryParse(comArr[1], out _y);
-                                    Double.TryParse(comArr[2], out _z);
+                                    Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _x);
+                                    Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _y);
+                                    Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _z);
                                     // This writes one CSV row per block under the header written
                                     // above.
                                     swOutput.WriteLine(_x.ToString() + "," + _y.ToString() + "," + _z.ToString() + "," + comArr[3].Trim() + "," + bArib.ReadDouble().ToString());
@@ -306,9 +306,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                             Double.TryParse(comArr[1], out _y);
                             Double.TryParse(comArr[2], out _z);
                             comArr = brRblock.ReadString().Split(',');
-                            Double.TryParse(comArr[0], out meanSim);
-                            Double.TryParse(comArr[1], out varSim);
-                            Double.TryParse(comArr[2], out probSim);
+                            Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out meanSim);
+                            Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out varSim);
+                            Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out probSim);
                             reblockSim.Add(new ReblockResult(meanSim, varSim, probSim, comArr[3].Trim(), _x, _y, _z));
                         }
                         brCoor.Close();
@@ -546,9 +546,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             for (int i = 0; i < numblock; i++)
             {
                 comArr = brCoor.ReadString().Split(',');
-                Double.TryParse(comArr[0], out x);
-                Double.TryParse(comArr[1], out y);
-                Double.TryParse(comArr[2], out z);
+                Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x);
+                Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out y);
+                Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out z);
 
                 // With no realization at or above cut-off, meanAbove is -99. With none below,
                 // meanBelow is -99.
@@ -678,9 +678,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             for (int i = 0; i < numblock; i++)
             {
                 comArr = brCoor.ReadString().Split(',');
-                Double.TryParse(comArr[0], out x);
-                Double.TryParse(comArr[1], out y);
-                Double.TryParse(comArr[2], out z);
+                Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x);
+                Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out y);
+                Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out z);
                 for (int j = 0; j < nreals; j++)
                 {
                     tmpArr[j] = sim[i, j];
@@ -787,9 +787,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             for (int i = 0; i < numblock; i++)
             {
                 string[] comArr = brCoor.ReadString().Split(',');
-                Double.TryParse(comArr[0], out x);
-                Double.TryParse(comArr[1], out y);
-                Double.TryParse(comArr[2], out z);
+                Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x);
+                Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out y);
+                Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out z);
 
                 for (int j = 0; j < nreals; j++)
                 {
@@ -1030,7 +1030,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 reblock.XcYcZcBlock(_ix, _iy, _iz, out _x, out _y, out _z);
                 // These records are written as length-prefixed strings. Domain sits in field 3,
                 // which readers take with Split(',')[3].
-                bw.Write(_x + "," + _y + "," + _z + "," + Domaino[i]);
+                bw.Write(_x.ToString(CultureInfo.InvariantCulture) + "," + _y.ToString(CultureInfo.InvariantCulture) + "," + _z.ToString(CultureInfo.InvariantCulture) + "," + Domaino[i]);
                 // The raw block index is stored as Int32, one per block in the same order as the
                 // coordinates.
                 bwIJK.Write(KJIo[i]);
