@@ -302,9 +302,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         while (brCoor.BaseStream.Position != brCoor.BaseStream.Length)
                         {
                             comArr = brCoor.ReadString().Split(',');
-                            Double.TryParse(comArr[0], out _x);
-                            Double.TryParse(comArr[1], out _y);
-                            Double.TryParse(comArr[2], out _z);
+                            Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _x);
+                            Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _y);
+                            Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _z);
                             comArr = brRblock.ReadString().Split(',');
                             Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out meanSim);
                             Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out varSim);
@@ -403,11 +403,11 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     // the final column.
                     if (k == Numsim - 1)
                     {
-                        Double.TryParse(comArr[2], out temArr[2 * Numsim]);
+                        Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temArr[2 * Numsim]);
                     }
-                    Double.TryParse(comArr[0], out temArr[2 * k]);
+                    Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temArr[2 * k]);
                     meanETYPE = meanETYPE + temArr[2 * k];
-                    Double.TryParse(comArr[1], out temArr[2 * k + 1]);
+                    Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temArr[2 * k + 1]);
                 }
                 // The coordinate record already holds "x,y,z,domain", so it is written as is.
                 sw.Write(brCoor.ReadString());
@@ -519,7 +519,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         {
                             // Only the first comma field, the block mean, is used. Blocks are
                             // matched across realizations by record position.
-                            Double.TryParse(brPsim.ReadString().Split(',')[0], out tmp);
+                            Double.TryParse(brPsim.ReadString().Split(',')[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tmp);
                             if (tmp >= cutoff)
                             {
                                 prob[k] += 1;
@@ -657,7 +657,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         for (int j = 0; j < numblock; j++)
                         {
-                            Double.TryParse(brReblock.ReadString().Split(',')[0], out tmp);
+                            Double.TryParse(brReblock.ReadString().Split(',')[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tmp);
                             sim[j, i] = tmp;
                         }
                     }
@@ -738,7 +738,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         for (int j = 0; j < numblock; j++)
                         {
-                            Double.TryParse(brReblock.ReadString().Split(',')[0], out tmp);
+                            Double.TryParse(brReblock.ReadString().Split(',')[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tmp);
                             sim[j, i] = tmp;
                         }
                     }
@@ -963,7 +963,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 {
                     // Each record is one length-prefixed string, "mean,variance,fill", written by
                     // BinaryWriter. Readers must use ReadString and split on commas.
-                    bw.Write(average[i].ToString() + "," + variance[i].ToString() + "," + prob[i].ToString());
+                    bw.Write(average[i].ToString(CultureInfo.InvariantCulture) + "," + variance[i].ToString(CultureInfo.InvariantCulture) + "," + prob[i].ToString(CultureInfo.InvariantCulture));
                 }
                 bw.Close();
             }
@@ -1581,7 +1581,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         for (int i = 0; i < NumBlock; i++)
                         {
-                            Double.TryParse(binSim.ReadString().Split(',')[0], out num);
+                            Double.TryParse(binSim.ReadString().Split(',')[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out num);
                             // Values at or below -99 are treated as unestimated. That realization
                             // resets the block's accumulators to -99.
                             if (num > unest)
@@ -1644,7 +1644,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         for (int i = 0; i < NumBlock; i++)
                         {
-                            Double.TryParse(binSim.ReadString().Split(',')[0], out num);
+                            Double.TryParse(binSim.ReadString().Split(',')[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out num);
                             // Any value at or below -99 sets the block's running sum to -99. The
                             // written value is -99 unless later additions lift the sum above it.
                             if (num > unest)
@@ -1793,12 +1793,12 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         for (int k = 0; k < numBlock; k++)
                         {
                             comArr = brPsim.ReadString().Split(',');
-                            Double.TryParse(comArr[0], out tmp);
+                            Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tmp);
                             // Relative density is the fill field taken from the first realization
                             // only, because fill depends on point counts and not on grade.
                             if (i == 0)
                             {
-                                Double.TryParse(comArr[2], out relativeDensity[k]);
+                                Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out relativeDensity[k]);
                             }
                             // Values at or below -98 count as unestimated. The means of that block
                             // are reset to -99 for this realization.

@@ -228,5 +228,26 @@ namespace ScientificComputing.Tests.Sgs
 
             Assert.Equal(4, ncnode);
         }
+
+        /// <summary>
+        /// Under a culture with a decimal comma, the block centres and the block records still read
+        /// back as numbers: the first 5 x 10 x 10 block, centred on (2.5, 5, 5), averages its two nodes.
+        /// </summary>
+        [Fact]
+        public void PreCalculation_ReadsTheBlocksBackUnderADecimalCommaCulture()
+        {
+            var rb = new SimReblockParams(new Size3<double>(5, 10, 10));
+
+            PpmtTests.InDecimalCommaCulture(() =>
+            {
+                SisPostSimCalculator.PreCalculation(Run(), rb);
+                var points = SisValidation.GetOneSimWithCoor(0).Where(p => p.Xc < 5 && p.Yc < 10).ToList();
+                var block = SisPostSimCalculator.GetOneReblockSim(0, rb).First();
+
+                Assert.Equal(new[] { 2.5, 5, 5 }, new[] { block.Xco, block.Yco, block.Zco });
+                Assert.Equal(points.Average(p => p.OneSimGrade), block.Ave, 6);
+                return 0;
+            });
+        }
     }
 }
