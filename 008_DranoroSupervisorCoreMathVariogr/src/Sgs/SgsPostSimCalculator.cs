@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Dranoro.Supervisor.Core.Data;
 using Dranoro.Supervisor.Core.Math.Utils;
@@ -420,9 +421,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         for (int n = 0; n < NumBlock; n++)
                         {
                             coorString = binaryReader.ReadString().Split(',');
-                            double.TryParse(coorString[0], out xc);
+                            double.TryParse(coorString[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xc);
                             // Fill, the third field, is read from the first realisation only.
-                            if (isim == 0) { double.TryParse(coorString[2], out relativeDensity[n]); }
+                            if (isim == 0) { double.TryParse(coorString[2], NumberStyles.Float, CultureInfo.InvariantCulture, out relativeDensity[n]); }
                             // -98 separates the -99 unestimated marker from real grades.
                             if (xc > -98)
                             {
@@ -840,9 +841,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     while (rBinary.BaseStream.Position != rBinary.BaseStream.Length)
                     {
                         coor = rAscii.ReadString().Split(',');
-                        double.TryParse(coor[0], out x);
-                        double.TryParse(coor[1], out y);
-                        double.TryParse(coor[2], out z);
+                        double.TryParse(coor[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                        double.TryParse(coor[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                        double.TryParse(coor[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
                         result.Add(new ConditionalVarianceResult(x, y, z, coor[3].Trim(), rBinary.ReadDouble()));
                     }
                     rBinary.Close();
@@ -880,9 +881,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     while (rBinary.BaseStream.Position != rBinary.BaseStream.Length)
                     {
                         coor = rAscii.ReadString().Split(',');
-                        double.TryParse(coor[0], out x);
-                        double.TryParse(coor[1], out y);
-                        double.TryParse(coor[2], out z);
+                        double.TryParse(coor[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                        double.TryParse(coor[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                        double.TryParse(coor[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
                         result.Add(new EtypeResult(x, y, z, coor[3].Trim(), rBinary.ReadDouble()));
                     }
                     rBinary.Close();
@@ -924,9 +925,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                                 while (rBinary.BaseStream.Position != rBinary.BaseStream.Length)
                                 {
                                     coor = rAscii.ReadString().Split(',');
-                                    double.TryParse(coor[0], out x);
-                                    double.TryParse(coor[1], out y);
-                                    double.TryParse(coor[2], out z);
+                                    double.TryParse(coor[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                                    double.TryParse(coor[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                                    double.TryParse(coor[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
                                     writer.WriteLine(x.ToString() + "," + y.ToString() + "," + z.ToString() + "," + coor[3].Trim() + "," + rBinary.ReadDouble().ToString());
                                 }
                             }
@@ -962,14 +963,14 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         while (reader.BaseStream.Position != reader.BaseStream.Length)
                         {
                             coor = reader.ReadString().Split(',');
-                            double.TryParse(coor[0], out d1);
-                            double.TryParse(coor[1], out d2);
-                            double.TryParse(coor[2], out d3);
+                            double.TryParse(coor[0], NumberStyles.Float, CultureInfo.InvariantCulture, out d1);
+                            double.TryParse(coor[1], NumberStyles.Float, CultureInfo.InvariantCulture, out d2);
+                            double.TryParse(coor[2], NumberStyles.Float, CultureInfo.InvariantCulture, out d3);
 
                             coor = rAscii.ReadString().Split(',');
-                            double.TryParse(coor[0], out x);
-                            double.TryParse(coor[1], out y);
-                            double.TryParse(coor[2], out z);
+                            double.TryParse(coor[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                            double.TryParse(coor[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                            double.TryParse(coor[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
 
                             list.Add(new ReblockResult(x, y, z, coor[3].Trim(), d1, d2, d3));
                         }
@@ -1040,10 +1041,10 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 {
                     coor = reader[isim].ReadString().Split(',');
                     // Fill is taken from the last realisation.
-                    if (isim == Numsim - 1) { double.TryParse(coor[2], out xc[2 * Numsim]); }
-                    double.TryParse(coor[0], out xc[2 * isim]);
+                    if (isim == Numsim - 1) { double.TryParse(coor[2], NumberStyles.Float, CultureInfo.InvariantCulture, out xc[2 * Numsim]); }
+                    double.TryParse(coor[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xc[2 * isim]);
                     resultmean = resultmean + xc[2 * isim];
-                    double.TryParse(coor[1], out xc[2 * isim + 1]);
+                    double.TryParse(coor[1], NumberStyles.Float, CultureInfo.InvariantCulture, out xc[2 * isim + 1]);
                 }
 
                 // The block coordinate record is copied as-is, giving the XC, YC, ZC and Domain
@@ -1167,7 +1168,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         for (int n = 0; n < NumBlock; n++)
                         {
                             // Only the block value (field 0) is used for the cutoff statistics.
-                            double.TryParse(reader.ReadString().Split(',')[0], out xs);
+                            double.TryParse(reader.ReadString().Split(',')[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xs);
                             if (xs >= cutoff)
                             {
                                 Numsimabovecutoff[n] = Numsimabovecutoff[n] + 1.0;
@@ -1190,9 +1191,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             for (int i = 0; i < NumBlock; i++)
             {
                 coorString = binaryReader.ReadString().Split(',');
-                double.TryParse(coorString[0], out xc);
-                double.TryParse(coorString[1], out yc);
-                double.TryParse(coorString[2], out zc);
+                double.TryParse(coorString[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xc);
+                double.TryParse(coorString[1], NumberStyles.Float, CultureInfo.InvariantCulture, out yc);
+                double.TryParse(coorString[2], NumberStyles.Float, CultureInfo.InvariantCulture, out zc);
 
                 // No realisation above cutoff gives a mean above of -99.
                 if (Numsimabovecutoff[i] < 1.0) { sumabove[i] = -99.0; }
@@ -1304,7 +1305,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         for (int n = 0; n < NumBlock; n++)
                         {
-                            double.TryParse(reader.ReadString().Split(',')[0], out xs);
+                            double.TryParse(reader.ReadString().Split(',')[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xs);
                             simulatedz[n, isim] = xs;
                         }
                     }
@@ -1320,9 +1321,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             for (int n = 0; n < NumBlock; n++)
             {
                 coorString = binaryReader.ReadString().Split(',');
-                double.TryParse(coorString[0], out xc);
-                double.TryParse(coorString[1], out yc);
-                double.TryParse(coorString[2], out zc);
+                double.TryParse(coorString[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xc);
+                double.TryParse(coorString[1], NumberStyles.Float, CultureInfo.InvariantCulture, out yc);
+                double.TryParse(coorString[2], NumberStyles.Float, CultureInfo.InvariantCulture, out zc);
 
                 for (int i = 0; i < nsim; i++)
                 { yz[i] = simulatedz[n, i]; }
@@ -1378,7 +1379,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         for (int n = 0; n < NumBlock; n++)
                         {
-                            double.TryParse(reader.ReadString().Split(',')[0], out xs);
+                            double.TryParse(reader.ReadString().Split(',')[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xs);
                             simulatedvar[n, isim] = xs;
                         }
                     }
@@ -1426,9 +1427,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             for (int n = 0; n < NumBlock; n++)
             {
                 coorString = binaryReader.ReadString().Split(',');
-                double.TryParse(coorString[0], out xc);
-                double.TryParse(coorString[1], out yc);
-                double.TryParse(coorString[2], out zc);
+                double.TryParse(coorString[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xc);
+                double.TryParse(coorString[1], NumberStyles.Float, CultureInfo.InvariantCulture, out yc);
+                double.TryParse(coorString[2], NumberStyles.Float, CultureInfo.InvariantCulture, out zc);
 
                 for (int i = 0; i < Numsim; i++)
                 { yz[i] = simulatedvar[n, i]; }
@@ -1599,9 +1600,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 {
                     // Each block becomes one length-prefixed string, "average,variance,fill".
                     // Readers take index 0 for the value and index 2 for the fill. The numbers are
-                    // written with the current culture's ToString and read back with TryParse in
+                    // written with the invariant culture's ToString and read back with TryParse in
                     // the same culture.
-                    writer.Write(average[i].ToString() + "," + variance[i].ToString() + "," + prob[i].ToString());
+                    writer.Write(average[i].ToString(CultureInfo.InvariantCulture) + "," + variance[i].ToString(CultureInfo.InvariantCulture) + "," + prob[i].ToString(CultureInfo.InvariantCulture));
                 }
                 writer.Close();
             }
@@ -1654,9 +1655,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 for (int i = 0; i < NumPoint; i++)
                 {
                     coor = file.ReadString().Split(',');
-                    double.TryParse(coor[0], out x);
-                    double.TryParse(coor[1], out y);
-                    double.TryParse(coor[2], out z);
+                    double.TryParse(coor[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                    double.TryParse(coor[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                    double.TryParse(coor[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
 
                     // Maps each point to the IJK of the block that contains it, in point-file
                     // order.
@@ -1690,7 +1691,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
 
                 // One length-prefixed string per block, "x,y,z,domain". All readers split it on
                 // commas and take index 3 as the domain.
-                writer_coor.Write(x.ToString() + "," + y.ToString() + "," + z.ToString() + "," + Domaino[i]);
+                writer_coor.Write(x.ToString(CultureInfo.InvariantCulture) + "," + y.ToString(CultureInfo.InvariantCulture) + "," + z.ToString(CultureInfo.InvariantCulture) + "," + Domaino[i]);
                 writer_ijk.Write(KJIo[i]);
             }
             writer_coor.Close();
@@ -2248,7 +2249,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         for (int n = 0; n < NumBlock; n++)
                         {
-                            double.TryParse(binaryReader.ReadString().Split(',')[0], out ax);
+                            double.TryParse(binaryReader.ReadString().Split(',')[0], NumberStyles.Float, CultureInfo.InvariantCulture, out ax);
                             if (ax > unest) { simulatedz[n] = simulatedz[n] + ax; simulatedz2[n] = simulatedz2[n] + ax * ax; }
                             else { simulatedz[n] = -99; simulatedz2[n] = -99; }
                         }
@@ -2299,7 +2300,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         for (int n = 0; n < NumBlock; n++)
                         {
-                            double.TryParse(reader.ReadString().Split(',')[0], out ax);
+                            double.TryParse(reader.ReadString().Split(',')[0], NumberStyles.Float, CultureInfo.InvariantCulture, out ax);
                             // The block etype accumulates the sum of realisation values.
                             if (ax > unest) { simulated[n] = simulated[n] + ax; } else { simulated[n] = -99.0; }
                         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Dranoro.Supervisor.Core.Math.Utils;
@@ -172,9 +173,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     while (bArib.BaseStream.Position != bArib.BaseStream.Length)
                     {
                         comArr = brCoor.ReadString().Split(',');
-                        Double.TryParse(comArr[0], out _x);
-                        Double.TryParse(comArr[1], out _y);
-                        Double.TryParse(comArr[2], out _z);
+                        Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _x);
+                        Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _y);
+                        Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _z);
                         cond.Add(new ConditionalVarianceResult(_x, _y, _z, comArr[3].Trim(), bArib.ReadDouble()));
                     }
                     bArib.Close();
@@ -210,9 +211,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     while (bArib.BaseStream.Position != bArib.BaseStream.Length)
                     {
                         comArr = brCoor.ReadString().Split(',');
-                        Double.TryParse(comArr[0], out _x);
-                        Double.TryParse(comArr[1], out _y);
-                        Double.TryParse(comArr[2], out _z);
+                        Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _x);
+                        Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _y);
+                        Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _z);
                         perc.Add(new EtypeResult(_x, _y, _z, comArr[3].Trim(), bArib.ReadDouble()));
                     }
                     bArib.Close();
@@ -252,9 +253,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                                 while (bArib.BaseStream.Position != bArib.BaseStream.Length)
                                 {
                                     comArr = brCoor.ReadString().Split(',');
-                                    Double.TryParse(comArr[0], out _x);
-                                    Double.TryParse(comArr[1], out _y);
-                                    Double.TryParse(comArr[2], out _z);
+                                    Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _x);
+                                    Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _y);
+                                    Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _z);
                                     // This writes one CSV row per block under the header written
                                     // above.
                                     swOutput.WriteLine(_x.ToString() + "," + _y.ToString() + "," + _z.ToString() + "," + comArr[3].Trim() + "," + bArib.ReadDouble().ToString());
@@ -301,13 +302,13 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         while (brCoor.BaseStream.Position != brCoor.BaseStream.Length)
                         {
                             comArr = brCoor.ReadString().Split(',');
-                            Double.TryParse(comArr[0], out _x);
-                            Double.TryParse(comArr[1], out _y);
-                            Double.TryParse(comArr[2], out _z);
+                            Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _x);
+                            Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _y);
+                            Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _z);
                             comArr = brRblock.ReadString().Split(',');
-                            Double.TryParse(comArr[0], out meanSim);
-                            Double.TryParse(comArr[1], out varSim);
-                            Double.TryParse(comArr[2], out probSim);
+                            Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out meanSim);
+                            Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out varSim);
+                            Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out probSim);
                             reblockSim.Add(new ReblockResult(meanSim, varSim, probSim, comArr[3].Trim(), _x, _y, _z));
                         }
                         brCoor.Close();
@@ -402,11 +403,11 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     // the final column.
                     if (k == Numsim - 1)
                     {
-                        Double.TryParse(comArr[2], out temArr[2 * Numsim]);
+                        Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temArr[2 * Numsim]);
                     }
-                    Double.TryParse(comArr[0], out temArr[2 * k]);
+                    Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temArr[2 * k]);
                     meanETYPE = meanETYPE + temArr[2 * k];
-                    Double.TryParse(comArr[1], out temArr[2 * k + 1]);
+                    Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temArr[2 * k + 1]);
                 }
                 // The coordinate record already holds "x,y,z,domain", so it is written as is.
                 sw.Write(brCoor.ReadString());
@@ -518,7 +519,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         {
                             // Only the first comma field, the block mean, is used. Blocks are
                             // matched across realizations by record position.
-                            Double.TryParse(brPsim.ReadString().Split(',')[0], out tmp);
+                            Double.TryParse(brPsim.ReadString().Split(',')[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tmp);
                             if (tmp >= cutoff)
                             {
                                 prob[k] += 1;
@@ -545,9 +546,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             for (int i = 0; i < numblock; i++)
             {
                 comArr = brCoor.ReadString().Split(',');
-                Double.TryParse(comArr[0], out x);
-                Double.TryParse(comArr[1], out y);
-                Double.TryParse(comArr[2], out z);
+                Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x);
+                Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out y);
+                Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out z);
 
                 // With no realization at or above cut-off, meanAbove is -99. With none below,
                 // meanBelow is -99.
@@ -656,7 +657,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         for (int j = 0; j < numblock; j++)
                         {
-                            Double.TryParse(brReblock.ReadString().Split(',')[0], out tmp);
+                            Double.TryParse(brReblock.ReadString().Split(',')[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tmp);
                             sim[j, i] = tmp;
                         }
                     }
@@ -677,9 +678,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             for (int i = 0; i < numblock; i++)
             {
                 comArr = brCoor.ReadString().Split(',');
-                Double.TryParse(comArr[0], out x);
-                Double.TryParse(comArr[1], out y);
-                Double.TryParse(comArr[2], out z);
+                Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x);
+                Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out y);
+                Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out z);
                 for (int j = 0; j < nreals; j++)
                 {
                     tmpArr[j] = sim[i, j];
@@ -737,7 +738,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         for (int j = 0; j < numblock; j++)
                         {
-                            Double.TryParse(brReblock.ReadString().Split(',')[0], out tmp);
+                            Double.TryParse(brReblock.ReadString().Split(',')[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tmp);
                             sim[j, i] = tmp;
                         }
                     }
@@ -786,9 +787,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             for (int i = 0; i < numblock; i++)
             {
                 string[] comArr = brCoor.ReadString().Split(',');
-                Double.TryParse(comArr[0], out x);
-                Double.TryParse(comArr[1], out y);
-                Double.TryParse(comArr[2], out z);
+                Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x);
+                Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out y);
+                Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out z);
 
                 for (int j = 0; j < nreals; j++)
                 {
@@ -962,7 +963,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 {
                     // Each record is one length-prefixed string, "mean,variance,fill", written by
                     // BinaryWriter. Readers must use ReadString and split on commas.
-                    bw.Write(average[i].ToString() + "," + variance[i].ToString() + "," + prob[i].ToString());
+                    bw.Write(average[i].ToString(CultureInfo.InvariantCulture) + "," + variance[i].ToString(CultureInfo.InvariantCulture) + "," + prob[i].ToString(CultureInfo.InvariantCulture));
                 }
                 bw.Close();
             }
@@ -1006,9 +1007,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             for (int i = 0; i < NumPoint; i++)
             {
                 string[] comArr = brCoor.ReadString().Split(',');
-                Double.TryParse(comArr[0], out _x);
-                Double.TryParse(comArr[1], out _y);
-                Double.TryParse(comArr[2], out _z);
+                Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _x);
+                Double.TryParse(comArr[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _y);
+                Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _z);
                 KJI[i] = reblock.IJKGslibBlock(_x, _y, _z);
             }
             brCoor.Close();
@@ -1029,7 +1030,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 reblock.XcYcZcBlock(_ix, _iy, _iz, out _x, out _y, out _z);
                 // These records are written as length-prefixed strings. Domain sits in field 3,
                 // which readers take with Split(',')[3].
-                bw.Write(_x + "," + _y + "," + _z + "," + Domaino[i]);
+                bw.Write(_x.ToString(CultureInfo.InvariantCulture) + "," + _y.ToString(CultureInfo.InvariantCulture) + "," + _z.ToString(CultureInfo.InvariantCulture) + "," + Domaino[i]);
                 // The raw block index is stored as Int32, one per block in the same order as the
                 // coordinates.
                 bwIJK.Write(KJIo[i]);
@@ -1580,7 +1581,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         for (int i = 0; i < NumBlock; i++)
                         {
-                            Double.TryParse(binSim.ReadString().Split(',')[0], out num);
+                            Double.TryParse(binSim.ReadString().Split(',')[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out num);
                             // Values at or below -99 are treated as unestimated. That realization
                             // resets the block's accumulators to -99.
                             if (num > unest)
@@ -1643,7 +1644,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     {
                         for (int i = 0; i < NumBlock; i++)
                         {
-                            Double.TryParse(binSim.ReadString().Split(',')[0], out num);
+                            Double.TryParse(binSim.ReadString().Split(',')[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out num);
                             // Any value at or below -99 sets the block's running sum to -99. The
                             // written value is -99 unless later additions lift the sum above it.
                             if (num > unest)
@@ -1792,12 +1793,12 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         for (int k = 0; k < numBlock; k++)
                         {
                             comArr = brPsim.ReadString().Split(',');
-                            Double.TryParse(comArr[0], out tmp);
+                            Double.TryParse(comArr[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tmp);
                             // Relative density is the fill field taken from the first realization
                             // only, because fill depends on point counts and not on grade.
                             if (i == 0)
                             {
-                                Double.TryParse(comArr[2], out relativeDensity[k]);
+                                Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out relativeDensity[k]);
                             }
                             // Values at or below -98 count as unestimated. The means of that block
                             // are reset to -99 for this realization.

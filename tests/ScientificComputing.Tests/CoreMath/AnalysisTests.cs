@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dranoro.Supervisor.Core.Math.ContactPlot;
+using Dranoro.Supervisor.Core.Math.Histogram;
 using Dranoro.Supervisor.Core.Math.LogRatioTransform;
 using Dranoro.Supervisor.Core.Math.MultipleLinearRegression;
 using Xunit;
@@ -86,6 +87,77 @@ namespace ScientificComputing.Tests.CoreMath
             {
                 Assert.Equal(expected[i], actual.Variables[i], 9);
             }
+        }
+
+        [Fact]
+        public void ContactAnalysis_BinsTheLastSampleByItsDistanceAndClearsARunWithNoContact()
+        {
+            var helper = new ContactAnalyseHelper();
+            var parms = new InputParms(2, new[] { "L", "R" }, 5, "L", "R", 5);
+            var contact = new[] { new ContactPlotDatum("A", 0, 0, -1, 1, "L"), new ContactPlotDatum("A", 0, 0, 0, 2, "L"),
+                new ContactPlotDatum("A", 0, 0, 5, 3, "R"), new ContactPlotDatum("A", 0, 0, 6, 4, "R") };
+
+            var result = helper.Calculation(new ContactPlotData(contact), parms).Single();
+            Assert.Equal(new[] { 0, 0, 1, 1, 0 }, result.LMean.InBin);
+            Assert.Equal(new[] { 0.0, 0, 2, 1, 0 }, result.LMean.Centre);
+
+            result = helper.Calculation(new ContactPlotData(new[] { new ContactPlotDatum("B", 0, 0, 0, 1, "L") }), parms).Single();
+            Assert.Null(result.LRLeft);
+            Assert.Null(result.LMean);
+            Assert.Null(result.Boundary);
+        }
+
+        [Fact]
+        public void ContactAnalysis_EnvelopesLeaveFivePercentOfManySamplesOutsideANegativeIntercept()
+        {
+            // 250 samples a side, 1 to 5 from the contact; left grades rise as 2d - 1, give or take 0.5.
+            var samples = Enumerable.Range(0, 250).Select(k => new ContactPlotDatum("A", 0, 0, -0.016 * (249 - k), 1 + 0.032 * (249 - k) + 0.5 * System.Math.Sin(k), "L"))
+                .Concat(Enumerable.Range(0, 250).Select(k => new ContactPlotDatum("A", 0, 0, 2 + 0.016 * k, 3 + 0.5 * System.Math.Sin(k), "R"))).ToList();
+
+            var result = new ContactAnalyseHelper().Calculation(new ContactPlotData(samples),
+                new InputParms(2, new[] { "L", "R" }, 5, "L", "R", 5)).Single();
+
+            var centre = result.LRLeft.LeftCentre;
+            Assert.True(centre[1].Y < 0);
+            // Offsets of the points from the fitted line through the contact, which the envelopes share.
+            var slope = (centre[0].Y - centre[1].Y) / 5;
+            var offsets = result.LPoint.Distance.Select((d, i) => result.LPoint.Zvalues[i] + slope * d).ToList();
+            Assert.Equal(12, offsets.Count(o => o > result.LRLeft.Left95[1].Y));
+            Assert.Equal(12, offsets.Count(o => o < result.LRLeft.Left05[1].Y));
+        }
+
+        [Fact]
+        public void LinearRegression_LeavesOutEveryPairWithAValueOutsideTheLimits()
+        {
+            var line = LinearRegressionHelper.LinearRegression(new[] { 1.0, 2, 3, 10 }, new[] { 1.0, 2, 3, 50 }, 0, 20);
+
+            Assert.Equal(1, line.RegressionCoeffientM, 9);
+            Assert.Equal(0, line.RegressionConstantC, 9);
+        }
+
+        [Theory]
+        [InlineData(0, 10, double.NaN)]
+        [InlineData(5, 5, 5)]
+        public void Histogram_TellsAValueWithNoBinIsInvalid(double min, double max, double value)
+        {
+            var builder = new HistogramBuilder(new DefaultHistogramBinCalculator(min, max, 5));
+
+            Assert.Equal(HistogramBuilder.InvalidValue, builder.Add(value));
+            Assert.Equal(0, builder.Histogram.TotalCount);
+        }
+
+        [Fact]
+        public void ExponentialRegression_ShiftsYWhoseLowestValueIsZero()
+        {
+            // ln(y + 10) = ln 10 + (0, 2, 3, 7): the points of the linear test above, less 1.
+            var rows = new[] { 0.0, 2, 3, 7 }.Select((t, x) => new[] { x, 10 * System.Math.Exp(t) - 10 }).ToList();
+            var parms = new RegressionParams(new[] { 0 }, 1);
+
+            var model = RegressionCalculators.LinearLeastSquareCalculators(new RegressionData(rows, parms), parms);
+
+            Assert.Equal(10, model.ExpoIntercept);
+            Assert.Equal(System.Math.Log(10) - 0.3, model.Coefficients[0], 9);
+            Assert.Equal(2.2, model.Coefficients[1], 9);
         }
     }
 }

@@ -207,5 +207,35 @@ namespace ScientificComputing.Tests.CoreMath
                 new[] { 0.0 }, new[] { Tuple.Create(new double[0], new BlockInfo(1)) }, true));
             Assert.Empty(GradeTonnageReportCalculator.Calculate(new[] { 0.0 }, new Tuple<double[], BlockInfo>[0], true).Results);
         }
+
+        [Fact]
+        public void EmpiricalDistribution_BuildsWithOneIntervalOrWithWeightOnlyOnTheFirstSample()
+        {
+            var one = EmpiricalDistribution.CreateDistribution(Values(1, 2, 3, 4), 1);
+            Assert.Equal(new[] { 1.0 }, one.Select(p => p.SamplePoint));
+            Assert.Equal(new[] { 0.25m }, one.Select(p => p.Probability));
+
+            var firstOnly = EmpiricalDistribution.CreateDistribution(new[] { new Datum(1, 1), new Datum(2, 0), new Datum(3, 0) }, 3);
+            Assert.Equal(new[] { 1.0, 1, 1 }, firstOnly.Select(p => p.SamplePoint));
+            Assert.Equal(new[] { 1m, 1m, 1m }, firstOnly.Select(p => p.Probability));
+        }
+
+        [Fact]
+        public void WeightedLogStatistics_LeaveOutTheWeightsOfSkippedValues()
+        {
+            var stats = BatchStats(new[] { new Datum(-1, 1), new Datum(System.Math.E, 1), new Datum(System.Math.Exp(3), 1) }, DatumType.Weighted);
+            Assert.Equal(2, stats.LogMean, 9);
+            Assert.Equal(System.Math.Exp(2), stats.GeometricMean, 9);
+            Assert.Equal(2, stats.LogVariance, 9);
+        }
+
+        [Fact]
+        public void WeightedMoments_EqualTheMomentsOfEachValueRepeatedByItsWeight()
+        {
+            var weighted = BatchStats(new[] { 2.0, 4, 4, 4, 5, 5, 7, 9 }.Select(v => new Datum(v, 2)).ToList(), DatumType.Weighted);
+            var repeated = BatchStats(Values(2, 2, 4, 4, 4, 4, 4, 4, 5, 5, 5, 5, 7, 7, 9, 9), DatumType.Unweighted);
+            Assert.Equal(repeated.Skewness, weighted.Skewness, 9);
+            Assert.Equal(repeated.Kurtosis, weighted.Kurtosis, 9);
+        }
     }
 }

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using Dranoro.Supervisor.Core.Math.Utils;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate;
 using Xunit;
@@ -143,6 +145,76 @@ namespace ScientificComputing.Tests.Sgs
             Assert.Equal(100, first.Count);
             Assert.All(first, r => Assert.Equal(new[] { r.Xco < 50 ? 1.0 : 3.0, 0.0 }, r.AllSimReblockResult));
             Assert.All(first, r => Assert.Equal(1, r.Prob));
+        }
+
+        /// <summary>
+        /// Under a decimal comma, blocks of two points of 1 and two of 2 in the first variable keep
+        /// their mean of 1.5 from the reblock file to its readers.
+        /// </summary>
+        [Fact]
+        public void LogRatioReblock_KeepsTheBlockMeansUnderADecimalComma()
+        {
+            var mp = SgsRun.Model(Dir, 0, PpmtTests.Samples().Select(s => new SgsDatum(s.BHID, s.X, s.Y, s.Z, 0.0, s.Domain)));
+            var points = SgsRun.SetGrid(new MultivariateSgsModelHelper(mp), mp, "A").Length;
+            var psv = new PpmtSimValidation(mp, new BppmtParms(2, 0, false, false), "A");
+            var lines = new List<string> { "x,y,z,v1,v2" };
+            for (var isim = 0; isim < SgsRun.Numsim; isim++)
+            {
+                lines.AddRange(Enumerable.Range(0, points).Select(i => "0,0,0," + (i % 2 + 1) + ",0"));
+            }
+            File.WriteAllLines(Path.Combine(Dir, "BackCompositionalTransformedSimResult.csv"), lines);
+
+            var first = PpmtTests.InDecimalCommaCulture(() =>
+            {
+                MVLogRatioReblock.PreCalculation(mp, psv, Rb);
+                return MVLogRatioReblock.GetReblockOneSimOfAllAssays(0, 2, Rb).ToList();
+            });
+
+            Assert.Equal(100, first.Count);
+            Assert.All(first, r => Assert.Equal(new[] { 1.5, 0.0 }, r.AllSimReblockResult));
+        }
+
+        /// <summary>
+        /// 0.3 is three nodes of 0.1, though 0.3 % 0.1 is 0.09999999999999998 in doubles.
+        /// </summary>
+        [Fact]
+        public void ReblockHelper_TakesADecimalMultipleOfTheNodeSize()
+        {
+            var mp = new ModelParams(1, 1, 0, new Point3d(0, 0, 0), new Point3d(1, 1, 1), new Size3<double>(0.1, 0.1, 0.1), new Size3<int>(1, 1, 1), 1000, new[] { new SgsDatum(0.05, 0.05, 0.05, 1, "A") }, 0, null);
+
+            var reblock = new MultivariateReblockHelper(mp, new SimReblockParams(new Size3<double>(0.3, 0.3, 0.3)));
+
+            Assert.Equal(27, reblock.nsublocko);
+            Assert.Equal(new[] { 4, 4, 4 }, new[] { reblock.nxo, reblock.nyo, reblock.nzo });
+        }
+
+        /// <summary>
+        /// Each stored record is "x,y,z"; under a decimal comma it still splits into the three
+        /// coordinates.
+        /// </summary>
+        [Fact]
+        public void BinaryStoreXYZ_WritesCoordinatesThatSplitBackUnderADecimalComma()
+        {
+            var samples = PpmtTests.Samples();
+            var model = new MultivariateSgsModelHelper(SgsRun.Model(Dir));
+
+            PpmtTests.InDecimalCommaCulture(() =>
+            {
+                model.BinaryStoreXYZ(samples.Select(s => s.X).ToArray(), samples.Select(s => s.Y).ToArray(), samples.Select(s => s.Z).ToArray(), "A");
+                return 0;
+            });
+
+            using (var reader = new BinaryReader(File.OpenRead(Path.Combine(Dir + SgsStorageFoder.CoordinatesFolderPath, "XYZDomA"))))
+            {
+                foreach (var s in samples)
+                {
+                    var xyz = reader.ReadString().Split(',');
+                    Assert.Equal(3, xyz.Length);
+                    Assert.Equal(s.X, double.Parse(xyz[0], CultureInfo.InvariantCulture), 9);
+                    Assert.Equal(s.Y, double.Parse(xyz[1], CultureInfo.InvariantCulture), 9);
+                    Assert.Equal(s.Z, double.Parse(xyz[2], CultureInfo.InvariantCulture), 9);
+                }
+            }
         }
     }
 }

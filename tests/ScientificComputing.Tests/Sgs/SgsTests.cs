@@ -203,5 +203,110 @@ namespace ScientificComputing.Tests.Sgs
                 Assert.Equal(first, double.Parse(written[1].Split(',')[4]), 6);
             }
         }
+
+        /// <summary>
+        /// An extent of 0.3 with a spacing of 0.1 holds 3 nodes, though 0.3 / 0.1 is 2.9999999999999996
+        /// in doubles.
+        /// </summary>
+        [Fact]
+        public void ModelParams_CountsEveryNodeOfADecimalExtent()
+        {
+            var samples = new[] { new SgsDatum(0.12, 0.05, 0.05, 1, "A") };
+
+            var mp = new ModelParams(1, 1, 0, new Point3d(0, 0, 0), new Point3d(0.3, 0.1, 0.1), new Size3<double>(0.1, 0.1, 0.1), new Size3<int>(1, 1, 1), 1000, samples, 0, null);
+
+            Assert.Equal(new[] { 3, 1, 1 }, new[] { mp.NxNyNz.InX, mp.NxNyNz.InY, mp.NxNyNz.InZ });
+            Assert.Equal(3, mp.InputModel.Count());
+        }
+
+        /// <summary>
+        /// Blocks of 0.3 over a 1 m cube of 0.1 cells, whose remainder 0.3 % 0.1 is not exactly 0:
+        /// three cells a side, and 4 x 4 x 4 blocks cover the 10 x 10 x 10 cells.
+        /// </summary>
+        [Fact]
+        public void SgsReblockHelper_TakesABlockOfThreeTenthCells()
+        {
+            var mp = new ModelParams(1, 1, 0, new Point3d(0, 0, 0), new Point3d(1, 1, 1), new Size3<double>(0.1, 0.1, 0.1), new Size3<int>(1, 1, 1), 1000, new[] { new SgsDatum(0.5, 0.5, 0.5, 1, "1") }, 0, null);
+
+            var reblock = new SgsReblockHelper(mp, new SimReblockParams(new Size3<double>(0.3, 0.3, 0.3)));
+
+            Assert.Equal(new[] { 27, 64 }, new[] { reblock.nsublocko, reblock.nxyzo });
+        }
+
+        /// <summary>
+        /// With one node per octant, the four simulated nodes beside node (5, 5) lie in four
+        /// different octants, so all four are found; the SGS search helper and its multivariate copy.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void Srchnd_PutsTheFourNodesBesideTheNodeInFourOctants(bool multivariate)
+        {
+            var mp = SgsRun.Model(Dir);
+            dynamic model = multivariate ? (object)new MultivariateSgsModelHelper(mp) : new SgsModelHelper(mp);
+            double[] irock = SgsRun.SetGrid(model, mp, "1");
+            var octants = new SgsSearchParams(1, 16, 12, 1.0, 50, 50, 10, 0, 0, 0, 1, 0, 1, 0);
+            dynamic search = multivariate ? (object)new MultivariateSgsSearchHelper(octants, model) : new SgsSearchHelper(octants, model);
+            search.Ctable(model, KrigingTests.Spherical(40));
+            var sim = irock.Select(ijk => new[] { 85.0, 104, 106, 125 }.Contains(ijk) ? 3.0 : -99).ToArray();
+            int[] icnode;
+            double[] cnodex, cnodey, cnodez, cnodev;
+            int ncnode;
+
+            search.Srchnd(new[] { 5, 5, 0 }, sim, out icnode, out cnodex, out cnodey, out cnodez, out cnodev, out ncnode);
+
+            Assert.Equal(4, ncnode);
+        }
+
+        /// <summary>
+        /// Around node (5, 5), IJK 105, only node 106 is simulated, and node 107 is left out of the
+        /// domain's node list: the search finds node 106 alone, at x 32.5; the SGS search helper and
+        /// its multivariate copy.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void Srchnd_SkipsANodeOutsideTheDomainsNodeList(bool multivariate)
+        {
+            var mp = SgsRun.Model(Dir);
+            dynamic model = multivariate ? (object)new MultivariateSgsModelHelper(mp) : new SgsModelHelper(mp);
+            double[] irock = SgsRun.SetGrid(model, mp, "1");
+            var kept = irock.Where(ijk => ijk != 107).ToArray();
+            model.irockKJI = kept;
+            dynamic search = multivariate ? (object)new MultivariateSgsSearchHelper(SgsRun.Search(0), model) : new SgsSearchHelper(SgsRun.Search(0), model);
+            search.Ctable(model, KrigingTests.Spherical(40));
+            var sim = kept.Select(ijk => ijk == 106 ? 3.0 : -99).ToArray();
+            int[] icnode;
+            double[] cnodex, cnodey, cnodez, cnodev;
+            int ncnode;
+
+            search.Srchnd(new[] { 5, 5, 0 }, sim, out icnode, out cnodex, out cnodey, out cnodez, out cnodev, out ncnode);
+
+            Assert.Equal(new[] { 32.5 }, cnodex);
+        }
+
+        /// <summary>
+        /// Under a culture with a decimal comma, the node records, the block centres and the block
+        /// records still read back as numbers: the datum's node (12.5, 12.5, 5) in domain "1" keeps
+        /// its 7.0, and the first 5 x 10 x 10 block, centred on (2.5, 5, 5), averages its two nodes.
+        /// </summary>
+        [Fact]
+        public void PreCalculation_ReadsThePointsAndBlocksBackUnderADecimalCommaCulture()
+        {
+            var rb = new SimReblockParams(new Size3<double>(5, 10, 10));
+
+            PpmtTests.InDecimalCommaCulture(() =>
+            {
+                SgsPostSimCalculator.PreCalculation(SgsRun.Run(Dir), rb);
+                var points = SgsValidation.GetOneSimWithCoor(0).ToList();
+                var node = points.Single(p => p.Xc == 12.5 && p.Yc == 12.5);
+                var block = SgsPostSimCalculator.GetOneReblockSim(0, rb).First();
+
+                Assert.Equal(new object[] { 5.0, "1", 7.0 }, new object[] { node.Zc, node.Domain, node.OneSimGrade });
+                Assert.Equal(new[] { 2.5, 5, 5 }, new[] { block.Xco, block.Yco, block.Zco });
+                Assert.Equal(points.Where(p => p.Xc < 5 && p.Yc < 10).Average(p => p.OneSimGrade), block.Ave, 6);
+                return 0;
+            });
+        }
     }
 }

@@ -1,5 +1,7 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using Dranoro.Supervisor.Core.Math.Utils;
 using Dranoro.Supervisor.Core.Math.Variography.Sgs;
 using ScientificComputing.Tests.Variography;
 using Xunit;
@@ -133,6 +135,119 @@ namespace ScientificComputing.Tests.Sgs
             var mp = RunAndReblock();
 
             SgsRun.AssertDigLine(SisPostSimCalculator.OptimumDigLine(0, Dir, mp.Centroid, mp.GridSpacing, mp.NxNyNz, SgsRun.Numsim, useReblock, "10x10x10", 1e21, 3, 1, 0), rows);
+        }
+
+        /// <summary>
+        /// Blocks of 0.3 over a 1 m cube of 0.1 cells, whose remainder 0.3 % 0.1 is not exactly 0:
+        /// three cells a side, and 4 x 4 x 4 blocks cover the 10 x 10 x 10 cells.
+        /// </summary>
+        [Fact]
+        public void SisReblockHelper_TakesABlockOfThreeTenthCells()
+        {
+            var mp = new ModelParams(1, 1, 0, new Point3d(0, 0, 0), new Point3d(1, 1, 1), new Size3<double>(0.1, 0.1, 0.1), new Size3<int>(1, 1, 1), 1000, new[] { new SgsDatum(0.5, 0.5, 0.5, 1, "1") }, 0, null);
+
+            var reblock = new SisReblockHelper(mp, new SimReblockParams(new Size3<double>(0.3, 0.3, 0.3)));
+
+            Assert.Equal(new[] { 27, 64 }, new[] { reblock.nsublocko, reblock.nxyzo });
+        }
+
+        /// <summary>
+        /// Around node (5, 5), IJK 105, only node 106 is simulated, and node 107 is left out of the
+        /// domain's node list: the search finds node 106 alone, at x 32.5.
+        /// </summary>
+        [Fact]
+        public void Srchnd_SkipsANodeOutsideTheDomainsNodeList()
+        {
+            var mp = SgsRun.Model(Dir);
+            var model = new SisModelHelper(mp);
+            model.irockKJI = SgsRun.SetGrid(model, mp, "1").Where(ijk => ijk != 107).ToArray();
+            var search = new SisSearchHelper(SgsRun.SisSearch(), model);
+            search.Ctable(model, new[] { KrigingTests.Spherical(40), KrigingTests.Spherical(40) });
+            var sim = model.irockKJI.Select(ijk => ijk == 106 ? 3.0 : -99).ToArray();
+
+            search.Srchnd(new[] { 5, 5, 0 }, sim, out _, out var cnodex, out _, out _, out _, out _);
+
+            Assert.Equal(new[] { 32.5 }, cnodex);
+        }
+
+        /// <summary>
+        /// Under a culture with a decimal comma, the merged node records still read back as X, Y, Z
+        /// and domain: the datum's node (12.5, 12.5, 5) in domain "1" keeps its 7.0.
+        /// </summary>
+        [Fact]
+        public void GetOneSimWithCoor_ReadsTheNodesBackUnderADecimalCommaCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Run();
+
+                var node = SisValidation.GetOneSimWithCoor(0).Single(p => p.Xc == 12.5 && p.Yc == 12.5);
+                Assert.Equal(new object[] { 5.0, "1", 7.0 }, new object[] { node.Zc, node.Domain, node.OneSimGrade });
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        /// <summary>
+        /// Upper tail from the table 1, 2, 3 (global CDF 0.2, 0.5, 0.8), whose values all lie below
+        /// the last threshold, 4 (CDF 0.6): either way the line from (4, 0.6) to (zMax 10, 1) is used.
+        /// </summary>
+        [Theory]
+        [InlineData(5, 0, 5, 0.666667)]
+        [InlineData(-1, 0.9, 8.5, 0.9)]
+        public void Beyond_TakesTheLineAboveATableThatEndsBelowTheLastThreshold(double zval, double cdfval, double z, double cdf)
+        {
+            var tail = new SisTailModelParms(SisLowTailType.Linear, 1, SisMiddleType.Linear, 1, SisUpTailType.Table, 1, new[] { 1.0, 2, 3 }, new[] { 0.2, 0.5, 0.8 }, 0, 10);
+            var parm = new SisparmHelper(new SisParams(new[] { 0.3, 0.6 }, new[] { 1.5, 4 }, tail, new SgsDatum[0]));
+
+            parm.Beyond(new[] { 0.3, 0.6 }, ref zval, ref cdfval);
+
+            Assert.Equal(z, zval, 5);
+            Assert.Equal(cdf, cdfval, 5);
+        }
+
+        /// <summary>
+        /// With one node per octant, the four simulated nodes beside node (5, 5) lie in four
+        /// different octants, so all four are found.
+        /// </summary>
+        [Fact]
+        public void Srchnd_PutsTheFourNodesBesideTheNodeInFourOctants()
+        {
+            var mp = SgsRun.Model(Dir);
+            var model = new SisModelHelper(mp);
+            var irock = SgsRun.SetGrid(model, mp, "1");
+            var search = new SisSearchHelper(new SisSearchParams(1, 16, 12, 1.0, 50, 50, 10, 0, 0, 0, 1, 0, 1, 0), model);
+            search.Ctable(model, new[] { KrigingTests.Spherical(40), KrigingTests.Spherical(40) });
+            var sim = irock.Select(ijk => new[] { 85.0, 104, 106, 125 }.Contains(ijk) ? 3.0 : -99).ToArray();
+
+            search.Srchnd(new[] { 5, 5, 0 }, sim, out _, out _, out _, out _, out _, out var ncnode);
+
+            Assert.Equal(4, ncnode);
+        }
+
+        /// <summary>
+        /// Under a culture with a decimal comma, the block centres and the block records still read
+        /// back as numbers: the first 5 x 10 x 10 block, centred on (2.5, 5, 5), averages its two nodes.
+        /// </summary>
+        [Fact]
+        public void PreCalculation_ReadsTheBlocksBackUnderADecimalCommaCulture()
+        {
+            var rb = new SimReblockParams(new Size3<double>(5, 10, 10));
+
+            PpmtTests.InDecimalCommaCulture(() =>
+            {
+                SisPostSimCalculator.PreCalculation(Run(), rb);
+                var points = SisValidation.GetOneSimWithCoor(0).Where(p => p.Xc < 5 && p.Yc < 10).ToList();
+                var block = SisPostSimCalculator.GetOneReblockSim(0, rb).First();
+
+                Assert.Equal(new[] { 2.5, 5, 5 }, new[] { block.Xco, block.Yco, block.Zco });
+                Assert.Equal(points.Average(p => p.OneSimGrade), block.Ave, 6);
+                return 0;
+            });
         }
     }
 }

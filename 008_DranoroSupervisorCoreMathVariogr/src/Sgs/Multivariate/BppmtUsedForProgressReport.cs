@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using Dranoro.Supervisor.Core.Math.MultipleLinearRegression;
 namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
 {
@@ -115,9 +116,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 string svarible = "";
                 for (int j = 0; j < bppmt.nvars - 1; j++)
                 {
-                    svarible = svarible + Convert.ToString(sim[i, j]) + ",";
+                    svarible = svarible + Convert.ToString(sim[i, j], CultureInfo.InvariantCulture) + ",";
                 }
-                svarible = svarible + Convert.ToString(sim[i, bppmt.nvars - 1]);
+                svarible = svarible + Convert.ToString(sim[i, bppmt.nvars - 1], CultureInfo.InvariantCulture);
                 bw.Write(svarible);
             }
             bw.Close();
@@ -137,8 +138,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
             }
             for (int i = 0; i < bppmt.nvars; i++)
             {
-                // The existence check uses an upper-case F while the read below uses a lower-case
-                // f; they match only on a file system that ignores case.
+                // The existence check and the read below both use the name with a capital F.
                 filename = @"F" + Convert.ToString(i + 1) + "sim" + drawn[i];
                 filepath = Path.Combine(filefolder, filename);
                 if (!File.Exists(filepath))
@@ -149,7 +149,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
             double[,] factors = new double[bppmt.numInputRow, bppmt.nvars];
             for (int i = 0; i < bppmt.nvars; i++)
             {
-                filename = @"f" + Convert.ToString(i + 1) + "sim" + drawn[i];
+                filename = @"F" + Convert.ToString(i + 1) + "sim" + drawn[i];
                 filepath = Path.Combine(filefolder, filename);
                 using (BinaryReader br = new BinaryReader(File.Open(filepath, FileMode.Open)))
                 {
@@ -347,7 +347,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 svarible = br.ReadString().Split(',');
                 for (int j = 0; j < bppmt.nvars; j++)
                 {
-                    Double.TryParse(svarible[j], out xr[j]);
+                    Double.TryParse(svarible[j], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out xr[j]);
                 }
                 PostSimResultList.Add(new PostSimResult(bppmt.X[i], bppmt.Y[i], bppmt.Z[i], bppmt.Domain, xr));
             }
