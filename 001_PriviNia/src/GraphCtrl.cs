@@ -912,10 +912,10 @@ namespace PriviNia
 
                 if (!isRendering)
                 {
-                    // In device-lost mode, the tick waits 100 through Module1.a and does not render.
+                    // In device-lost mode, the tick waits 100 through Module1.Sleep and does not render.
                     if (graph.InDeviceLostMode())
                     {
-                        Module1.a(100u);
+                        Module1.Sleep(100u);
                     }
                     else
                     {
@@ -1245,7 +1245,7 @@ namespace PriviNia
             if (graph == null)
             {
                 Direct3DDevice dev = new Direct3DDevice(this);
-                DeviceHandle = (NativeDevice*)Module1.b((uint)sizeof(NativeDevice));
+                DeviceHandle = (NativeDevice*)Module1.Allocate((uint)sizeof(NativeDevice));
                 DeviceHandle->k = dev.NativePointer;
                 graph = new Graph(this);
                 dataExtents = new DataExtents(featureSets, features);
@@ -1444,7 +1444,7 @@ namespace PriviNia
             if (DeviceHandle != null)
             {
                 Direct3DDevice.FromPointer((IntPtr)Device).Dispose();
-                Module1.a((void*)DeviceHandle);
+                Module1.Free((void*)DeviceHandle);
                 DeviceHandle = null;
             }
         }

@@ -10,72 +10,72 @@ using Direct3D;
 /// </summary>
 internal static unsafe class Module1
 {
-    internal static void* b(uint size)
+    internal static void* Allocate(uint size)
     {
         return (void*)Marshal.AllocHGlobal((int)size);
     }
 
-    internal static void* c(uint size)
+    internal static void* AllocateArray(uint size)
     {
         return (void*)Marshal.AllocHGlobal((int)size);
     }
 
-    internal static void a(void* memory)
+    internal static void Free(void* memory)
     {
         Marshal.FreeHGlobal((IntPtr)memory);
     }
 
-    internal static void b(float* memory)
+    internal static void FreeArray(float* memory)
     {
         Marshal.FreeHGlobal((IntPtr)memory);
     }
 
-    internal static void a(uint milliseconds)
+    internal static void Sleep(uint milliseconds)
     {
         Thread.Sleep((int)milliseconds);
     }
 
-    internal static NativeCamera* b(NativeCamera* camera)
+    internal static NativeCamera* Construct(NativeCamera* camera)
     {
         *camera = default(NativeCamera);
         return camera;
     }
 
-    internal static NativeBlock* b(NativeBlock* block)
+    internal static NativeBlock* Construct(NativeBlock* block)
     {
         *block = default(NativeBlock);
         return block;
     }
 
-    internal static TextureHandle* b(TextureHandle* texture)
+    internal static TextureHandle* Construct(TextureHandle* texture)
     {
         *texture = default(TextureHandle);
         return texture;
     }
 
-    internal static void a(NativeCamera* camera)
+    internal static void Destruct(NativeCamera* camera)
     {
     }
 
-    internal static void a(NativeBlock* block)
+    internal static void Destruct(NativeBlock* block)
     {
     }
 
-    internal static void a(TextureHandle* texture)
+    internal static void Destruct(TextureHandle* texture)
     {
     }
 
-    internal static void a(CullingBuffer* o, float fovY, float aspect, float zn, float zf)
+    internal static void MatrixPerspectiveFovRH(CullingBuffer* o, float fovY, float aspect, float zn, float zf)
     {
         *(Matrix4x4*)o = D3DX.MatrixPerspectiveFovRH(fovY, aspect, zn, zf);
     }
 
-    internal static void b(CullingBuffer* o, float w, float h, float zn, float zf)
+    internal static void MatrixOrthoRH(CullingBuffer* o, float w, float h, float zn, float zf)
     {
         *(Matrix4x4*)o = D3DX.MatrixOrthoRH(w, h, zn, zf);
     }
 
-    internal static void a(CullingBuffer* o, NativeViewMatrix* eye, NativeViewMatrix* at, NativeViewMatrix* up)
+    internal static void MatrixLookAtRH(CullingBuffer* o, NativeViewMatrix* eye, NativeViewMatrix* at, NativeViewMatrix* up)
     {
         *(Matrix4x4*)o = D3DX.MatrixLookAtRH(*(Vector3*)eye, *(Vector3*)at, *(Vector3*)up);
     }

@@ -14,12 +14,12 @@ internal class NativeBuffer : IDisposable
     internal unsafe NativeBuffer()
     {
         // A 4-byte block is allocated, and then the native module constructs it in place.
-        NativeBlock* memory = (NativeBlock*)Module1.b(4u);
+        NativeBlock* memory = (NativeBlock*)Module1.Allocate(4u);
         NativeBlock* handle;
         try
         {
             if (memory != null)
-                handle = Module1.b(memory);
+                handle = Module1.Construct(memory);
             else
                 handle = null;
         }
@@ -27,7 +27,7 @@ internal class NativeBuffer : IDisposable
         {
             // If construction throws, the raw memory is released before the exception is rethrown,
             // so nothing leaks.
-            Module1.a((void*)memory);
+            Module1.Free((void*)memory);
             throw;
         }
         NativeHandle = handle;
@@ -40,8 +40,8 @@ internal class NativeBuffer : IDisposable
         {
             // The block is destroyed first and only then is its memory released; this order must
             // be kept.
-            Module1.a(block);
-            Module1.a((void*)block);
+            Module1.Destruct(block);
+            Module1.Free((void*)block);
             NativeHandle = null;
         }
     }
