@@ -134,7 +134,7 @@ namespace PriviNia
                 }
                 // This returns null until the device exists; after that it returns the info
                 // pointer held by the device.
-                return (DeviceInfo*)DeviceHandle[0].k;
+                return (DeviceInfo*)DeviceHandle[0].NativePointer;
                 
             }
         }
@@ -300,8 +300,8 @@ namespace PriviNia
         internal unsafe void SyncCameraSize()
         {
             // This reads DeviceHandle without a null check, so it runs only once the device has
-            // been created; the same holds for every handler that tests DeviceHandle->k.
-            if (graph != null && DeviceHandle->k != 0)
+            // been created; the same holds for every handler that tests DeviceHandle->NativePointer.
+            if (graph != null && DeviceHandle->NativePointer != 0)
             {
                 camera.Width = this.ClientRectangle.Width;
                 camera.Height = base.ClientRectangle.Height;
@@ -471,7 +471,7 @@ namespace PriviNia
         /// </summary>
         internal unsafe void ResetView()
         {
-            if ((graph != null && DeviceHandle->k != 0) && dataExtents != null)
+            if ((graph != null && DeviceHandle->NativePointer != 0) && dataExtents != null)
             {
                 int num1;
                 if (camera.Projection == ProjectionType.TwoD_Orthographic)
@@ -576,7 +576,7 @@ namespace PriviNia
         {
             // Unlike ResetView, the View methods leave XRange and YRange as they are and only move
             // the eye and the up vector.
-            if ((graph != null && DeviceHandle->k != 0) && dataExtents != null)
+            if ((graph != null && DeviceHandle->NativePointer != 0) && dataExtents != null)
             {
                 camera.ViewSide = ViewingSide.Right;
                 *((float*)camera.UpVectorPtr()) = 0f;
@@ -591,7 +591,7 @@ namespace PriviNia
         /// </summary>
         internal unsafe void ViewLeft()
         {
-            if ((graph != null && DeviceHandle->k != 0) && dataExtents != null)
+            if ((graph != null && DeviceHandle->NativePointer != 0) && dataExtents != null)
             {
                 camera.ViewSide = ViewingSide.Left;
                 *((float*)camera.UpVectorPtr()) = 0f;
@@ -606,7 +606,7 @@ namespace PriviNia
         /// </summary>
         internal unsafe void ViewFront()
         {
-            if ((graph != null && DeviceHandle->k != 0) && dataExtents != null)
+            if ((graph != null && DeviceHandle->NativePointer != 0) && dataExtents != null)
             {
                 camera.ViewSide = ViewingSide.Front;
                 *((float*)camera.UpVectorPtr()) = 0f;
@@ -621,7 +621,7 @@ namespace PriviNia
         /// </summary>
         internal unsafe void ViewBack()
         {
-            if ((graph != null && DeviceHandle->k != 0) && dataExtents != null)
+            if ((graph != null && DeviceHandle->NativePointer != 0) && dataExtents != null)
             {
                 camera.ViewSide = ViewingSide.Back;
                 *((float*)camera.UpVectorPtr()) = 0f;
@@ -636,7 +636,7 @@ namespace PriviNia
         /// </summary>
         internal unsafe void ViewTop()
         {
-            if ((graph != null && DeviceHandle->k != 0) && dataExtents != null)
+            if ((graph != null && DeviceHandle->NativePointer != 0) && dataExtents != null)
             {
                 camera.ViewSide = ViewingSide.Top;
                 *((float*)camera.UpVectorPtr()) = 0f;
@@ -651,7 +651,7 @@ namespace PriviNia
         /// </summary>
         internal unsafe void ViewBottom()
         {
-            if ((graph != null && DeviceHandle->k != 0) && dataExtents != null)
+            if ((graph != null && DeviceHandle->NativePointer != 0) && dataExtents != null)
             {
                 camera.ViewSide = ViewingSide.Bottom;
                 *((float*)camera.UpVectorPtr()) = 0f;
@@ -763,7 +763,7 @@ namespace PriviNia
             // isRendering guards against re-entry: a render started while another is running, for
             // example from a message pumped during drawing, is skipped. It is cleared on every
             // path after it is set.
-            if (((graph != null && DeviceHandle->k != 0) && !isRendering) && !graph.InDeviceLostMode())
+            if (((graph != null && DeviceHandle->NativePointer != 0) && !isRendering) && !graph.InDeviceLostMode())
             {
                 this.isRendering = true;
                 // Features and the graph are drawn only when c(true) succeeds. b(true) is paired
@@ -902,7 +902,7 @@ namespace PriviNia
 
         private unsafe void OnTimerTick(object sender, EventArgs e)
         {
-            if (graph != null && DeviceHandle->k != 0)
+            if (graph != null && DeviceHandle->NativePointer != 0)
             {
                 // The timer is stopped before rendering, so each tick draws at most one frame.
                 if (renderTimer.Enabled)
@@ -951,7 +951,7 @@ namespace PriviNia
         private unsafe void HandleMouseWheel(object who, MouseEventArgs e)
         {
             // Wheel input is ignored during a render and while navigation is disabled.
-            if (((graph != null && navigationEnabled) && DeviceHandle->k != 0) && !isRendering)
+            if (((graph != null && navigationEnabled) && DeviceHandle->NativePointer != 0) && !isRendering)
             {
                 int num1;
                 if (camera.Projection == ProjectionType.TwoD_Orthographic)
@@ -1066,7 +1066,7 @@ namespace PriviNia
 
         private unsafe void HandlePreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
         {
-            if (graph != null && DeviceHandle->k != 0)
+            if (graph != null && DeviceHandle->NativePointer != 0)
             {
                 // Select関連の操作の処理をしている場合は、終了処理をします。
                 Selection sl = selection;
@@ -1246,7 +1246,7 @@ namespace PriviNia
             {
                 Direct3DDevice dev = new Direct3DDevice(this);
                 DeviceHandle = (NativeDevice*)Module1.Allocate((uint)sizeof(NativeDevice));
-                DeviceHandle->k = dev.NativePointer;
+                DeviceHandle->NativePointer = dev.NativePointer;
                 graph = new Graph(this);
                 dataExtents = new DataExtents(featureSets, features);
                 DataExtents de = dataExtents;
@@ -1272,7 +1272,7 @@ namespace PriviNia
         /// </summary>
         private unsafe void d(object sender, MouseEventArgs e)
         {
-            if (graph != null && DeviceHandle->k != 0)
+            if (graph != null && DeviceHandle->NativePointer != 0)
             {
                 if (selection != null)
                 {
@@ -1295,7 +1295,7 @@ namespace PriviNia
         /// </summary>
         private unsafe void b(object sender, MouseEventArgs e)
         {
-            if (graph == null || DeviceHandle->k == 0)
+            if (graph == null || DeviceHandle->NativePointer == 0)
             {
                 return;
             }
@@ -1347,7 +1347,7 @@ namespace PriviNia
         /// </summary>
         private unsafe void c(object sender, MouseEventArgs e)
         {
-            if (graph == null || DeviceHandle->k == 0)
+            if (graph == null || DeviceHandle->NativePointer == 0)
             {
                 return;
             }

@@ -116,11 +116,11 @@ internal struct Matrix4x4Handle { }
 internal struct NativeViewMatrix { }
 
 /// <summary>
-/// Holds the device's pointer in k.
+/// Holds the device's native pointer.
 /// </summary>
 internal struct NativeDevice
 {
-    internal nint k;
+    internal nint NativePointer;
 }
 
 /// <summary>
