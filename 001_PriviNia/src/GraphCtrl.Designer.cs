@@ -28,14 +28,14 @@ namespace PriviNia
             this.Name = "GraphCtrl";
             this.Size = new System.Drawing.Size(315, 259);
             this.MouseWheel += new MouseEventHandler(this.HandleMouseWheel);
-            this.Paint += new PaintEventHandler(this.a);
-            this.MouseMove += new MouseEventHandler(this.b);
+            this.Paint += new PaintEventHandler(this.HandlePaint);
+            this.MouseMove += new MouseEventHandler(this.HandleMouseMove);
             this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.HandleKeyDown);
             this.KeyUp += new System.Windows.Forms.KeyEventHandler(this.HandleKeyUp);
             this.PreviewKeyDown += new System.Windows.Forms.PreviewKeyDownEventHandler(this.HandlePreviewKeyDown);
-            this.MouseDown += new MouseEventHandler(this.d);
-            this.MouseUp += new MouseEventHandler(this.c);
-            this.Resize += new System.EventHandler(this.b);
+            this.MouseDown += new MouseEventHandler(this.HandleMouseDown);
+            this.MouseUp += new MouseEventHandler(this.HandleMouseUp);
+            this.Resize += new System.EventHandler(this.HandleResize);
             this.ResumeLayout(false);
         }
     }

@@ -766,9 +766,9 @@ namespace PriviNia
             if (((graph != null && DeviceHandle->NativePointer != 0) && !isRendering) && !graph.InDeviceLostMode())
             {
                 this.isRendering = true;
-                // Features and the graph are drawn only when c(true) succeeds. b(true) is paired
-                // with it, and the flag is cleared whatever b returns.
-                if (!this.c(true))
+                // Features and the graph are drawn only when BeginFrame(true) succeeds. EndFrame(true) is
+                // paired with it, and the flag is cleared whatever EndFrame returns.
+                if (!this.BeginFrame(true))
                 {
                     this.isRendering = false;
                 }
@@ -780,7 +780,7 @@ namespace PriviNia
                     {
                         graph1.f();
                     }
-                    if (!this.b(true))
+                    if (!this.EndFrame(true))
                     {
                         this.isRendering = false;
                     }
@@ -921,7 +921,7 @@ namespace PriviNia
                     {
                         // No processing that conflicts with the message processing is being performed now.
                         isRendering = true;
-                        if (!c(true))
+                        if (!BeginFrame(true))
                         {
                             isRendering = false;
                         }
@@ -934,7 +934,7 @@ namespace PriviNia
                                 graph1.f();
                             }
 
-                            if (!b(true))
+                            if (!EndFrame(true))
                             {
                                 isRendering = false;
                             }
@@ -1240,7 +1240,7 @@ namespace PriviNia
         /// device, the data extents taken from the items added so far, the camera looking down on
         /// them, and the axes.
         /// </summary>
-        private unsafe void a(object sender, PaintEventArgs e)
+        private unsafe void HandlePaint(object sender, PaintEventArgs e)
         {
             if (graph == null)
             {
@@ -1260,7 +1260,7 @@ namespace PriviNia
             RunUpdate();
         }
 
-        private void b(object sender, EventArgs e)
+        private void HandleResize(object sender, EventArgs e)
         {
             SyncCameraSize();
             Invalidate();
@@ -1270,7 +1270,7 @@ namespace PriviNia
         /// MouseDown: an active selection takes the press; otherwise, with navigation on, a left
         /// or right drag begins here.
         /// </summary>
-        private unsafe void d(object sender, MouseEventArgs e)
+        private unsafe void HandleMouseDown(object sender, MouseEventArgs e)
         {
             if (graph != null && DeviceHandle->NativePointer != 0)
             {
@@ -1293,7 +1293,7 @@ namespace PriviNia
         /// as far as one arrow key (in 2-D it pans), a right drag pans by the visible range. Each
         /// move draws a preview frame, and the timer draws the full frame once the mouse rests.
         /// </summary>
-        private unsafe void b(object sender, MouseEventArgs e)
+        private unsafe void HandleMouseMove(object sender, MouseEventArgs e)
         {
             if (graph == null || DeviceHandle->NativePointer == 0)
             {
@@ -1329,11 +1329,11 @@ namespace PriviNia
             if (!isRendering)
             {
                 isRendering = true;
-                if (c(false))
+                if (BeginFrame(false))
                 {
                     DrawFeatures(false);
                     graph.f();
-                    b(false);
+                    EndFrame(false);
                 }
                 isRendering = false;
             }
@@ -1345,7 +1345,7 @@ namespace PriviNia
         /// MouseUp: a selection that completes raises SelectionDefined, or SelectionUndefined when
         /// it encloses nothing; an active distance takes the click as a pick. The drag ends.
         /// </summary>
-        private unsafe void c(object sender, MouseEventArgs e)
+        private unsafe void HandleMouseUp(object sender, MouseEventArgs e)
         {
             if (graph == null || DeviceHandle->NativePointer == 0)
             {
@@ -1379,7 +1379,7 @@ namespace PriviNia
         /// Begins a frame: applies the camera's projection (raising ProjectionTypeChanged when its type
         /// changed), hands the camera's matrices and the light to the device and clears the back buffer.
         /// </summary>
-        private unsafe bool c([MarshalAs(UnmanagedType.U1)] bool presentation)
+        private unsafe bool BeginFrame([MarshalAs(UnmanagedType.U1)] bool presentation)
         {
             Direct3DDevice device = Direct3DDevice.FromPointer((IntPtr)Device);
             camera.ApplyProjection();
@@ -1404,7 +1404,7 @@ namespace PriviNia
         /// Ends a frame: the selection and distance overlays, the caller's drawing, then the
         /// picture goes to the window.
         /// </summary>
-        private unsafe bool b([MarshalAs(UnmanagedType.U1)] bool presentation)
+        private unsafe bool EndFrame([MarshalAs(UnmanagedType.U1)] bool presentation)
         {
             Direct3DDevice device = Direct3DDevice.FromPointer((IntPtr)Device);
             if (selection != null)
@@ -1431,7 +1431,7 @@ namespace PriviNia
         /// <summary>
         /// Releases the graph. graph goes first, because the handlers test it before DeviceHandle.
         /// </summary>
-        private unsafe void f()
+        private unsafe void ReleaseGraph()
         {
             graph = null;
             camera?.Dispose();
@@ -1461,8 +1461,8 @@ namespace PriviNia
             {
                 try
                 {
-                    // Base disposal runs even if f() throws.
-                    this.f();
+                    // Base disposal runs even if ReleaseGraph() throws.
+                    this.ReleaseGraph();
                 }
                 finally
                 {
