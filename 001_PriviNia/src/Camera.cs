@@ -364,7 +364,7 @@ namespace PriviNia
 		/// turn the look-at point about the eye, and the orbits turn the eye about the look-at
 		/// point, around world +Z or the right vector.
 		/// </summary>
-		internal unsafe void a(CameraMotion motion, float amount)
+		internal unsafe void Move(CameraMotion motion, float amount)
 		{
 			byte* camera = (byte*)nativeCamera;
 			Vector3* eye = (Vector3*)camera;

@@ -996,21 +996,21 @@ namespace PriviNia
                                     // A pan while X, Y or Z is held scales with the range.
                                     // Example: one notch with a range of 50 gives 120 * 50 / 10000
                                     // * 4 = 2.4.
-                                    camera.a(CameraMotion.MoveX, (float)((((double)((float)e.Delta)) * ((double)delta1) / 10000.0) * 4.0));
+                                    camera.Move(CameraMotion.MoveX, (float)((((double)((float)e.Delta)) * ((double)delta1) / 10000.0) * 4.0));
                                     break;
                                 }
 
                             case Keys.Y:
                                 {
                                     float delta2 = camera.Range;
-                                    camera.a(CameraMotion.MoveY, (float)((((double)((float)e.Delta)) * ((double)delta2) / 10000.0) * 4.0));
+                                    camera.Move(CameraMotion.MoveY, (float)((((double)((float)e.Delta)) * ((double)delta2) / 10000.0) * 4.0));
                                     break;
                                 }
 
                             case Keys.Z:
                                 {
                                     float delta3 = camera.Range;
-                                    camera.a(CameraMotion.MoveZ, (float)((((double)((float)e.Delta)) * ((double)delta3) / 10000.0) * 4.0));
+                                    camera.Move(CameraMotion.MoveZ, (float)((((double)((float)e.Delta)) * ((double)delta3) / 10000.0) * 4.0));
                                     break;
                                 }
 
@@ -1023,12 +1023,12 @@ namespace PriviNia
                                     {
                                         float delta5 = -camera.Range;
                                         double delta4 = ((double)((float)e.Delta)) * delta5;
-                                        camera.a(CameraMotion.Dolly, (float)((delta4 / 1000.0) * 2.0));
+                                        camera.Move(CameraMotion.Dolly, (float)((delta4 / 1000.0) * 2.0));
                                     }
                                     else
                                     {
                                         float delta6 = -camera.Range;
-                                        camera.a(CameraMotion.Zoom, (float)(((((double)((float)e.Delta)) * ((double)delta6) / 1000.0) * 2.0)));
+                                        camera.Move(CameraMotion.Zoom, (float)(((((double)((float)e.Delta)) * ((double)delta6) / 1000.0) * 2.0)));
                                     }
 
                                     break;
@@ -1110,24 +1110,24 @@ namespace PriviNia
                         case Keys.Left:
                             if (e.Shift)
                             {
-                                this.camera.a(CameraMotion.Truck, -x);
+                                this.camera.Move(CameraMotion.Truck, -x);
                             }
                             else if (e.Control & flag1)
                             {
                                 // This is the fixed rotation step for roll, yaw, pitch and orbit;
                                 // it is the float nearest to 0.05.
-                                this.camera.a(CameraMotion.Roll, 0.049999997f);
+                                this.camera.Move(CameraMotion.Roll, 0.049999997f);
                             }
                             else if (e.Alt)
                             {
                                 if (flag1)
                                 {
-                                    this.camera.a(CameraMotion.Yaw, 0.049999997f);
+                                    this.camera.Move(CameraMotion.Yaw, 0.049999997f);
                                 }
                             }
                             else if (flag1)
                             {
-                                this.camera.a(CameraMotion.OrbitHorizontal, 0.049999997f);
+                                this.camera.Move(CameraMotion.OrbitHorizontal, 0.049999997f);
                             }
                             break;
 
@@ -1136,74 +1136,74 @@ namespace PriviNia
                             // Dolly could never be reached.
                             if (e.Shift & e.Control)
                             {
-                                this.camera.a(CameraMotion.Dolly, -y);
+                                this.camera.Move(CameraMotion.Dolly, -y);
                             }
                             else if (e.Shift)
                             {
-                                this.camera.a(CameraMotion.Pedestal, y);
+                                this.camera.Move(CameraMotion.Pedestal, y);
                             }
                             else if (e.Control)
                             {
-                                this.camera.a(CameraMotion.Zoom, -y);
+                                this.camera.Move(CameraMotion.Zoom, -y);
                             }
                             else if (e.Alt)
                             {
                                 if (flag1)
                                 {
-                                    this.camera.a(CameraMotion.Pitch, -0.049999997f);
+                                    this.camera.Move(CameraMotion.Pitch, -0.049999997f);
                                 }
                             }
                             else if (flag1)
                             {
-                                this.camera.a(CameraMotion.OrbitVertical, -0.049999997f);
+                                this.camera.Move(CameraMotion.OrbitVertical, -0.049999997f);
                             }
                             break;
 
                         case Keys.Right:
                             if (e.Shift)
                             {
-                                this.camera.a(CameraMotion.Truck, x);
+                                this.camera.Move(CameraMotion.Truck, x);
                             }
                             else if (e.Control & flag1)
                             {
-                                this.camera.a(CameraMotion.Roll, -0.049999997f);
+                                this.camera.Move(CameraMotion.Roll, -0.049999997f);
                             }
                             else if (e.Alt)
                             {
                                 if (flag1)
                                 {
-                                    this.camera.a(CameraMotion.Yaw, -0.049999997f);
+                                    this.camera.Move(CameraMotion.Yaw, -0.049999997f);
                                 }
                             }
                             else if (flag1)
                             {
-                                this.camera.a(CameraMotion.OrbitHorizontal, -0.049999997f);
+                                this.camera.Move(CameraMotion.OrbitHorizontal, -0.049999997f);
                             }
                             break;
 
                         case Keys.Down:
                             if (e.Shift & e.Control)
                             {
-                                this.camera.a(CameraMotion.Dolly, y);
+                                this.camera.Move(CameraMotion.Dolly, y);
                             }
                             else if (e.Shift)
                             {
-                                this.camera.a(CameraMotion.Pedestal, -y);
+                                this.camera.Move(CameraMotion.Pedestal, -y);
                             }
                             else if (e.Control)
                             {
-                                this.camera.a(CameraMotion.Zoom, y);
+                                this.camera.Move(CameraMotion.Zoom, y);
                             }
                             else if (e.Alt)
                             {
                                 if (flag1)
                                 {
-                                    this.camera.a(CameraMotion.Pitch, 0.049999997f);
+                                    this.camera.Move(CameraMotion.Pitch, 0.049999997f);
                                 }
                             }
                             else if (flag1)
                             {
-                                this.camera.a(CameraMotion.OrbitVertical, 0.049999997f);
+                                this.camera.Move(CameraMotion.OrbitVertical, 0.049999997f);
                             }
                             break;
 
@@ -1313,13 +1313,13 @@ namespace PriviNia
                 mousePoint = e.Location;
                 if (leftButtonDown && camera.Projection != ProjectionType.TwoD_Orthographic)
                 {
-                    camera.a(CameraMotion.OrbitHorizontal, -dx * 0.01f);
-                    camera.a(CameraMotion.OrbitVertical, dy * 0.01f);
+                    camera.Move(CameraMotion.OrbitHorizontal, -dx * 0.01f);
+                    camera.Move(CameraMotion.OrbitVertical, dy * 0.01f);
                 }
                 else
                 {
-                    camera.a(CameraMotion.Truck, -dx * camera.XRange / ClientSize.Width);
-                    camera.a(CameraMotion.Pedestal, dy * camera.YRange / ClientSize.Height);
+                    camera.Move(CameraMotion.Truck, -dx * camera.XRange / ClientSize.Width);
+                    camera.Move(CameraMotion.Pedestal, dy * camera.YRange / ClientSize.Height);
                 }
             }
             else

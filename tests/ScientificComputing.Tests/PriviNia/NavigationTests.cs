@@ -38,7 +38,7 @@ namespace ScientificComputing.Tests.PriviNia
         private static float[] After(Scene scene, CameraMotion motion, float amount)
         {
             Reset(scene);
-            scene.Ctrl.CameraSettings.a(motion, amount);
+            scene.Ctrl.CameraSettings.Move(motion, amount);
             return View(scene);
         }
 
