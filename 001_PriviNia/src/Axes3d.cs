@@ -111,28 +111,29 @@ namespace PriviNia
 			xLabelDP = 1;
 			yLabelDP = 1;
 			zLabelDP = 1;
-			// The XY axes differ only in the origin's third component (e, i, f). The XZ axes vary
-			// the second (vc, h, vd) and the YZ axes vary the first (va, g, vb).
-			Axis3d axis3d = new Axis3d(this, AxisKind.XY_Bottom, new Vector3d((double)dataExtentsSettings.g, (double)dataExtentsSettings.h, (double)dataExtentsSettings.e), dataExtentsSettings.va, dataExtentsSettings.vb, dataExtentsSettings.vc, dataExtentsSettings.vd, (double)dataExtentsSettings.e, (double)dataExtentsSettings.f);
+			// The XY axes differ only in the origin's third component (ZMin, CentreZ, ZMax). The XZ
+			// axes vary the second (YMin, CentreY, YMax) and the YZ axes vary the first (XMin,
+			// CentreX, XMax).
+			Axis3d axis3d = new Axis3d(this, AxisKind.XY_Bottom, new Vector3d((double)dataExtentsSettings.CentreX, (double)dataExtentsSettings.CentreY, (double)dataExtentsSettings.ZMin), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
 			axes.Add(axis3d);
-			Axis3d axis3d2 = new Axis3d(this, AxisKind.XY_Middle, new Vector3d((double)dataExtentsSettings.g, (double)dataExtentsSettings.h, (double)dataExtentsSettings.i), dataExtentsSettings.va, dataExtentsSettings.vb, dataExtentsSettings.vc, dataExtentsSettings.vd, (double)dataExtentsSettings.e, (double)dataExtentsSettings.f);
+			Axis3d axis3d2 = new Axis3d(this, AxisKind.XY_Middle, new Vector3d((double)dataExtentsSettings.CentreX, (double)dataExtentsSettings.CentreY, (double)dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
 			axis3d2.Enabled = true;
 			axes.Add(axis3d2);
-			Axis3d axis3d3 = new Axis3d(this, AxisKind.XY_Top, new Vector3d((double)dataExtentsSettings.g, (double)dataExtentsSettings.h, (double)dataExtentsSettings.f), dataExtentsSettings.va, dataExtentsSettings.vb, dataExtentsSettings.vc, dataExtentsSettings.vd, (double)dataExtentsSettings.e, (double)dataExtentsSettings.f);
+			Axis3d axis3d3 = new Axis3d(this, AxisKind.XY_Top, new Vector3d((double)dataExtentsSettings.CentreX, (double)dataExtentsSettings.CentreY, (double)dataExtentsSettings.ZMax), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
 			axes.Add(axis3d3);
-			Axis3d axis3d4 = new Axis3d(this, AxisKind.XZ_Front, new Vector3d((double)dataExtentsSettings.g, (double)dataExtentsSettings.vc, (double)dataExtentsSettings.i), dataExtentsSettings.va, dataExtentsSettings.vb, dataExtentsSettings.vc, dataExtentsSettings.vd, (double)dataExtentsSettings.e, (double)dataExtentsSettings.f);
+			Axis3d axis3d4 = new Axis3d(this, AxisKind.XZ_Front, new Vector3d((double)dataExtentsSettings.CentreX, (double)dataExtentsSettings.YMin, (double)dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
 			axes.Add(axis3d4);
-			Axis3d axis3d5 = new Axis3d(this, AxisKind.XZ_Middle, new Vector3d((double)dataExtentsSettings.g, (double)dataExtentsSettings.h, (double)dataExtentsSettings.i), dataExtentsSettings.va, dataExtentsSettings.vb, dataExtentsSettings.vc, dataExtentsSettings.vd, (double)dataExtentsSettings.e, (double)dataExtentsSettings.f);
+			Axis3d axis3d5 = new Axis3d(this, AxisKind.XZ_Middle, new Vector3d((double)dataExtentsSettings.CentreX, (double)dataExtentsSettings.CentreY, (double)dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
 			axis3d5.Enabled = true;
 			axes.Add(axis3d5);
-			Axis3d axis3d6 = new Axis3d(this, AxisKind.XZ_Back, new Vector3d((double)dataExtentsSettings.g, (double)dataExtentsSettings.vd, (double)dataExtentsSettings.i), dataExtentsSettings.va, dataExtentsSettings.vb, dataExtentsSettings.vc, dataExtentsSettings.vd, (double)dataExtentsSettings.e, (double)dataExtentsSettings.f);
+			Axis3d axis3d6 = new Axis3d(this, AxisKind.XZ_Back, new Vector3d((double)dataExtentsSettings.CentreX, (double)dataExtentsSettings.YMax, (double)dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
 			axes.Add(axis3d6);
-			Axis3d axis3d7 = new Axis3d(this, AxisKind.YZ_Left, new Vector3d((double)dataExtentsSettings.va, (double)dataExtentsSettings.h, (double)dataExtentsSettings.i), dataExtentsSettings.va, dataExtentsSettings.vb, dataExtentsSettings.vc, dataExtentsSettings.vd, (double)dataExtentsSettings.e, (double)dataExtentsSettings.f);
+			Axis3d axis3d7 = new Axis3d(this, AxisKind.YZ_Left, new Vector3d((double)dataExtentsSettings.XMin, (double)dataExtentsSettings.CentreY, (double)dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
 			axes.Add(axis3d7);
-			Axis3d axis3d8 = new Axis3d(this, AxisKind.YZ_Middle, new Vector3d((double)dataExtentsSettings.g, (double)dataExtentsSettings.h, (double)dataExtentsSettings.i), dataExtentsSettings.va, dataExtentsSettings.vb, dataExtentsSettings.vc, dataExtentsSettings.vd, (double)dataExtentsSettings.e, (double)dataExtentsSettings.f);
+			Axis3d axis3d8 = new Axis3d(this, AxisKind.YZ_Middle, new Vector3d((double)dataExtentsSettings.CentreX, (double)dataExtentsSettings.CentreY, (double)dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
 			axis3d8.Enabled = true;
 			axes.Add(axis3d8);
-			Axis3d axis3d9 = new Axis3d(this, AxisKind.YZ_Right, new Vector3d((double)dataExtentsSettings.vb, (double)dataExtentsSettings.h, (double)dataExtentsSettings.i), dataExtentsSettings.va, dataExtentsSettings.vb, dataExtentsSettings.vc, dataExtentsSettings.vd, (double)dataExtentsSettings.e, (double)dataExtentsSettings.f);
+			Axis3d axis3d9 = new Axis3d(this, AxisKind.YZ_Right, new Vector3d((double)dataExtentsSettings.XMax, (double)dataExtentsSettings.CentreY, (double)dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
 			axes.Add(axis3d9);
 		}
 

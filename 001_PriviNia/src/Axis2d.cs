@@ -445,8 +445,8 @@ namespace PriviNia
             double[] dLookAt = new double[3];
             oCamera.GetLookAt(out dLookAt[0], out dLookAt[1], out dLookAt[2]);
             Matrix4x4 oProjection = *(Matrix4x4*)oCamera.ProjMatrixPtr();
-            double[] dMin = { oExtents.va, oExtents.vc, oExtents.e };
-            double[] dMax = { oExtents.vb, oExtents.vd, oExtents.f };
+            double[] dMin = { oExtents.XMin, oExtents.YMin, oExtents.ZMin };
+            double[] dMax = { oExtents.XMax, oExtents.YMax, oExtents.ZMax };
             dMin[iAcross] = dLookAt[iAcross] - 1 / oProjection.M11;
             dMax[iAcross] = dLookAt[iAcross] + 1 / oProjection.M11;
             dMin[iUp] = dLookAt[iUp] - 1 / oProjection.M22;

@@ -222,16 +222,16 @@ namespace PriviNia
 		/// </summary>
 		public unsafe void GetEye(out double pEyeX, out double pEyeY, out double pEyeZ)
 		{
-			pEyeX = owner.DataExtentsSettings.g + *(float*)nativeCamera;
-			pEyeY = owner.DataExtentsSettings.h + *(float*)((byte*)nativeCamera + 4);
-			pEyeZ = owner.DataExtentsSettings.i + *(float*)((byte*)nativeCamera + 8);
+			pEyeX = owner.DataExtentsSettings.CentreX + *(float*)nativeCamera;
+			pEyeY = owner.DataExtentsSettings.CentreY + *(float*)((byte*)nativeCamera + 4);
+			pEyeZ = owner.DataExtentsSettings.CentreZ + *(float*)((byte*)nativeCamera + 8);
 		}
 
 		public unsafe void GetLookAt(out double pLookAtX, out double pLookAtY, out double pLookAtZ)
 		{
-			pLookAtX = owner.DataExtentsSettings.g + *(float*)((byte*)nativeCamera + 12);
-			pLookAtY = owner.DataExtentsSettings.h + *(float*)((byte*)nativeCamera + 16);
-			pLookAtZ = owner.DataExtentsSettings.i + *(float*)((byte*)nativeCamera + 20);
+			pLookAtX = owner.DataExtentsSettings.CentreX + *(float*)((byte*)nativeCamera + 12);
+			pLookAtY = owner.DataExtentsSettings.CentreY + *(float*)((byte*)nativeCamera + 16);
+			pLookAtZ = owner.DataExtentsSettings.CentreZ + *(float*)((byte*)nativeCamera + 20);
 		}
 
 		/// <summary>
@@ -439,11 +439,11 @@ namespace PriviNia
 			double zMax;
 			feature.GetMinMaxXYZ(out xMin, out yMin, out zMin, out xMax, out yMax, out zMax);
 			double centerX = (xMin + xMax) * 0.5;
-			double deltaX = centerX - owner.DataExtentsSettings.g - *(float*)nativeCamera;
+			double deltaX = centerX - owner.DataExtentsSettings.CentreX - *(float*)nativeCamera;
 			double centerY = (yMin + yMax) * 0.5;
-			double deltaY = centerY - owner.DataExtentsSettings.h - *(float*)((byte*)nativeCamera + 4);
+			double deltaY = centerY - owner.DataExtentsSettings.CentreY - *(float*)((byte*)nativeCamera + 4);
 			double centerZ = (zMin + zMax) * 0.5;
-			double deltaZ = centerZ - owner.DataExtentsSettings.i - *(float*)((byte*)nativeCamera + 8);
+			double deltaZ = centerZ - owner.DataExtentsSettings.CentreZ - *(float*)((byte*)nativeCamera + 8);
 			int key = (int)(Math.Sqrt(deltaY * deltaY + deltaX * deltaX + deltaZ * deltaZ) / (double)scale);
 			if (key < 0)
 			{

@@ -5,15 +5,15 @@ using System.Numerics;
 namespace PriviNia
 {
     /// <summary>
-    /// The box around every item of the graph, taken at the control's set-up: va..vb in x, vc..vd
-    /// in y, e..f in z, and its centre (g, h, i). The camera keeps the eye relative to the centre,
-    /// so vertices are handed to the device through Local.
+    /// The box around every item of the graph, taken at the control's set-up, and its centre. The
+    /// camera keeps the eye relative to the centre, so vertices are handed to the device through
+    /// Local.
     /// </summary>
     internal class DataExtents
     {
-        internal double va, vb, vc, vd, e, f;
+        internal double XMin, XMax, YMin, YMax, ZMin, ZMax;
 
-        internal double g, h, i;
+        internal double CentreX, CentreY, CentreZ;
 
         /// <summary>
         /// With no items every axis is 0..1; a zero range is widened by ±0.5, because an axis
@@ -21,24 +21,24 @@ namespace PriviNia
         /// </summary>
         internal DataExtents(FeatureSets featureSets, Features features)
         {
-            va = vc = e = double.MaxValue;
-            vb = vd = f = double.MinValue;
+            XMin = YMin = ZMin = double.MaxValue;
+            XMax = YMax = ZMax = double.MinValue;
             foreach (FeatureSet set in featureSets.Items)
             {
                 Add(set.Items);
             }
             Add(features.Items);
-            if (va > vb)
+            if (XMin > XMax)
             {
-                va = vc = e = 0.0;
-                vb = vd = f = 1.0;
+                XMin = YMin = ZMin = 0.0;
+                XMax = YMax = ZMax = 1.0;
             }
-            Widen(ref va, ref vb);
-            Widen(ref vc, ref vd);
-            Widen(ref e, ref f);
-            g = (va + vb) * 0.5;
-            h = (vc + vd) * 0.5;
-            i = (e + f) * 0.5;
+            Widen(ref XMin, ref XMax);
+            Widen(ref YMin, ref YMax);
+            Widen(ref ZMin, ref ZMax);
+            CentreX = (XMin + XMax) * 0.5;
+            CentreY = (YMin + YMax) * 0.5;
+            CentreZ = (ZMin + ZMax) * 0.5;
         }
 
         private void Add(List<Feature> items)
@@ -47,12 +47,12 @@ namespace PriviNia
             {
                 double xMin, yMin, zMin, xMax, yMax, zMax;
                 feature.GetMinMaxXYZ(out xMin, out yMin, out zMin, out xMax, out yMax, out zMax);
-                va = Math.Min(va, xMin);
-                vb = Math.Max(vb, xMax);
-                vc = Math.Min(vc, yMin);
-                vd = Math.Max(vd, yMax);
-                e = Math.Min(e, zMin);
-                f = Math.Max(f, zMax);
+                XMin = Math.Min(XMin, xMin);
+                XMax = Math.Max(XMax, xMax);
+                YMin = Math.Min(YMin, yMin);
+                YMax = Math.Max(YMax, yMax);
+                ZMin = Math.Min(ZMin, zMin);
+                ZMax = Math.Max(ZMax, zMax);
             }
         }
 
@@ -68,26 +68,26 @@ namespace PriviNia
         /// <summary>
         /// The diagonal of the box.
         /// </summary>
-        internal double b()
+        internal double Diagonal()
         {
-            double dz = f - e;
-            return Math.Sqrt(d() * d() + c() * c() + dz * dz);
+            double dz = ZMax - ZMin;
+            return Math.Sqrt(XRange() * XRange() + YRange() * YRange() + dz * dz);
         }
 
         /// <summary>
         /// The y range.
         /// </summary>
-        internal double c()
+        internal double YRange()
         {
-            return vd - vc;
+            return YMax - YMin;
         }
 
         /// <summary>
         /// The x range.
         /// </summary>
-        internal double d()
+        internal double XRange()
         {
-            return vb - va;
+            return XMax - XMin;
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace PriviNia
         /// </summary>
         internal Vector3 Local(double x, double y, double z)
         {
-            return new Vector3((float)(x - g), (float)(y - h), (float)(z - i));
+            return new Vector3((float)(x - CentreX), (float)(y - CentreY), (float)(z - CentreZ));
         }
     }
 }

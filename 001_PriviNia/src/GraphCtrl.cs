@@ -113,13 +113,13 @@ namespace PriviNia
             {
                 return false;
             }
-            minX = de.va;
-            minY = de.vc;
-            minZ = dataExtents.e;
+            minX = de.XMin;
+            minY = de.YMin;
+            minZ = dataExtents.ZMin;
 
-            maxX = dataExtents.vb;
-            maxY = dataExtents.vd;
-            maxZ = dataExtents.f;
+            maxX = dataExtents.XMax;
+            maxY = dataExtents.YMax;
+            maxZ = dataExtents.ZMax;
 
             return true;
         }
@@ -487,21 +487,21 @@ namespace PriviNia
                 if (num1 != 0)
                 {
                     camera.ViewSide = ViewingSide.Top;
-                    double num2 = dataExtents.g;
-                    // The eye is set back by half of b() in Y and raised by half of b() above the
+                    double num2 = dataExtents.CentreX;
+                    // The eye is set back by half the diagonal in Y and raised by half the diagonal above the
                     // far Z extent, so the view looks at the centre from an oblique angle.
-                    double num3 = dataExtents.vc - (dataExtents.b() * 0.5);
-                    double num4 = (dataExtents.b() * 0.5) + dataExtents.f;
+                    double num3 = dataExtents.YMin - (dataExtents.Diagonal() * 0.5);
+                    double num4 = (dataExtents.Diagonal() * 0.5) + dataExtents.ZMax;
                     *((float*)camera.UpVectorPtr()) = 0f;
                     *((float*)((byte*)camera.UpVectorPtr() + 4)) = 1f;
                     *((float*)((byte*)camera.UpVectorPtr() + 8)) = 0f;
                     double num5 = num4;
-                    camera.SetView(num2, num3, num5, dataExtents.g, dataExtents.h, dataExtents.i);
+                    camera.SetView(num2, num3, num5, dataExtents.CentreX, dataExtents.CentreY, dataExtents.CentreZ);
                 }
                 else
                 {
                     // In 2-D orthographic mode each side keeps its direction. The visible ranges
-                    // get a 10% margin over d() and c(), and the eye is set back by b() beyond the
+                    // get a 10% margin over the x and y ranges, and the eye is set back by the diagonal beyond the
                     // matching face of the extents.
                     switch (camera.ViewSide)
                     {
@@ -511,54 +511,54 @@ namespace PriviNia
                             *((float*)camera.UpVectorPtr()) = 0f;
                             *((float*)((byte*)camera.UpVectorPtr() + 4)) = 0f;
                             *((float*)((byte*)camera.UpVectorPtr() + 8)) = 1f;
-                            camera.XRange = (float)(dataExtents.d() * 1.1f);
-                            camera.YRange = (float)(dataExtents.c() * 1.1f);
-                            camera.SetView(dataExtents.b() + dataExtents.vb, dataExtents.h, dataExtents.i, dataExtents.g, dataExtents.h, dataExtents.i);
+                            camera.XRange = (float)(dataExtents.XRange() * 1.1f);
+                            camera.YRange = (float)(dataExtents.YRange() * 1.1f);
+                            camera.SetView(dataExtents.Diagonal() + dataExtents.XMax, dataExtents.CentreY, dataExtents.CentreZ, dataExtents.CentreX, dataExtents.CentreY, dataExtents.CentreZ);
                             break;
 
                         case ViewingSide.Left:
                             *((float*)camera.UpVectorPtr()) = 0f;
                             *((float*)((byte*)camera.UpVectorPtr() + 4)) = 0f;
                             *((float*)((byte*)camera.UpVectorPtr() + 8)) = 1f;
-                            camera.XRange = (float)(dataExtents.d() * 1.1f);
-                            camera.YRange = (float)(dataExtents.c() * 1.1f);
-                            camera.SetView(dataExtents.va - dataExtents.b(), dataExtents.h, dataExtents.i, dataExtents.g, dataExtents.h, dataExtents.i);
+                            camera.XRange = (float)(dataExtents.XRange() * 1.1f);
+                            camera.YRange = (float)(dataExtents.YRange() * 1.1f);
+                            camera.SetView(dataExtents.XMin - dataExtents.Diagonal(), dataExtents.CentreY, dataExtents.CentreZ, dataExtents.CentreX, dataExtents.CentreY, dataExtents.CentreZ);
                             break;
 
                         case ViewingSide.Front:
                             *((float*)camera.UpVectorPtr()) = 0f;
                             *((float*)((byte*)camera.UpVectorPtr() + 4)) = 0f;
                             *((float*)((byte*)camera.UpVectorPtr() + 8)) = 1f;
-                            camera.XRange = (float)(dataExtents.d() * 1.1f);
-                            camera.YRange = (float)(dataExtents.c() * 1.1f);
-                            camera.SetView(dataExtents.g, dataExtents.vc - dataExtents.b(), dataExtents.i, dataExtents.g, dataExtents.h, dataExtents.i);
+                            camera.XRange = (float)(dataExtents.XRange() * 1.1f);
+                            camera.YRange = (float)(dataExtents.YRange() * 1.1f);
+                            camera.SetView(dataExtents.CentreX, dataExtents.YMin - dataExtents.Diagonal(), dataExtents.CentreZ, dataExtents.CentreX, dataExtents.CentreY, dataExtents.CentreZ);
                             break;
 
                         case ViewingSide.Back:
                             *((float*)camera.UpVectorPtr()) = 0f;
                             *((float*)((byte*)camera.UpVectorPtr() + 4)) = 0f;
                             *((float*)((byte*)camera.UpVectorPtr() + 8)) = 1f;
-                            camera.XRange = (float)(dataExtents.d() * 1.1f);
-                            camera.YRange = (float)(dataExtents.c() * 1.1f);
-                            camera.SetView(dataExtents.g, dataExtents.vd + dataExtents.b(), dataExtents.i, dataExtents.g, dataExtents.h, dataExtents.i);
+                            camera.XRange = (float)(dataExtents.XRange() * 1.1f);
+                            camera.YRange = (float)(dataExtents.YRange() * 1.1f);
+                            camera.SetView(dataExtents.CentreX, dataExtents.YMax + dataExtents.Diagonal(), dataExtents.CentreZ, dataExtents.CentreX, dataExtents.CentreY, dataExtents.CentreZ);
                             break;
 
                         case ViewingSide.Top:
                             *((float*)camera.UpVectorPtr()) = 0f;
                             *((float*)((byte*)camera.UpVectorPtr() + 4)) = 1f;
                             *((float*)((byte*)camera.UpVectorPtr() + 8)) = 0f;
-                            camera.XRange = (float)(dataExtents.d() * 1.1f);
-                            camera.YRange = (float)(dataExtents.c() * 1.1f);
-                            camera.SetView(dataExtents.g, dataExtents.h, dataExtents.f + dataExtents.b(), dataExtents.g, dataExtents.h, dataExtents.i);
+                            camera.XRange = (float)(dataExtents.XRange() * 1.1f);
+                            camera.YRange = (float)(dataExtents.YRange() * 1.1f);
+                            camera.SetView(dataExtents.CentreX, dataExtents.CentreY, dataExtents.ZMax + dataExtents.Diagonal(), dataExtents.CentreX, dataExtents.CentreY, dataExtents.CentreZ);
                             break;
 
                         case ViewingSide.Bottom:
                             *((float*)camera.UpVectorPtr()) = 0f;
                             *((float*)((byte*)camera.UpVectorPtr() + 4)) = 1f;
                             *((float*)((byte*)camera.UpVectorPtr() + 8)) = 0f;
-                            camera.XRange = (float)(dataExtents.d() * 1.1f);
-                            camera.YRange = (float)(dataExtents.c() * 1.1f);
-                            camera.SetView(dataExtents.g, dataExtents.h, dataExtents.e - dataExtents.b(), dataExtents.g, dataExtents.h, dataExtents.i);
+                            camera.XRange = (float)(dataExtents.XRange() * 1.1f);
+                            camera.YRange = (float)(dataExtents.YRange() * 1.1f);
+                            camera.SetView(dataExtents.CentreX, dataExtents.CentreY, dataExtents.ZMin - dataExtents.Diagonal(), dataExtents.CentreX, dataExtents.CentreY, dataExtents.CentreZ);
                             break;
                     }
                 }
@@ -582,7 +582,7 @@ namespace PriviNia
                 *((float*)camera.UpVectorPtr()) = 0f;
                 *((float*)((byte*)camera.UpVectorPtr() + 4)) = 0f;
                 *((float*)((byte*)camera.UpVectorPtr() + 8)) = 1f;
-                camera.SetView(dataExtents.b() + dataExtents.vb, dataExtents.h, dataExtents.i, dataExtents.g, dataExtents.h, dataExtents.i);
+                camera.SetView(dataExtents.Diagonal() + dataExtents.XMax, dataExtents.CentreY, dataExtents.CentreZ, dataExtents.CentreX, dataExtents.CentreY, dataExtents.CentreZ);
             }
         }
 
@@ -597,7 +597,7 @@ namespace PriviNia
                 *((float*)camera.UpVectorPtr()) = 0f;
                 *((float*)((byte*)camera.UpVectorPtr() + 4)) = 0f;
                 *((float*)((byte*)camera.UpVectorPtr() + 8)) = 1f;
-                camera.SetView(dataExtents.va - dataExtents.b(), dataExtents.h, dataExtents.i, dataExtents.g, dataExtents.h, dataExtents.i);
+                camera.SetView(dataExtents.XMin - dataExtents.Diagonal(), dataExtents.CentreY, dataExtents.CentreZ, dataExtents.CentreX, dataExtents.CentreY, dataExtents.CentreZ);
             }
         }
 
@@ -612,7 +612,7 @@ namespace PriviNia
                 *((float*)camera.UpVectorPtr()) = 0f;
                 *((float*)((byte*)camera.UpVectorPtr() + 4)) = 0f;
                 *((float*)((byte*)camera.UpVectorPtr() + 8)) = 1f;
-                camera.SetView(dataExtents.g, dataExtents.vc - dataExtents.b(), dataExtents.i, dataExtents.g, dataExtents.h, dataExtents.i);
+                camera.SetView(dataExtents.CentreX, dataExtents.YMin - dataExtents.Diagonal(), dataExtents.CentreZ, dataExtents.CentreX, dataExtents.CentreY, dataExtents.CentreZ);
             }
         }
 
@@ -627,7 +627,7 @@ namespace PriviNia
                 *((float*)camera.UpVectorPtr()) = 0f;
                 *((float*)((byte*)camera.UpVectorPtr() + 4)) = 0f;
                 *((float*)((byte*)camera.UpVectorPtr() + 8)) = 1f;
-                camera.SetView(dataExtents.g, dataExtents.vd + dataExtents.b(), dataExtents.i, dataExtents.g, dataExtents.h, dataExtents.i);
+                camera.SetView(dataExtents.CentreX, dataExtents.YMax + dataExtents.Diagonal(), dataExtents.CentreZ, dataExtents.CentreX, dataExtents.CentreY, dataExtents.CentreZ);
             }
         }
 
@@ -642,7 +642,7 @@ namespace PriviNia
                 *((float*)camera.UpVectorPtr()) = 0f;
                 *((float*)((byte*)camera.UpVectorPtr() + 4)) = 1f;
                 *((float*)((byte*)camera.UpVectorPtr() + 8)) = 0f;
-                camera.SetView(dataExtents.g, dataExtents.h, dataExtents.f + dataExtents.b(), dataExtents.g, dataExtents.h, dataExtents.i);
+                camera.SetView(dataExtents.CentreX, dataExtents.CentreY, dataExtents.ZMax + dataExtents.Diagonal(), dataExtents.CentreX, dataExtents.CentreY, dataExtents.CentreZ);
             }
         }
 
@@ -657,7 +657,7 @@ namespace PriviNia
                 *((float*)camera.UpVectorPtr()) = 0f;
                 *((float*)((byte*)camera.UpVectorPtr() + 4)) = 1f;
                 *((float*)((byte*)camera.UpVectorPtr() + 8)) = 0f;
-                camera.SetView(dataExtents.g, dataExtents.h, dataExtents.e - dataExtents.b(), dataExtents.g, dataExtents.h, dataExtents.i);
+                camera.SetView(dataExtents.CentreX, dataExtents.CentreY, dataExtents.ZMin - dataExtents.Diagonal(), dataExtents.CentreX, dataExtents.CentreY, dataExtents.CentreZ);
             }
         }
 
@@ -1250,7 +1250,7 @@ namespace PriviNia
                 graph = new Graph(this);
                 dataExtents = new DataExtents(featureSets, features);
                 DataExtents de = dataExtents;
-                camera = new Camera(this, de.g, de.h, de.f + de.b(), de.g, de.h, de.i, ClientSize.Width, ClientSize.Height, (float)(de.d() * 1.1), (float)(de.c() * 1.1));
+                camera = new Camera(this, de.CentreX, de.CentreY, de.ZMax + de.Diagonal(), de.CentreX, de.CentreY, de.CentreZ, ClientSize.Width, ClientSize.Height, (float)(de.XRange() * 1.1), (float)(de.YRange() * 1.1));
                 axes3d = new Axes3d(this);
                 axis2d = new Axis2d(this);
                 appliedProjection = camera.Projection;

@@ -57,7 +57,7 @@ namespace PriviNia
                 return;
             }
             // A step of a hundredth of the data's diagonal shows each axis's direction on screen.
-            float step = (float)(graph.GraphControl.DataExtentsSettings.b() * 0.01);
+            float step = (float)(graph.GraphControl.DataExtentsSettings.Diagonal() * 0.01);
             Vector3[] units = { Vector3.UnitX, Vector3.UnitY, Vector3.UnitZ };
             string[] names = { XName, YName, ZName };
             for (int axis = 0; axis < 3; axis++)
