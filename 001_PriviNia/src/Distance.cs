@@ -28,7 +28,7 @@ namespace PriviNia
         /// <summary>
         /// Begins measuring.
         /// </summary>
-        internal void b()
+        internal void Begin()
         {
             graphCtrl.Cursor = Cursors.Cross;
         }
@@ -36,7 +36,7 @@ namespace PriviNia
         /// <summary>
         /// Ends measuring and clears the points.
         /// </summary>
-        internal void h()
+        internal void End()
         {
             points.Clear();
             graphCtrl.Cursor = Cursors.Default;

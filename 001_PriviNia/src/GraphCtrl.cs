@@ -885,7 +885,7 @@ namespace PriviNia
             Distance distance1 = this.distance;
             if (distance1 != null)
             {
-                distance1.h();
+                distance1.End();
                 IDisposable disposable1 = this.distance;
                 if (disposable1 != null)
                 {
@@ -893,11 +893,11 @@ namespace PriviNia
                 }
                 this.distance = null;
             }
-            // The same replace-then-create rule holds for distance measuring, with h() closing the
+            // The same replace-then-create rule holds for distance measuring, with End() closing the
             // old one.
             Distance distance2 = new Distance(this);
             this.distance = distance2;
-            distance2.b();
+            distance2.Begin();
         }
 
         private unsafe void OnTimerTick(object sender, EventArgs e)
