@@ -33,7 +33,7 @@ namespace PriviNia
         /// Draws the decorations once per frame, after the features: the 2-D axes in the 2-D
         /// orthographic view, the 3-D axes otherwise, then the look-at crosshair.
         /// </summary>
-        internal void f()
+        internal void DrawDecorations()
         {
             if (CameraSettings.Projection == ProjectionType.TwoD_Orthographic)
             {
@@ -50,7 +50,7 @@ namespace PriviNia
         /// Runs after a selection is discarded: the cross cursor that BeginSelection set goes
         /// back to the default.
         /// </summary>
-        internal void g()
+        internal void ResetCursor()
         {
             GraphControl.Cursor = System.Windows.Forms.Cursors.Default;
         }

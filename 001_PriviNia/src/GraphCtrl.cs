@@ -778,7 +778,7 @@ namespace PriviNia
                     Graph graph1 = this.graph;
                     if (graph1 != null)
                     {
-                        graph1.f();
+                        graph1.DrawDecorations();
                     }
                     if (!this.EndFrame(true))
                     {
@@ -931,7 +931,7 @@ namespace PriviNia
                             Graph graph1 = graph;
                             if (graph1 != null)
                             {
-                                graph1.f();
+                                graph1.DrawDecorations();
                             }
 
                             if (!EndFrame(true))
@@ -978,7 +978,7 @@ namespace PriviNia
                     }
                     selection = null;
                     navigationEnabled = true;
-                    graph.g();
+                    graph.ResetCursor();
                 }
 
                 if (flag1)
@@ -1082,7 +1082,7 @@ namespace PriviNia
                     }
                     selection = null;
                     navigationEnabled = true;
-                    graph.g();
+                    graph.ResetCursor();
                     this.Refresh();
                 }
 
@@ -1332,7 +1332,7 @@ namespace PriviNia
                 if (BeginFrame(false))
                 {
                     DrawFeatures(false);
-                    graph.f();
+                    graph.DrawDecorations();
                     EndFrame(false);
                 }
                 isRendering = false;
