@@ -859,7 +859,7 @@ namespace PriviNia
             Selection sl = selection;
             if (sl != null)
             {
-                sl.f();
+                sl.Clear();
                 IDisposable dp = selection;
                 if (dp != null)
                 {
@@ -867,11 +867,11 @@ namespace PriviNia
                 }
                 selection = null;
             }
-            // The earlier selection is closed with f() and disposed before the new one is made, so
+            // The earlier selection is cleared and disposed before the new one is made, so
             // only one is ever live. Navigation stays off until the selection ends.
             Selection _sl = new Selection(this);
             selection = _sl;
-            _sl.a(mode);
+            _sl.Begin(mode);
             this.Cursor = System.Windows.Forms.Cursors.Cross;
         }
 
@@ -970,7 +970,7 @@ namespace PriviNia
                 // turns navigation back on.
                 if (sl != null ? sl.Defined : false)
                 {
-                    selection.f();
+                    selection.Clear();
                     IDisposable disposable1 = (IDisposable)selection;
                     if (disposable1 != null)
                     {
@@ -1074,7 +1074,7 @@ namespace PriviNia
                 // before the key is handled.
                 if (sl != null)
                 {
-                    sl.f();
+                    sl.Clear();
                     IDisposable disposable1 = selection;
                     if (disposable1 != null)
                     {

@@ -45,16 +45,16 @@ namespace PriviNia
         /// <summary>
         /// Starts a boundary of the given mode.
         /// </summary>
-        internal void a(SelectMode mode)
+        internal void Begin(SelectMode mode)
         {
             this.mode = mode;
-            f();
+            Clear();
         }
 
         /// <summary>
         /// Ends the selection: the boundary is dropped.
         /// </summary>
-        internal void f()
+        internal void Clear()
         {
             points.Clear();
             dragging = false;
@@ -74,7 +74,7 @@ namespace PriviNia
             }
             if (complete || !IsPolygon)
             {
-                f();
+                Clear();
             }
             points.Add(e.Location);
             if (!IsPolygon)
