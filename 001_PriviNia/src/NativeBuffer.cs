@@ -50,7 +50,7 @@ internal class NativeBuffer : IDisposable
     /// builds the text mesh; no mesh is kept, the text is drawn from the feature's own fields
     /// </summary>
     /// <returns>true when the control has a device and there is text in a font</returns>
-    internal unsafe bool a(PriviNia.GraphCtrl graphCtrl, string text, Font font, float extrusion, float quality)
+    internal unsafe bool BuildTextMesh(PriviNia.GraphCtrl graphCtrl, string text, Font font, float extrusion, float quality)
     {
         return graphCtrl.Device != null && text != null && font != null;
     }
@@ -58,9 +58,9 @@ internal class NativeBuffer : IDisposable
     /// <summary>
     /// builds the text mesh in one colour
     /// </summary>
-    internal bool a(PriviNia.GraphCtrl graphCtrl, string text, Color color, Font font, float extrusion, float quality)
+    internal bool BuildTextMesh(PriviNia.GraphCtrl graphCtrl, string text, Color color, Font font, float extrusion, float quality)
     {
-        return a(graphCtrl, text, font, extrusion, quality);
+        return BuildTextMesh(graphCtrl, text, font, extrusion, quality);
     }
 
     /// <summary>
@@ -83,7 +83,7 @@ internal class NativeBuffer : IDisposable
     /// Free runs only on an explicit dispose. Calling dispose twice frees the block only once,
     /// because NativeHandle is cleared after the block is released.
     /// </summary>
-    protected virtual void Dispose2(bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
         if (disposing)
         {
@@ -93,7 +93,7 @@ internal class NativeBuffer : IDisposable
 
     public void Dispose()
     {
-        Dispose2(true);
+        Dispose(true);
         // Finalisation is suppressed because the native block has already been released.
         GC.SuppressFinalize(this);
     }

@@ -149,7 +149,7 @@ namespace PriviNia
             // baked into it.
             if (texture != null)
             {
-                if (!nativeText.a(graph.GraphControl, text, font, extrusion, quality))
+                if (!nativeText.BuildTextMesh(graph.GraphControl, text, font, extrusion, quality))
                 {
                     if (nativeText != null) nativeText.Dispose();
                     nativeText = null;
@@ -158,7 +158,7 @@ namespace PriviNia
             }
             else
             {
-                if (!nativeText.a(graph.GraphControl, text, fontColor, font, extrusion, quality))
+                if (!nativeText.BuildTextMesh(graph.GraphControl, text, fontColor, font, extrusion, quality))
                 {
                     if (nativeText != null) nativeText.Dispose();
                     nativeText = null;
