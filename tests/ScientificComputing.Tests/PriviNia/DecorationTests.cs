@@ -12,7 +12,7 @@ namespace ScientificComputing.Tests.PriviNia
     public class DecorationTests
     {
         [Fact]
-        public void J22_3dAxesDrawTheirGridWhenVisible()
+        public void ThreeDAxesDrawTheirGridWhenVisible()
         {
             using (Scene scene = new Scene(200, 200, new SphereFeature(0, 0, 0, 1f, 8, 16, Color.Red, null, 1f)).Show())
             {
@@ -27,7 +27,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J23_2dAxesDrawLinesAtMultiplesOfTheSpacingInTheWindow()
+        public void TwoDAxesDrawLinesAtMultiplesOfTheSpacingInTheWindow()
         {
             using (Scene scene = Scene.Anchored(250, 100).Show().TwoDTop())
             {
@@ -41,7 +41,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J24_LookAtCrosshairRunsThroughTheLookAtPoint()
+        public void LookAtCrosshairRunsThroughTheLookAtPoint()
         {
             using (Scene scene = Scene.Anchored(30, 20).Show().TwoDTop())
             {
@@ -54,7 +54,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J25_LightReachesTheDevice()
+        public void LightReachesTheDevice()
         {
             Vector3d up = new Vector3d(0, 0, 1);
             Color color = Color.FromArgb(200, 100, 50);
@@ -73,7 +73,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public unsafe void J26_SettingsDialogOkWritesTheValuesBack()
+        public unsafe void SettingsDialogOkWritesTheValuesBack()
         {
             using (Scene scene = new Scene(200, 200, new SphereFeature(0, 0, 0, 1f, 8, 16, Color.Red, null, 1f)).Show())
             using (SettingsDialog dialog = new SettingsDialog(scene.Ctrl))

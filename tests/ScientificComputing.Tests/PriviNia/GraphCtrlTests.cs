@@ -25,7 +25,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J1_FirstPaintSetsUpAndRendersASolidSet()
+        public void FirstPaintSetsUpAndRendersASolidSet()
         {
             using (Scene scene = new Scene(200, 200))
             {
@@ -39,7 +39,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J2_ExtentsAreTakenAtTheFirstPaint()
+        public void ExtentsAreTakenAtTheFirstPaint()
         {
             using (Scene scene = TwoSpheres())
             {
@@ -61,7 +61,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J3_ViewsAreRightHanded()
+        public void ViewsAreRightHanded()
         {
             using (Scene scene = TwoSpheres().Show())
             {
@@ -83,7 +83,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J4_SphericalCameraRoundTrips()
+        public void SphericalCameraRoundTrips()
         {
             using (Scene scene = TwoSpheres().Show())
             {
@@ -99,7 +99,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public unsafe void J5_ProjectionChangeAppliesAtTheNextFrameAndFramesRaiseEvents()
+        public unsafe void ProjectionChangeAppliesAtTheNextFrameAndFramesRaiseEvents()
         {
             using (Scene scene = new Scene(800, 400, Sphere(0, 0, 0, Color.Red)).Show())
             {
@@ -121,7 +121,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public unsafe void J6_MatrixHelpersAreRightHanded()
+        public unsafe void MatrixHelpersAreRightHanded()
         {
             Matrix4x4 m;
             Vector3 eye = new Vector3(0, 0, 10), at = Vector3.Zero, up = Vector3.UnitY;
@@ -135,7 +135,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J7_CaptureGoesToTheClipboard()
+        public void CaptureGoesToTheClipboard()
         {
             using (Scene scene = TwoSpheres().Show())
             {
@@ -146,7 +146,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J8_FrustumDropsFeaturesOutOfView()
+        public void FrustumDropsFeaturesOutOfView()
         {
             using (Scene scene = TwoSpheres().Show())
             {
@@ -156,7 +156,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J9_SolidsBuildTheirTriangles()
+        public void SolidsBuildTheirTriangles()
         {
             TriangleFeatureSet cone = new TriangleFeatureSet(null, 1f), sphere = new TriangleFeatureSet(null, 1f), pyramid = new TriangleFeatureSet(null, 1f);
             new ConeFeatureSet(null, 1f).Prepare(cone, new ConeFeature(0, 0, 0, 1f, 2f, Color.Red, true, null, 1f));
@@ -168,7 +168,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public unsafe void J10_DisposeReleasesTheDevice()
+        public unsafe void DisposeReleasesTheDevice()
         {
             using (Scene scene = TwoSpheres().Show())
             {
@@ -178,7 +178,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J11_ExampleSavesAPictureOfTheSolids()
+        public void ExampleSavesAPictureOfTheSolids()
         {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GraphExample.exe");
             string png = Path.Combine(Path.GetTempPath(), "graph-example-" + Guid.NewGuid() + ".png");

@@ -68,7 +68,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J18_MotionsKeysAndWheelMoveTheCamera()
+        public void MotionsKeysAndWheelMoveTheCamera()
         {
             using (Scene scene = Start())
             {
@@ -116,7 +116,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J19_LeftDragOrbitsAndDrawsPreviews()
+        public void LeftDragOrbitsAndDrawsPreviews()
         {
             using (Scene scene = Start())
             {
@@ -132,7 +132,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J20_RectangleSelectionIsDefinedABareClickIsNot()
+        public void RectangleSelectionIsDefinedABareClickIsNot()
         {
             using (Scene scene = Start())
             {
@@ -177,7 +177,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J21_DistanceBetweenTwoPointsIsDrawn()
+        public void DistanceBetweenTwoPointsIsDrawn()
         {
             // 2-D Top over (0,0)..(3,4) on 300x200: 4.4 units over 200 px, centred on (1.5,2).
             Func<double, double, PointF> pixel = (x, y) => new PointF((float)(150 + (x - 1.5) * 200 / 4.4), (float)(100 - (y - 2) * 200 / 4.4));

@@ -24,7 +24,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J12_PointSetDrawsItsPoints()
+        public void PointSetDrawsItsPoints()
         {
             using (Scene scene = Scene.Anchored(30, 20))
             {
@@ -36,7 +36,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J13_LinesAndPolylinesDrawInTheirStyles()
+        public void LinesAndPolylinesDrawInTheirStyles()
         {
             LineFeature dashed = new LineFeature(0, 10, 0, 30, 10, 0, Color.Green, 3f, true, LineStyleEnum.Dash, 1f);
             using (Scene scene = Scene.Anchored(30, 20, new LineFeature(0, 10, 0, 30, 10, 0, Color.Green, 3f, true, LineStyleEnum.Solid, 1f)))
@@ -59,7 +59,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J14_PolygonsFillAndOutline()
+        public void PolygonsFillAndOutline()
         {
             using (Scene scene = Scene.Anchored(30, 20, Polyline(new PolygonFeature(true, Color.Black, 1f, true, LineStyleEnum.Solid, 1f, true, Color.Yellow), 10, 5, 20, 5, 20, 15, 10, 15)))
             {
@@ -70,7 +70,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J15_CirclesArcsAndEllipsesFollowTheirGeometry()
+        public void CirclesArcsAndEllipsesFollowTheirGeometry()
         {
             using (Scene scene = Scene.Anchored(30, 20, new CircleFeature(15, 10, 0, 5f, Color.Blue, 1f, true, LineStyleEnum.Solid, 1f)))
             {
@@ -92,7 +92,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J16_TextHangsFromItsPointAndLabelsNeedTheDevice()
+        public void TextHangsFromItsPointAndLabelsNeedTheDevice()
         {
             Font font = new Font("Arial", 20f);
             using (Scene scene = Scene.Anchored(30, 20, new Text2dFeature(15, 10, 0, Color.Black, "WWWW", font)))
@@ -109,7 +109,7 @@ namespace ScientificComputing.Tests.PriviNia
         }
 
         [Fact]
-        public void J17_BlocksAreSolidBoxes()
+        public void BlocksAreSolidBoxes()
         {
             using (Scene scene = Scene.Anchored(30, 20, new BlockFeature(15, 10, 0, 10f, 10f, 10f, Color.Blue, null, 1f)))
             {
