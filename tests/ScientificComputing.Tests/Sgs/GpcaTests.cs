@@ -30,7 +30,7 @@ namespace ScientificComputing.Tests.Sgs
         }
 
         /// <summary>
-        /// The J14 factors stored as one realisation (row 7 unestimated), then taken back.
+        /// The factors that Transform writes, stored as one realisation (row 7 unestimated), then taken back.
         /// </summary>
         List<MultivariateDatum> TransformAndTakeBack()
         {

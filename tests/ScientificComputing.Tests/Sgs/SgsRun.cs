@@ -41,7 +41,7 @@ namespace ScientificComputing.Tests.Sgs
     }
 
     /// <summary>
-    /// Grid G of the Sgs sheet and the caller's part of one SGS run: 20 x 20 x 1 nodes of 5 x 5 x 10,
+    /// The grid and the caller's part of one SGS run: 20 x 20 x 1 nodes of 5 x 5 x 10,
     /// 41 samples in domain "1" (the last, 7.0, on the node centre (12.5, 12.5, 5)), 4 realisations.
     /// </summary>
     internal static class SgsRun
@@ -76,7 +76,7 @@ namespace ScientificComputing.Tests.Sgs
         }
 
         /// <summary>
-        /// Steps 2.1 and 2.2 of the sheet's call order: the domain's nodes, sorted by IJK, with their
+        /// The grid set-up that comes before simulating: the domain's nodes, sorted by IJK, with their
         /// centres, stored as IJK and XYZ files.
         /// </summary>
         internal static double[] SetGrid(dynamic model, ModelParams mp, string d)

@@ -42,7 +42,7 @@ namespace ScientificComputing.Tests.Variography
             };
         }
 
-        static void AssertJ1Block(IKnaResult r)
+        static void AssertTwoSampleBlock(IKnaResult r)
         {
             Assert.Equal(new[] { 2.0, 2, 2 }, new[] { r.Centroid.X, r.Centroid.Y, r.Centroid.Z });
             Assert.Equal(2, r.Estimate, 5);
@@ -62,7 +62,7 @@ namespace ScientificComputing.Tests.Variography
 
             var results = KnaCalculator.Calculate(data, blocks, new KnaSearchParams(1, 10, 0, 100, 100, 100, 0, 0, 0), Spherical(10));
 
-            AssertJ1Block(Assert.Single(results));
+            AssertTwoSampleBlock(Assert.Single(results));
         }
 
         [Fact]
@@ -72,7 +72,7 @@ namespace ScientificComputing.Tests.Variography
 
             var results = KnaOneBlockCalculator.Calculate(TwoSamples(), block, new KnaSearchParams(1, 10, 0, 100, 100, 100, 0, 0, 0), Spherical(10));
 
-            AssertJ1Block(Assert.Single(results));
+            AssertTwoSampleBlock(Assert.Single(results));
         }
 
         [Fact]

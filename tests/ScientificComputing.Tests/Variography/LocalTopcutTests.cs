@@ -42,7 +42,7 @@ namespace ScientificComputing.Tests.Variography
             return OneBlock(TwoSamples, Search(7, 1, 100), NoTopcut, 10).EstimateVariance;
         }
 
-        static void AssertJ4Block(ILKNOLocalTopcutResult r)
+        static void AssertTwoSampleBlock(ILKNOLocalTopcutResult r)
         {
             Assert.Equal(2, r.Estimate, 5);
             Assert.Equal(0.308, r.EstimateVariance, 5);
@@ -57,7 +57,7 @@ namespace ScientificComputing.Tests.Variography
 
             Assert.Equal(0, r.IJK);
             Assert.Equal(new[] { 6.0, 6, 6 }, new[] { r.Centroid.X, r.Centroid.Y, r.Centroid.Z });
-            AssertJ4Block(r);
+            AssertTwoSampleBlock(r);
             Assert.Equal(0.692, r.KrigingEfficiency, 5);
             Assert.Equal(0.704 / 0.716, r.Slope, 5);
             Assert.Equal(0.5, r.CV, 5);
@@ -98,7 +98,7 @@ namespace ScientificComputing.Tests.Variography
                 searchHelpers, search, topcut, Optimal, krige, new[] { new double[10] }, new[] { new double[10] }, new[] { new double[10] },
                 new[] { new double[10] }, new[] { new List<int>() }, new[] { new List<double>() }, ref results);
 
-            AssertJ4Block(results[0][0]);
+            AssertTwoSampleBlock(results[0][0]);
         }
 
         [Fact]
