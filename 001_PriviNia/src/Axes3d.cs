@@ -114,26 +114,26 @@ namespace PriviNia
 			// The XY axes differ only in the origin's third component (ZMin, CentreZ, ZMax). The XZ
 			// axes vary the second (YMin, CentreY, YMax) and the YZ axes vary the first (XMin,
 			// CentreX, XMax).
-			Axis3d axis3d = new Axis3d(this, AxisKind.XY_Bottom, new Vector3d((double)dataExtentsSettings.CentreX, (double)dataExtentsSettings.CentreY, (double)dataExtentsSettings.ZMin), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
+			Axis3d axis3d = new Axis3d(this, AxisKind.XY_Bottom, new Vector3d(dataExtentsSettings.CentreX, dataExtentsSettings.CentreY, dataExtentsSettings.ZMin), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, dataExtentsSettings.ZMin, dataExtentsSettings.ZMax);
 			axes.Add(axis3d);
-			Axis3d axis3d2 = new Axis3d(this, AxisKind.XY_Middle, new Vector3d((double)dataExtentsSettings.CentreX, (double)dataExtentsSettings.CentreY, (double)dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
+			Axis3d axis3d2 = new Axis3d(this, AxisKind.XY_Middle, new Vector3d(dataExtentsSettings.CentreX, dataExtentsSettings.CentreY, dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, dataExtentsSettings.ZMin, dataExtentsSettings.ZMax);
 			axis3d2.Enabled = true;
 			axes.Add(axis3d2);
-			Axis3d axis3d3 = new Axis3d(this, AxisKind.XY_Top, new Vector3d((double)dataExtentsSettings.CentreX, (double)dataExtentsSettings.CentreY, (double)dataExtentsSettings.ZMax), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
+			Axis3d axis3d3 = new Axis3d(this, AxisKind.XY_Top, new Vector3d(dataExtentsSettings.CentreX, dataExtentsSettings.CentreY, dataExtentsSettings.ZMax), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, dataExtentsSettings.ZMin, dataExtentsSettings.ZMax);
 			axes.Add(axis3d3);
-			Axis3d axis3d4 = new Axis3d(this, AxisKind.XZ_Front, new Vector3d((double)dataExtentsSettings.CentreX, (double)dataExtentsSettings.YMin, (double)dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
+			Axis3d axis3d4 = new Axis3d(this, AxisKind.XZ_Front, new Vector3d(dataExtentsSettings.CentreX, dataExtentsSettings.YMin, dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, dataExtentsSettings.ZMin, dataExtentsSettings.ZMax);
 			axes.Add(axis3d4);
-			Axis3d axis3d5 = new Axis3d(this, AxisKind.XZ_Middle, new Vector3d((double)dataExtentsSettings.CentreX, (double)dataExtentsSettings.CentreY, (double)dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
+			Axis3d axis3d5 = new Axis3d(this, AxisKind.XZ_Middle, new Vector3d(dataExtentsSettings.CentreX, dataExtentsSettings.CentreY, dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, dataExtentsSettings.ZMin, dataExtentsSettings.ZMax);
 			axis3d5.Enabled = true;
 			axes.Add(axis3d5);
-			Axis3d axis3d6 = new Axis3d(this, AxisKind.XZ_Back, new Vector3d((double)dataExtentsSettings.CentreX, (double)dataExtentsSettings.YMax, (double)dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
+			Axis3d axis3d6 = new Axis3d(this, AxisKind.XZ_Back, new Vector3d(dataExtentsSettings.CentreX, dataExtentsSettings.YMax, dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, dataExtentsSettings.ZMin, dataExtentsSettings.ZMax);
 			axes.Add(axis3d6);
-			Axis3d axis3d7 = new Axis3d(this, AxisKind.YZ_Left, new Vector3d((double)dataExtentsSettings.XMin, (double)dataExtentsSettings.CentreY, (double)dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
+			Axis3d axis3d7 = new Axis3d(this, AxisKind.YZ_Left, new Vector3d(dataExtentsSettings.XMin, dataExtentsSettings.CentreY, dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, dataExtentsSettings.ZMin, dataExtentsSettings.ZMax);
 			axes.Add(axis3d7);
-			Axis3d axis3d8 = new Axis3d(this, AxisKind.YZ_Middle, new Vector3d((double)dataExtentsSettings.CentreX, (double)dataExtentsSettings.CentreY, (double)dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
+			Axis3d axis3d8 = new Axis3d(this, AxisKind.YZ_Middle, new Vector3d(dataExtentsSettings.CentreX, dataExtentsSettings.CentreY, dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, dataExtentsSettings.ZMin, dataExtentsSettings.ZMax);
 			axis3d8.Enabled = true;
 			axes.Add(axis3d8);
-			Axis3d axis3d9 = new Axis3d(this, AxisKind.YZ_Right, new Vector3d((double)dataExtentsSettings.XMax, (double)dataExtentsSettings.CentreY, (double)dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, (double)dataExtentsSettings.ZMin, (double)dataExtentsSettings.ZMax);
+			Axis3d axis3d9 = new Axis3d(this, AxisKind.YZ_Right, new Vector3d(dataExtentsSettings.XMax, dataExtentsSettings.CentreY, dataExtentsSettings.CentreZ), dataExtentsSettings.XMin, dataExtentsSettings.XMax, dataExtentsSettings.YMin, dataExtentsSettings.YMax, dataExtentsSettings.ZMin, dataExtentsSettings.ZMax);
 			axes.Add(axis3d9);
 		}
 

@@ -96,7 +96,7 @@ namespace PriviNia
             triangleFeatureSet.BlendSettings = blending;
             DrawItems(graph, decimationFactor, (device, feature) => Prepare(triangleFeatureSet, (BlockFeature)feature));
             triangleFeatureSet.Draw(true, graph);
-            ((IDisposable)triangleFeatureSet).Dispose();
+            triangleFeatureSet.Dispose();
         }
     }
 }

@@ -55,7 +55,7 @@ namespace PriviNia
 			{
 				if (!constructed)
 				{
-					Module1.Free((void*)memory);
+					Module1.Free(memory);
 				}
 			}
 			nativeCamera = created;
@@ -110,7 +110,7 @@ namespace PriviNia
 			if (camera != null)
 			{
 				Module1.Destruct(camera);
-				Module1.Free((void*)camera);
+				Module1.Free(camera);
 			}
 			nativeCamera = null;
 		}
@@ -141,7 +141,7 @@ namespace PriviNia
 					Module1.MatrixOrthoRH((CullingBuffer*)((byte*)nativeCamera + 284), xRange, (float)(xRange / aspect), -100000f, 100000f);
 					return;
 				}
-				Module1.MatrixOrthoRH((CullingBuffer*)((byte*)nativeCamera + 284), (float)((double)yRange * aspect), yRange, -100000f, 100000f);
+				Module1.MatrixOrthoRH((CullingBuffer*)((byte*)nativeCamera + 284), (float)(yRange * aspect), yRange, -100000f, 100000f);
 			}
 		}
 

@@ -1444,7 +1444,7 @@ namespace PriviNia
             if (DeviceHandle != null)
             {
                 Direct3DDevice.FromPointer((IntPtr)Device).Dispose();
-                Module1.Free((void*)DeviceHandle);
+                Module1.Free(DeviceHandle);
                 DeviceHandle = null;
             }
         }

@@ -27,7 +27,7 @@ internal class NativeBuffer : IDisposable
         {
             // If construction throws, the raw memory is released before the exception is rethrown,
             // so nothing leaks.
-            Module1.Free((void*)memory);
+            Module1.Free(memory);
             throw;
         }
         NativeHandle = handle;
@@ -41,7 +41,7 @@ internal class NativeBuffer : IDisposable
             // The block is destroyed first and only then is its memory released; this order must
             // be kept.
             Module1.Destruct(block);
-            Module1.Free((void*)block);
+            Module1.Free(block);
             NativeHandle = null;
         }
     }

@@ -36,7 +36,7 @@ namespace PriviNia
 			{
 				if (!constructed)
 				{
-					Module1.Free((void*)memory);
+					Module1.Free(memory);
 				}
 			}
 			this.handle = created;
@@ -48,7 +48,7 @@ namespace PriviNia
 			if (ptr != null)
 			{
 				Module1.Destruct(ptr);
-				Module1.Free((void*)ptr);
+				Module1.Free(ptr);
 			}
 			// Nulling the handle makes a repeated Dispose skip the release calls.
 			this.handle = null;
