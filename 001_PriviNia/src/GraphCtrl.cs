@@ -495,8 +495,7 @@ namespace PriviNia
                     *((float*)camera.UpVectorPtr()) = 0f;
                     *((float*)((byte*)camera.UpVectorPtr() + 4)) = 1f;
                     *((float*)((byte*)camera.UpVectorPtr() + 8)) = 0f;
-                    double num5 = num4;
-                    camera.SetView(num2, num3, num5, dataExtents.CentreX, dataExtents.CentreY, dataExtents.CentreZ);
+                    camera.SetView(num2, num3, num4, dataExtents.CentreX, dataExtents.CentreY, dataExtents.CentreZ);
                 }
                 else
                 {
@@ -869,9 +868,8 @@ namespace PriviNia
             }
             // The earlier selection is cleared and disposed before the new one is made, so
             // only one is ever live. Navigation stays off until the selection ends.
-            Selection _sl = new Selection(this);
-            selection = _sl;
-            _sl.Begin(mode);
+            selection = new Selection(this);
+            selection.Begin(mode);
             this.Cursor = System.Windows.Forms.Cursors.Cross;
         }
 
@@ -895,9 +893,8 @@ namespace PriviNia
             }
             // The same replace-then-create rule holds for distance measuring, with End() closing the
             // old one.
-            Distance distance2 = new Distance(this);
-            this.distance = distance2;
-            distance2.Begin();
+            this.distance = new Distance(this);
+            this.distance.Begin();
         }
 
         private unsafe void OnTimerTick(object sender, EventArgs e)
