@@ -149,7 +149,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Kna
 
                     int na;
 
-                    // The thread's private lists datclose, tmp do not concurrently interfere with the file-global ones. Also thread's private j, result, count_thread. 
+                    // The thread's private lists datclose, tmp do not concurrently interfere with the file-global ones. Also thread's private j, estv, count_thread. 
 
                     _search.Srchsupr(data.x, data.y, data.z, bcntd, thread_datclose[k_thread], thread_tmp[k_thread], out na, out j);
 
@@ -163,9 +163,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Kna
                         int nk = na;
                         if (nk >= search.ndmin)
                         {
-                            double lagrange = krige.UNEST, sser = krige.UNEST, result = krige.UNEST, lam_mu = krige.UNEST, slope = krige.UNEST;
+                            double lagrange = krige.UNEST, est = krige.UNEST, estv = krige.UNEST, sum_negw = krige.UNEST, slope = krige.UNEST;
                             int negWeightCount = -99;
-                            double sum_negw = krige.UNEST;
+                            double keff = krige.UNEST;
 
                             double[] weights, dhwtpos;
                             int idum;
@@ -175,17 +175,17 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Kna
                             // is dropped from the results.
                             if (idum >= 0)
                             {
-                                krige.Compute_krigestimate(weights, dhwtpos, nk, thread_vra[k_thread], out sser, out result); 
+                                krige.Compute_krigestimate(weights, dhwtpos, nk, thread_vra[k_thread], out est, out estv); 
                                
                               
-                                krige.KNA(weights, result, out lagrange, out slope, out lam_mu, out negWeightCount, out sum_negw);
+                                krige.KNA(weights, estv, out lagrange, out slope, out sum_negw, out negWeightCount, out keff);
 
-                                // Blocks whose estimation variance equals the not-estimated marker
+                                // Blocks whose estimate equals the not-estimated marker
                                 // are omitted from the results rather than being reported.
-                                if (sser != BlockNotEstimated)
+                                if (est != BlockNotEstimated)
                                 {
                                     // Package the results into the result array and increment the count 
-                                    thread_result[k_thread][count_thread] = CreateResult(new Point3d(bcntd[0], bcntd[1], bcntd[2]), blockVariance, sser, result, krige, nk, slope, sum_negw, lagrange, negWeightCount, lam_mu);
+                                    thread_result[k_thread][count_thread] = CreateResult(new Point3d(bcntd[0], bcntd[1], bcntd[2]), blockVariance, est, estv, krige, nk, slope, keff, lagrange, negWeightCount, sum_negw);
                                     count_thread++;
                                 }
                             }
