@@ -108,8 +108,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
 
         public double BlocVar(GslibVariogram variogram)
         {
+            double cmax;
             double cov;
-            double gam;
 
             // A block with a single discretisation point falls back to the total sill.
             double avg = variogram.TotalSill;
@@ -134,13 +134,13 @@ namespace Dranoro.Supervisor.Core.Math.Variography.LKNO
                         p2[1] = ydb[j];
                         p2[2] = zdb[j];
 
-                        GslibUtils.PointCovariance(variogram, p1, p2, out cov, out gam);
+                        GslibUtils.PointCovariance(variogram, p1, p2, out cmax, out cov);
 
                         // The nugget is removed on the diagonal so that it does not inflate the
                         // average covariance within the block.
-                        if (i == j) gam = gam - variogram.Nugget;
+                        if (i == j) cov = cov - variogram.Nugget;
 
-                        avg = avg + gam;
+                        avg = avg + cov;
                     }
                 }
                 avg = avg / Convert.ToDouble(ndb * ndb);
