@@ -371,11 +371,11 @@ namespace Dranoro.Supervisor.Core.Licensing.CALDEMEX
         private ProxyConfiguration CreateProxyConfig(Uri host)
         {
             bool useDefaultProxyServer = false;
-            bool useStoredCredentials = false;
+            bool useDefaultCredentials = false;
             string userName = string.Empty;
             string password = string.Empty;
-            bool areCredentialsSupplied = false;
-            return new ProxyConfiguration(useDefaultProxyServer, host.AbsoluteUri, useStoredCredentials, areCredentialsSupplied, userName, password, false);
+            bool useStoredProxyCredentials = false;
+            return new ProxyConfiguration(useDefaultProxyServer, host.AbsoluteUri, useDefaultCredentials, useStoredProxyCredentials, userName, password, false);
         }
 
         /// <summary>
