@@ -30,20 +30,20 @@ namespace PriviNia
 
 		/// <summary>
 		/// If the call on the 348-byte block throws, constructed stays false and only then is the
-		/// block passed to Module1.Free. Projection and viewing side come from the owner's
+		/// block passed to NativeModule.Free. Projection and viewing side come from the owner's
 		/// CameraSettings when set; otherwise they are perspective from the top.
 		/// </summary>
 		internal unsafe Camera(GraphCtrl graphCtrl, double eyeX, double eyeY, double eyeZ, double lookAtX, double lookAtY, double lookAtZ, int viewWidth, int viewHeight, float viewXRange, float viewYRange)
 		{
 			owner = graphCtrl;
-			NativeCamera* memory = (NativeCamera*)Module1.Allocate(348u);
+			NativeCamera* memory = (NativeCamera*)NativeModule.Allocate(348u);
 			bool constructed = false;
 			NativeCamera* created;
 			try
 			{
 				if (memory != null)
 				{
-					created = Module1.Construct(memory);
+					created = NativeModule.Construct(memory);
 				}
 				else
 				{
@@ -55,7 +55,7 @@ namespace PriviNia
 			{
 				if (!constructed)
 				{
-					Module1.Free(memory);
+					NativeModule.Free(memory);
 				}
 			}
 			nativeCamera = created;
@@ -102,15 +102,15 @@ namespace PriviNia
 		}
 
 		/// <summary>
-		/// The pointer is nulled, so a second call makes no Module1 calls.
+		/// The pointer is nulled, so a second call makes no NativeModule calls.
 		/// </summary>
 		private unsafe void ReleaseNative()
 		{
 			NativeCamera* camera = nativeCamera;
 			if (camera != null)
 			{
-				Module1.Destruct(camera);
-				Module1.Free(camera);
+				NativeModule.Destruct(camera);
+				NativeModule.Free(camera);
 			}
 			nativeCamera = null;
 		}
@@ -128,7 +128,7 @@ namespace PriviNia
 			{
 				if (this.projection == ProjectionType.ThreeD_Perspective)
 				{
-					Module1.MatrixPerspectiveFovRH((CullingBuffer*)((byte*)nativeCamera + 284), fovAngle * 0.017453292f, (float)((double)width / (double)height), nearPlaneZ, farPlaneZ);
+					NativeModule.MatrixPerspectiveFovRH((CullingBuffer*)((byte*)nativeCamera + 284), fovAngle * 0.017453292f, (float)((double)width / (double)height), nearPlaneZ, farPlaneZ);
 					return;
 				}
 				int viewWidth = width;
@@ -138,10 +138,10 @@ namespace PriviNia
 				double yRatio = (double)yRange / (double)viewHeight;
 				if (xRatio > yRatio)
 				{
-					Module1.MatrixOrthoRH((CullingBuffer*)((byte*)nativeCamera + 284), xRange, (float)(xRange / aspect), -100000f, 100000f);
+					NativeModule.MatrixOrthoRH((CullingBuffer*)((byte*)nativeCamera + 284), xRange, (float)(xRange / aspect), -100000f, 100000f);
 					return;
 				}
-				Module1.MatrixOrthoRH((CullingBuffer*)((byte*)nativeCamera + 284), (float)(yRange * aspect), yRange, -100000f, 100000f);
+				NativeModule.MatrixOrthoRH((CullingBuffer*)((byte*)nativeCamera + 284), (float)(yRange * aspect), yRange, -100000f, 100000f);
 			}
 		}
 
@@ -302,14 +302,14 @@ namespace PriviNia
 		}
 
 		/// <summary>
-		/// After Module1.MatrixLookAtRH fills the matrix at 220, its first three columns are copied back, with a
+		/// After NativeModule.MatrixLookAtRH fills the matrix at 220, its first three columns are copied back, with a
 		/// row stride of 16 bytes. Column 0 goes to 48, column 1 to the UpVectorPtr slot at 36 and
 		/// column 2 to 24.
 		/// </summary>
 		private unsafe void UpdateViewMatrix()
 		{
 			byte* camera = (byte*)nativeCamera;
-			Module1.MatrixLookAtRH((CullingBuffer*)(camera + 220), (NativeViewMatrix*)camera, (NativeViewMatrix*)(camera + 12), (NativeViewMatrix*)(camera + 36));
+			NativeModule.MatrixLookAtRH((CullingBuffer*)(camera + 220), (NativeViewMatrix*)camera, (NativeViewMatrix*)(camera + 12), (NativeViewMatrix*)(camera + 36));
 			*(float*)((byte*)nativeCamera + 48) = *(float*)((byte*)nativeCamera + 220);
 			*(float*)((byte*)nativeCamera + 52) = *(float*)((byte*)nativeCamera + 236);
 			*(float*)((byte*)nativeCamera + 56) = *(float*)((byte*)nativeCamera + 252);

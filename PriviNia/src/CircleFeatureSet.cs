@@ -27,10 +27,10 @@ namespace PriviNia
 				Int32 length = 60;
 				
 				// cosine of each angle step
-				this.panX = (float*)Module1.AllocateArray((UInt32)(length * 4));
+				this.panX = (float*)NativeModule.AllocateArray((UInt32)(length * 4));
 
 				// sine of each angle step
-				this.panY = (float*)Module1.AllocateArray((UInt32)(length * 4));
+				this.panY = (float*)NativeModule.AllocateArray((UInt32)(length * 4));
 
 				// i advances by byte offset and angleIndex by step, so they stay in lockstep; step
 				// k is k*6 degrees, 0 through 354.
@@ -59,8 +59,8 @@ namespace PriviNia
 			if (!this.disposed_)
 			{
 				this.disposed_ = true;
-				Module1.FreeArray(this.panX);
-				Module1.FreeArray(this.panY);
+				NativeModule.FreeArray(this.panX);
+				NativeModule.FreeArray(this.panY);
 			}
 		}
 
@@ -127,8 +127,8 @@ namespace PriviNia
 			if (!this.disposed_)
 			{
 				this.disposed_ = true;
-				Module1.FreeArray(this.panX);
-				Module1.FreeArray(this.panY);
+				NativeModule.FreeArray(this.panX);
+				NativeModule.FreeArray(this.panY);
 			}
 		}
 

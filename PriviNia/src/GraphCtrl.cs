@@ -909,10 +909,10 @@ namespace PriviNia
 
                 if (!isRendering)
                 {
-                    // In device-lost mode, the tick waits 100 through Module1.Sleep and does not render.
+                    // In device-lost mode, the tick waits 100 through NativeModule.Sleep and does not render.
                     if (graph.InDeviceLostMode())
                     {
-                        Module1.Sleep(100u);
+                        NativeModule.Sleep(100u);
                     }
                     else
                     {
@@ -1242,7 +1242,7 @@ namespace PriviNia
             if (graph == null)
             {
                 Direct3DDevice dev = new Direct3DDevice(this);
-                DeviceHandle = (NativeDevice*)Module1.Allocate((uint)sizeof(NativeDevice));
+                DeviceHandle = (NativeDevice*)NativeModule.Allocate((uint)sizeof(NativeDevice));
                 DeviceHandle->NativePointer = dev.NativePointer;
                 graph = new Graph(this);
                 dataExtents = new DataExtents(featureSets, features);
@@ -1441,7 +1441,7 @@ namespace PriviNia
             if (DeviceHandle != null)
             {
                 Direct3DDevice.FromPointer((IntPtr)Device).Dispose();
-                Module1.Free(DeviceHandle);
+                NativeModule.Free(DeviceHandle);
                 DeviceHandle = null;
             }
         }

@@ -14,12 +14,12 @@ internal class NativeBuffer : IDisposable
     internal unsafe NativeBuffer()
     {
         // A 4-byte block is allocated, and then the native module constructs it in place.
-        NativeBlock* memory = (NativeBlock*)Module1.Allocate(4u);
+        NativeBlock* memory = (NativeBlock*)NativeModule.Allocate(4u);
         NativeBlock* handle;
         try
         {
             if (memory != null)
-                handle = Module1.Construct(memory);
+                handle = NativeModule.Construct(memory);
             else
                 handle = null;
         }
@@ -27,7 +27,7 @@ internal class NativeBuffer : IDisposable
         {
             // If construction throws, the raw memory is released before the exception is rethrown,
             // so nothing leaks.
-            Module1.Free(memory);
+            NativeModule.Free(memory);
             throw;
         }
         NativeHandle = handle;
@@ -40,8 +40,8 @@ internal class NativeBuffer : IDisposable
         {
             // The block is destroyed first and only then is its memory released; this order must
             // be kept.
-            Module1.Destruct(block);
-            Module1.Free(block);
+            NativeModule.Destruct(block);
+            NativeModule.Free(block);
             NativeHandle = null;
         }
     }

@@ -15,16 +15,16 @@ namespace PriviNia
 		public unsafe Texture(Graph graph)
 		{
 			this.graphControl = graph.GraphControl;
-			TextureHandle* memory = (TextureHandle*)Module1.Allocate(4u);
+			TextureHandle* memory = (TextureHandle*)NativeModule.Allocate(4u);
 			// Becomes true only when the try block completes. If the call inside it throws, the
-			// finally hands memory to Module1.Free.
+			// finally hands memory to NativeModule.Free.
 			bool constructed = false;
 			TextureHandle* created;
 			try
 			{
 				if (memory != null)
 				{
-					created = Module1.Construct(memory);
+					created = NativeModule.Construct(memory);
 				}
 				else
 				{
@@ -36,7 +36,7 @@ namespace PriviNia
 			{
 				if (!constructed)
 				{
-					Module1.Free(memory);
+					NativeModule.Free(memory);
 				}
 			}
 			this.handle = created;
@@ -47,8 +47,8 @@ namespace PriviNia
 			TextureHandle* ptr = this.handle;
 			if (ptr != null)
 			{
-				Module1.Destruct(ptr);
-				Module1.Free(ptr);
+				NativeModule.Destruct(ptr);
+				NativeModule.Free(ptr);
 			}
 			// Nulling the handle makes a repeated Dispose skip the release calls.
 			this.handle = null;

@@ -11,7 +11,7 @@ namespace PriviNia
         private float z;
         unsafe public WorldTransform()
         {
-            this.MatrixHandle = Module1._new_world_transform();
+            this.MatrixHandle = NativeModule._new_world_transform();
             this.positioning = 0;
             this.x = 0f;
             this.y = 0f;
@@ -20,7 +20,7 @@ namespace PriviNia
 
         private unsafe void _Dispose()
         {
-            Module1._delete_world_transform(MatrixHandle);
+            NativeModule._delete_world_transform(MatrixHandle);
             // Nulled after deletion so the field no longer points at the released native matrix.
             MatrixHandle = null;
         }

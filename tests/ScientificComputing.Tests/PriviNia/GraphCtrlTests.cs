@@ -125,12 +125,12 @@ namespace ScientificComputing.Tests.PriviNia
         {
             Matrix4x4 m;
             Vector3 eye = new Vector3(0, 0, 10), at = Vector3.Zero, up = Vector3.UnitY;
-            Module1.MatrixLookAtRH((CullingBuffer*)&m, (NativeViewMatrix*)&eye, (NativeViewMatrix*)&at, (NativeViewMatrix*)&up);
+            NativeModule.MatrixLookAtRH((CullingBuffer*)&m, (NativeViewMatrix*)&eye, (NativeViewMatrix*)&at, (NativeViewMatrix*)&up);
             Assert.Equal(new[] { 1f, -10f }, new[] { m.M11, m.M43 });
-            Module1.MatrixPerspectiveFovRH((CullingBuffer*)&m, (float)(Math.PI / 2), 1f, 1f, 101f);
+            NativeModule.MatrixPerspectiveFovRH((CullingBuffer*)&m, (float)(Math.PI / 2), 1f, 1f, 101f);
             Assert.Equal(new[] { -1.01f, -1.01f, -1f }, new[] { m.M33, m.M43, m.M34 });
-            Module1.MatrixPerspectiveFovRH((CullingBuffer*)&m, (float)(Math.PI / 2), 1f, 5f, 2f);
-            Module1.MatrixOrthoRH((CullingBuffer*)&m, 20f, 10f, -1e5f, 1e5f);
+            NativeModule.MatrixPerspectiveFovRH((CullingBuffer*)&m, (float)(Math.PI / 2), 1f, 5f, 2f);
+            NativeModule.MatrixOrthoRH((CullingBuffer*)&m, 20f, 10f, -1e5f, 1e5f);
             Assert.Equal(new[] { 0.1f, 0.2f, -5e-6f, 0.5f }, new[] { m.M11, m.M22, m.M33, m.M43 });
         }
 

@@ -8,7 +8,7 @@ using Direct3D;
 /// The native module's entry points: raw memory, the in-place set-up of the native blocks, and the
 /// matrix helpers, which are handed to the D3DX stand-in.
 /// </summary>
-internal static unsafe class Module1
+internal static unsafe class NativeModule
 {
     internal static void* Allocate(uint size)
     {
