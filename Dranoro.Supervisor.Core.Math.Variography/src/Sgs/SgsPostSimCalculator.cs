@@ -1278,8 +1278,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
 
             lutr2 = (1.0 + lt) / 2.0;
 
-            // Above the last plotting position the largest realisation is used as the upper bound.
-            if (lutr2 > acum[nsim - 1])
+            // At or above the last plotting position the largest realisation is used as the upper
+            // bound.
+            if (lutr2 >= acum[nsim - 1])
             {
                 jlutr2 = nsim - 1;
             }
@@ -1332,7 +1333,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 Array.Sort(yz);
 
                 double z1, z2;
-                if (jlutr1 == 0)
+                if (lutr1 <= acum[0])
                 { z1 = yz[jlutr1]; }
                 else
                 { z1 = lt2 * yz[jlutr1] + lt1 * yz[jlutr1 + 1]; }
@@ -1409,8 +1410,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             {
                 lt = acum[0];
             }
-            // A percentile beyond the last plotting position selects the largest realisation.
-            if (lt > acum[Numsim - 1]) { jlutr1 = Numsim - 1; }
+            // A percentile at or beyond the last plotting position selects the largest realisation.
+            if (lt >= acum[Numsim - 1]) { jlutr1 = Numsim - 1; }
             if (lt < acum[Numsim - 1])
             {
                 jlutr1 = SgsSub.Locate(acum, lt);
@@ -1435,9 +1436,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 { yz[i] = simulatedvar[n, i]; }
                 Array.Sort(yz);
 
-                // The two end indices use the order statistic directly. Indices in between
-                // interpolate with the next one.
-                if (jlutr1 > 0 && jlutr1 < Numsim - 1) { z = lt2 * yz[jlutr1] + lt1 * yz[jlutr1 + 1]; }
+                // The last index uses the order statistic directly. The others interpolate with
+                // the next one.
+                if (jlutr1 < Numsim - 1) { z = lt2 * yz[jlutr1] + lt1 * yz[jlutr1 + 1]; }
                 else { z = yz[jlutr1]; }
 
                 result.Add(new ZPercentileResult(xc, yc, zc, coorString[3], z));

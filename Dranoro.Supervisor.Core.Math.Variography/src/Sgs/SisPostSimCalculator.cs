@@ -631,10 +631,10 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 p12 = 1 - p11;
             }
 
-            // This is the upper tail bound. For example, p = 0.6 gives 0.8. Above the last
+            // This is the upper tail bound. For example, p = 0.6 gives 0.8. At or above the last
             // plotting position, the largest realization is used.
             double pHigh = (1 + p) / 2;
-            if (pHigh > pp[nreals - 1])
+            if (pHigh >= pp[nreals - 1])
             {
                 k2 = nreals - 1;
             }
@@ -688,9 +688,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 // Sorting a copy leaves sim intact. Each block's values are ranked independently.
                 Array.Sort(tmpArr);
                 double v1, v2;
-                // k1 stays 0 when pLow is below the first plotting position. In that case the
-                // smallest realization is used directly.
-                if (k1 == 0)
+                // pLow is raised to the first plotting position when it lies below it. In that
+                // case the smallest realization is used directly.
+                if (pLow <= pp[0])
                 {
                     v1 = tmpArr[k1];
                 }
@@ -765,10 +765,10 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             {
                 p[i] = p[i - 1] + pinc;
             }
-            // Requests below the first plotting position are clamped to it. Requests above the
-            // last one take the largest realization (k = nreals − 1).
+            // Requests below the first plotting position are clamped to it. Requests at or above
+            // the last one take the largest realization (k = nreals − 1).
             if (pp < p[0]) { pp = p[0]; }
-            if (pp > p[nreals - 1]) { k = nreals - 1; }
+            if (pp >= p[nreals - 1]) { k = nreals - 1; }
             if (pp < p[nreals - 1])
             {
                 k = SgsSub.Locate(p, pp);
@@ -796,9 +796,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     tmpArr[j] = sim[i, j];
                 }
                 Array.Sort(tmpArr);
-                // At either end of the sorted array, no neighbour is interpolated and the value at
-                // k is used.
-                if (k > 0 && k < nreals - 1)
+                // At the end of the sorted array, no neighbour is interpolated and the value at k
+                // is used.
+                if (k < nreals - 1)
                 {
                     val = p2 * tmpArr[k] + p1 * tmpArr[k + 1];
                 }

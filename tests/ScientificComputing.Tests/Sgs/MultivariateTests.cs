@@ -96,8 +96,8 @@ namespace ScientificComputing.Tests.Sgs
 
             var values = SortedBlockValues(1);
             Assert.Equal(100, values.Length);
-            SgsRun.AssertPercentiles(values, MultivariatePostSimCalculator.ZPercentile(SgsRun.Numsim, 1, Rb, 40),
-                MultivariatePostSimCalculator.SymmetricalInterval(SgsRun.Numsim, 1, Rb, 60));
+            SgsRun.AssertPercentiles(values, p => MultivariatePostSimCalculator.ZPercentile(SgsRun.Numsim, 1, Rb, p),
+                p => MultivariatePostSimCalculator.SymmetricalInterval(SgsRun.Numsim, 1, Rb, p));
             var etype = File.ReadAllLines(Path.Combine(Dir + SgsStorageFoder.ReblockFolderPath, "BlockEtypeReblock_10x10x10"));
             Assert.Equal(values.Select(v => System.Math.Round(v.Average(), 6)), etype.Select(l => System.Math.Round(double.Parse(l.Split(',')[4]), 6)));
             Assert.Equal(MultivariatePostSimCalculator.GetReblockOneSimOfAllAssays(0, 2, Rb).Select(r => r.AllSimReblockResult[0]),

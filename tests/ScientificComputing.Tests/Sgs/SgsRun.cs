@@ -189,20 +189,25 @@ namespace ScientificComputing.Tests.Sgs
 
         /// <summary>
         /// With 4 realisations (plotting positions .125, .375, .625, .875) and v the sorted values of
-        /// a block: P40 = 0.9 v[1] + 0.1 v[2]; the 60 % interval runs from v[0] (below the first
-        /// position) to 0.3 v[2] + 0.7 v[3].
+        /// a block: P20 = 0.7 v[0] + 0.3 v[1], between the first two positions; P87.5, on the last
+        /// position, is v[3]; the 60 % interval runs from 0.7 v[0] + 0.3 v[1] to
+        /// 0.3 v[2] + 0.7 v[3], and the 75 % interval ends on the last position, at v[3].
         /// </summary>
-        internal static void AssertPercentiles(double[][] values, IEnumerable<ZPercentileResult> p40, IEnumerable<ZIntervalResult> interval60)
+        internal static void AssertPercentiles(double[][] values, Func<double, IEnumerable<ZPercentileResult>> percentile, Func<double, IEnumerable<ZIntervalResult>> interval)
         {
-            var p = p40.ToList();
-            var z = interval60.ToList();
-            Assert.Equal(values.Length, p.Count);
+            var p20 = percentile(20).ToList();
+            var p875 = percentile(87.5).ToList();
+            var z60 = interval(60).ToList();
+            var z75 = interval(75).ToList();
+            Assert.Equal(values.Length, p20.Count);
             for (var b = 0; b < values.Length; b++)
             {
                 var v = values[b];
-                Assert.Equal(0.9 * v[1] + 0.1 * v[2], p[b].Zvalue, 5);
-                Assert.Equal(v[0], z[b].Zlower, 5);
-                Assert.Equal(0.3 * v[2] + 0.7 * v[3], z[b].Zupper, 5);
+                Assert.Equal(0.7 * v[0] + 0.3 * v[1], p20[b].Zvalue, 5);
+                Assert.Equal(v[3], p875[b].Zvalue, 5);
+                Assert.Equal(0.7 * v[0] + 0.3 * v[1], z60[b].Zlower, 5);
+                Assert.Equal(0.3 * v[2] + 0.7 * v[3], z60[b].Zupper, 5);
+                Assert.Equal(v[3], z75[b].Zupper, 5);
             }
         }
     }

@@ -169,7 +169,7 @@ namespace ScientificComputing.Tests.Sgs
             var mp = RunAndReblock();
             var values = SgsRun.SortedBlockValues(SgsPostSimCalculator.GetOneReblockSim);
 
-            SgsRun.AssertPercentiles(values, SgsPostSimCalculator.ZPercentile(mp, Rb, 40), SgsPostSimCalculator.SymmetricalInterval(mp, Rb, 60));
+            SgsRun.AssertPercentiles(values, p => SgsPostSimCalculator.ZPercentile(mp, Rb, p), p => SgsPostSimCalculator.SymmetricalInterval(mp, Rb, p));
         }
 
         [Theory]

@@ -124,7 +124,7 @@ namespace ScientificComputing.Tests.Sgs
             var mp = RunAndReblock();
 
             SgsRun.AssertPercentiles(SgsRun.SortedBlockValues(SisPostSimCalculator.GetOneReblockSim),
-                SisPostSimCalculator.ZPercentile(mp, Rb, 40), SisPostSimCalculator.SymmetricalInterval(mp, Rb, 60));
+                p => SisPostSimCalculator.ZPercentile(mp, Rb, p), p => SisPostSimCalculator.SymmetricalInterval(mp, Rb, p));
         }
 
         [Theory]

@@ -659,8 +659,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
 
             double p1 = (1.0 - p) / 2.0;
 
-            // Below the first position, the lower bound is set to the smallest draw, because j1
-            // stays 0.
+            // Below the first position, p1 is raised to it and the lower bound is the smallest
+            // draw.
             if (p1 < xarr[0])
             {
                 p1 = xarr[0];
@@ -676,8 +676,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
 
             double p2 = (1.0 + p) / 2.0;
 
-            // Above the last position, the upper bound is set to the largest draw.
-            if (p2 > xarr[numsim - 1])
+            // At or above the last position, the upper bound is set to the largest draw.
+            if (p2 >= xarr[numsim - 1])
             {
                 j2 = numsim - 1;
             }
@@ -732,7 +732,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 // block.
                 Array.Sort(data);
 
-                if (j1 == 0)
+                if (p1 <= xarr[0])
                 {
                     value_0 = data[j1];
                 }
@@ -837,9 +837,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
             {
                 p = xarr[0];
             }
-            // Each of these checks runs independently; when p equals the last position exactly,
-            // neither of the last two is taken and j stays 0.
-            if (p > xarr[numsim - 1])
+            // From the last position on, the largest draw is taken.
+            if (p >= xarr[numsim - 1])
             {
                 j = numsim - 1;
             }
@@ -877,9 +876,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
 
                 Array.Sort(data);
 
-                // A non-short-circuit & is used; since both operands are bool, the outcome is the
-                // same as &&.
-                if (j > 0 & j < (numsim - 1))
+                if (j < (numsim - 1))
                 {
                     value = wt2 * data[j] + wt1 * data[j + 1];
                 }
