@@ -98,8 +98,11 @@ namespace ScientificComputing.Tests.Sgs
             Assert.Equal(100, values.Length);
             SgsRun.AssertPercentiles(values, p => MultivariatePostSimCalculator.ZPercentile(SgsRun.Numsim, 1, Rb, p),
                 p => MultivariatePostSimCalculator.SymmetricalInterval(SgsRun.Numsim, 1, Rb, p));
-            var etype = File.ReadAllLines(Path.Combine(Dir + SgsStorageFoder.ReblockFolderPath, "BlockEtypeReblock_10x10x10"));
-            Assert.Equal(values.Select(v => System.Math.Round(v.Average(), 6)), etype.Select(l => System.Math.Round(double.Parse(l.Split(',')[4]), 6)));
+            // Two variables: the results of assay 1 come first for each block.
+            var etype = MultivariatePostSimCalculator.Etype(Rb).Where((e, i) => i % 2 == 0);
+            Assert.Equal(values.Select(v => System.Math.Round(v.Average(), 6)), etype.Select(e => System.Math.Round(e.Etype, 6)));
+            var variance = MultivariatePostSimCalculator.ConditionalVariance(Rb).Where((e, i) => i % 2 == 0);
+            Assert.Equal(values.Select(v => System.Math.Round(v.Average(x => x * x) - v.Average() * v.Average(), 6)), variance.Select(e => System.Math.Round(e.ConditionalVariance, 6)));
             Assert.Equal(MultivariatePostSimCalculator.GetReblockOneSimOfAllAssays(0, 2, Rb).Select(r => r.AllSimReblockResult[0]),
                 MultivariatePostSimCalculator.GetReblockOneSimOfOneAssay(0, 1, Rb).Select(r => r.AllSimReblockResult[0]));
         }

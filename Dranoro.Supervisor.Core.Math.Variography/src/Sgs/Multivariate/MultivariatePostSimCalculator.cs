@@ -100,7 +100,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
         }
 
         /// <summary>
-        /// Gets post sim conditional variance 
+        /// Gets post sim conditional variance, one result per variable of each block, in variable
+        /// order.
         /// </summary>
         /// <param name="reBlockparm">Reblock information</param>
         /// <returns>Conditional variance result</returns>
@@ -114,7 +115,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                 Convert.ToString(reBlockparm.ReblockSize.InZ);
 
             String varfilename = Path.Combine(basePath + SgsStorageFoder.ReblockFolderPath, "BlockConditionalVar" + ReblockName);
-            String BlockCoorFileName = Path.Combine(basePath + SgsStorageFoder.CoordinatesFolderPath, "BlockCoordinates" + ReblockName);
+            String BlockCoorFileName = Path.Combine(basePath + SgsStorageFoder.TempCoordinatesFolderPath, "BlockCoordinates" + ReblockName);
 
             // Performs checks
             if (!File.Exists(BlockCoorFileName))
@@ -135,21 +136,23 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
             BinaryReader coorReader = new BinaryReader(f1);
 
             FileStream f2 = File.Open(varfilename, FileMode.Open);
-            using (BinaryReader varReader = new BinaryReader(f2))
+            using (StreamReader varReader = new StreamReader(f2))
             {
-                // The loop is driven by the length of the variance file while records are pulled
+                // The loop is driven by the lines of the variance file while records are pulled
                 // from the coordinate file in step, so both must list their blocks in the same
                 // order.
-                while (varReader.BaseStream.Position != varReader.BaseStream.Length)
+                while (!varReader.EndOfStream)
                 {
                     tmp = coorReader.ReadString().Split(',');
 
-                    Double.TryParse(tmp[0], out x);
-                    Double.TryParse(tmp[1], out y);
-                    Double.TryParse(tmp[2], out z);
+                    Double.TryParse(tmp[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                    Double.TryParse(tmp[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                    Double.TryParse(tmp[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
 
-                    // Only a single double is read from the variance stream on each pass.
-                    conditionalvariance_result.Add(new ConditionalVarianceResult(x, y, z, tmp[3].Trim(), varReader.ReadDouble()));
+                    // Each line repeats the coordinate record's fields, then holds one variance per
+                    // variable; each gives a result, in variable order.
+                    foreach (string value in varReader.ReadLine().Split(',').Skip(tmp.Length))
+                        conditionalvariance_result.Add(new ConditionalVarianceResult(x, y, z, tmp[3].Trim(), Double.Parse(value, CultureInfo.InvariantCulture)));
                 }
 
                 // Close all streams
@@ -161,7 +164,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
         }
 
         /// <summary>
-        /// Gives the Etype result 
+        /// Gives the Etype result, one per variable of each block, in variable order.
         /// </summary>
         /// <param name="reBlockparm">Reblock information</param>
         /// <returns>Etype result</returns>
@@ -175,7 +178,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
             List<EtypeResult> e_type_result = new List<EtypeResult>();
 
             String etypefilename = Path.Combine(basePath + SgsStorageFoder.ReblockFolderPath, "BlockEtype" + ReblockName);
-            String BlockCoorFileName = Path.Combine(basePath + SgsStorageFoder.CoordinatesFolderPath, "BlockCoordinates" + ReblockName);
+            String BlockCoorFileName = Path.Combine(basePath + SgsStorageFoder.TempCoordinatesFolderPath, "BlockCoordinates" + ReblockName);
 
             // Performs checks
             if (!File.Exists(BlockCoorFileName))
@@ -196,19 +199,20 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
             BinaryReader coorReader = new BinaryReader(f1);
 
             FileStream f2 = File.Open(etypefilename, FileMode.Open);
-            using (BinaryReader eTypeReader = new BinaryReader(f2))
+            using (StreamReader eTypeReader = new StreamReader(f2))
             {
-                // As in ConditionalVariance, the end of the E-type stream controls the loop and
-                // each pass reads one coordinate record.
-                while (eTypeReader.BaseStream.Position != eTypeReader.BaseStream.Length)
+                // As in ConditionalVariance, the end of the E-type file controls the loop and
+                // each line gives one coordinate record and a result per variable.
+                while (!eTypeReader.EndOfStream)
                 {
 
                     tmp = coorReader.ReadString().Split(',');
-                    Double.TryParse(tmp[0], out x);
-                    Double.TryParse(tmp[1], out y);
-                    Double.TryParse(tmp[2], out z);
+                    Double.TryParse(tmp[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                    Double.TryParse(tmp[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                    Double.TryParse(tmp[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
 
-                    e_type_result.Add(new EtypeResult(x, y, z, tmp[3].Trim(), eTypeReader.ReadDouble()));
+                    foreach (string value in eTypeReader.ReadLine().Split(',').Skip(tmp.Length))
+                        e_type_result.Add(new EtypeResult(x, y, z, tmp[3].Trim(), Double.Parse(value, CultureInfo.InvariantCulture)));
                 }
 
                 // Close all streams
@@ -1882,8 +1886,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                             tempav = unest;
                         }
 
-                        towrite1 = towrite1 + "," + Convert.ToString(StoreSumOfXX[i, jj]);
-                        towrite2 = towrite2 + "," + Convert.ToString(tempav);
+                        towrite1 = towrite1 + "," + Convert.ToString(StoreSumOfXX[i, jj], CultureInfo.InvariantCulture);
+                        towrite2 = towrite2 + "," + Convert.ToString(tempav, CultureInfo.InvariantCulture);
                     }
                     // Each output line is the text of a coordinate record followed by the
                     // per-variable values, written to a text file.
