@@ -207,13 +207,14 @@ namespace Dranoro.Supervisor.Core.Math.LogRatioTransform
             numvar = parms.NumInputVar;
             double sum;
             int comp;
+            // Without the filler in the input, one extra part is added for it, as in ALR.
             if (parms.InputContainFiller)
             {
                 comp = numvar;
             }
             else
             {
-                comp = numvar;
+                comp = numvar + 1;
             }
             double[] rawvar;
             foreach (Datum datum in sample)
@@ -235,9 +236,13 @@ namespace Dranoro.Supervisor.Core.Math.LogRatioTransform
                 sum = Sum(rawvar) + _filler;
                 for (int j = 0; j < numvar; ++j)
                 {                   
-                    // Scales to TotalSum. When the filler part exists it enters the divisor but is
-                    // not added to the output array.
+                    // Scales to TotalSum. A filler part missing from the input enters the divisor
+                    // and takes the last slot.
                     rawvar[j] = parms.TotalSum * System.Math.Exp(datum.Variables[j]) / sum;
+                }
+                if (parms.InputContainFiller == false)
+                {
+                    rawvar[numvar] = parms.TotalSum * _filler / sum;
                 }
                 samples.Add(new Datum(rawvar));
             }

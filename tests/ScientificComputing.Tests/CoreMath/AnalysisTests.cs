@@ -69,6 +69,11 @@ namespace ScientificComputing.Tests.CoreMath
             var clr = RawToLogTransform.TransformToLog(new[] { new Datum(new[] { 2.0, 8 }) },
                 new RawToLogParms(LRTransformType.Clr, 2, 10, 0));
             AssertVariables(new[] { System.Math.Log(0.5), System.Math.Log(2) }, clr.Single());
+            // The CLR part left out of the input is given back from the others, as in ALR.
+            var clr3 = RawToLogTransform.TransformToLog(new[] { new Datum(new[] { 0.2, 0.3, 0.5 }) },
+                new RawToLogParms(LRTransformType.Clr, 3, 1, 3)).Single();
+            AssertVariables(new[] { 0.2, 0.3, 0.5 }, LogToRawTransform.BackTransformToRaw(
+                new[] { new Datum(clr3.Variables.Take(2).ToArray()) }, new LogToRawParms(LRTransformType.Clr, 2, 1, false)).Single());
 
             // A zero filler moved to the end is floored like the other parts.
             IEnumerable<Datum> sample = new[] { new Datum(new[] { 0, 0.3, 0.7 }) };
