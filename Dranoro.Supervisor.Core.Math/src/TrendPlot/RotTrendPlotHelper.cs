@@ -798,7 +798,7 @@ namespace Dranoro.Supervisor.Core.Math.TrendPlot
 
         /// <summary>
         /// The angle is normalised into [0, 180), because a direction and its opposite give the
-        /// same slices. Angles below 5 and between 85 and 95 exclusive are rejected.
+        /// same slices. Angles below 5, above 175 and between 85 and 95 exclusive are rejected.
         /// </summary>
         public RotTrendPlotParams(double _angle, double _sliceWidth, Point3d _subBlock, double _topcutValue, bool _isWeighted)
         {
@@ -813,7 +813,7 @@ namespace Dranoro.Supervisor.Core.Math.TrendPlot
             {
                 _angle -= 180.0;
             }
-            if (_angle < 5.0)
+            if (_angle < 5.0 || _angle > 175.0)
             {
                 throw new ArgumentException("Angle too close to North-South direction! X trend plot should be used");
             }
@@ -849,7 +849,7 @@ namespace Dranoro.Supervisor.Core.Math.TrendPlot
             {
                 _angle -= 180.0;
             }
-            if (_angle < 5.0)
+            if (_angle < 5.0 || _angle > 175.0)
             {
                 throw new ArgumentException("Angle too close to North-South direction! X trend plot should be used");
             }

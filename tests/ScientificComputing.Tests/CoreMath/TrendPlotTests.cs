@@ -118,6 +118,7 @@ namespace ScientificComputing.Tests.CoreMath
         public void RotatedTrendPlot_RefusesNearAxisAnglesAndMissingModels()
         {
             Assert.Throws<ArgumentException>(() => new RotTrendPlotParams(2, 10, new Point3d(1, 1, 1), false));
+            Assert.Throws<ArgumentException>(() => new RotTrendPlotParams(178, 10, new Point3d(1, 1, 1), false));
             Assert.Throws<ArgumentException>(() => new RotTrendPlotParams(270, 10, new Point3d(1, 1, 1), false));
             var samples = new RotTrendPlotIntermediateDataSet(new[] { new RotTrendPlotIntermediateData(new Point3d(), 1.0) });
             Assert.Throws<ArgumentNullException>(() => RotTrendPlotHelper.Calculator(samples, null, null, null,
