@@ -271,6 +271,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                     //Point position is just iii!
                     sim[iii] = rnd.NextDouble();
                     item[iii] = (double)iii;
+                }
+                // The coarse-grid offsets go on once every node has its random key.
+                {
                     if (search.isMulti == true)
                     {
                         for (int im = 0; im < search.nmult; im++)
