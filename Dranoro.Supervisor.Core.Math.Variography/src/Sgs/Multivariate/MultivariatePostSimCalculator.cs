@@ -1715,6 +1715,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
             // Complete initialisation
             average = new double[KJIo.Length, Numvar];
             prob = new double[KJIo.Length];
+            double[,] count = new double[KJIo.Length, Numvar];
 
             int ipoint;
 
@@ -1729,14 +1730,15 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                     for (int nn = 0; nn < NumPointsInEachBlock[j]; nn++)
                     {
                         // Values at or below the -99 marker are skipped, so missing points lower
-                        // neither the block average nor the point count.
+                        // neither the block average nor the point count of that variable.
                         if (sim[KJI[ipoint], i] > -98.9999)
                         {
                             average[j, i] += sim[KJI[ipoint], i];
+                            count[j, i] += 1.0;
 
-                            // Points are counted only while the first variable is processed, so
-                            // prob[j] holds how many of the block's points have a value in
-                            // variable 0, and that count then divides every variable.
+                            // For the proportion, points are counted only while the first
+                            // variable is processed, so prob[j] holds how many of the block's
+                            // points have a value in variable 0.
                             if (i == 0)
                             {
                                 prob[j] += 1.0;
@@ -1752,11 +1754,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
             {
                 for (int j = 0; j < KJIo.Length; j++)
                 {
-                    if (prob[j] > 0)
+                    if (count[j, i] > 0)
                     {
-                        // prob[j] is still a raw count here; it is divided into a fraction only in
-                        // the next loop, so these two loops must run in this order.
-                        average[j, i] = average[j, i] / System.Math.Max(1.0, prob[j]);
+                        average[j, i] = average[j, i] / count[j, i];
                     }
                     else
                     {
