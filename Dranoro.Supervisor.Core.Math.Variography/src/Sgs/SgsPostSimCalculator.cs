@@ -424,8 +424,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                             double.TryParse(coorString[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xc);
                             // Fill, the third field, is read from the first realisation only.
                             if (isim == 0) { double.TryParse(coorString[2], NumberStyles.Float, CultureInfo.InvariantCulture, out relativeDensity[n]); }
-                            // -98 separates the -99 unestimated marker from real grades.
-                            if (xc > -98)
+                            // -98 separates the -99 unestimated marker from real grades. A block
+                            // once marked stays -99.
+                            if (xc > -98 && meana[n] != -99.0)
                             {
                                 if (xc >= cutoff)
                                 {
@@ -452,10 +453,10 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             for (int i = 0; i < NumBlock; i++)
             {
                 // With no realisation above the cutoff, the mean above is -99.
-                if (prob[i] < 1.0) { meana[i] = -99.0; }
+                if (prob[i] < 1.0 || meana[i] == -99.0) { meana[i] = -99.0; }
                 else { meana[i] = meana[i] / prob[i]; }
                 // With every realisation above the cutoff, the mean below is -99.
-                if (Convert.ToDouble(Numsim) - prob[i] < 1.0) { meanb[i] = -99.0; }
+                if (Convert.ToDouble(Numsim) - prob[i] < 1.0 || meanb[i] == -99.0) { meanb[i] = -99.0; }
                 else { meanb[i] = meanb[i] / (Convert.ToDouble(Numsim) - prob[i]); }
                 // Converts the count above cutoff into a probability over all realisations.
                 prob[i] = prob[i] / Convert.ToDouble(Numsim);
@@ -491,8 +492,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         {
                             xs = reader.ReadDouble();
                             // Point realisations are raw doubles, one per point, in point-file
-                            // order.
-                            if (xs > -98)
+                            // order. A point once marked -99 stays so.
+                            if (xs > -98 && meana[n] != -99.0)
                             {
                                 if (xs >= cutoff)
                                 {
@@ -518,9 +519,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
 
             for (int i = 0; i < numPoint; i++)
             {
-                if (prob[i] < 1.0) { meana[i] = -99.0; }
+                if (prob[i] < 1.0 || meana[i] == -99.0) { meana[i] = -99.0; }
                 else { meana[i] = meana[i] / prob[i]; }
-                if (Convert.ToDouble(Numsim) - prob[i] < 1.0) { meanb[i] = -99.0; }
+                if (Convert.ToDouble(Numsim) - prob[i] < 1.0 || meanb[i] == -99.0) { meanb[i] = -99.0; }
                 else { meanb[i] = meanb[i] / (Convert.ToDouble(Numsim) - prob[i]); }
                 prob[i] = prob[i] / Convert.ToDouble(Numsim);
             }
@@ -2303,7 +2304,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         {
                             double.TryParse(reader.ReadString().Split(',')[0], NumberStyles.Float, CultureInfo.InvariantCulture, out ax);
                             // The block etype accumulates the sum of realisation values.
-                            if (ax > unest) { simulated[n] = simulated[n] + ax; } else { simulated[n] = -99.0; }
+                            if (ax > unest && simulated[n] != unest) { simulated[n] = simulated[n] + ax; } else { simulated[n] = -99.0; }
                         }
                         reader.Close();
                     }

@@ -1509,8 +1509,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         {
                             Double.TryParse(binSim.ReadString().Split(',')[0], out num);
                             // Values at or below -99 are treated as unestimated. That realization
-                            // resets the block's accumulators to -99.
-                            if (num > unest)
+                            // sets the block's accumulators to -99, and they stay so.
+                            if (num > unest && mean[i] != unest)
                             {
                                 mean[i] += num;
                                 nMean2[i] = nMean2[i] + num * num;
@@ -1583,8 +1583,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         {
                             Double.TryParse(binSim.ReadString().Split(',')[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out num);
                             // Values at or below -99 are treated as unestimated. That realization
-                            // resets the block's accumulators to -99.
-                            if (num > unest)
+                            // sets the block's accumulators to -99, and they stay so.
+                            if (num > unest && mean[i] != unest)
                             {
                                 mean[i] += num;
                                 nMean2[i] = nMean2[i] + num * num;
@@ -1645,9 +1645,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         for (int i = 0; i < NumBlock; i++)
                         {
                             Double.TryParse(binSim.ReadString().Split(',')[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out num);
-                            // Any value at or below -99 sets the block's running sum to -99. The
-                            // written value is -99 unless later additions lift the sum above it.
-                            if (num > unest)
+                            // Any value at or below -99 sets the block's running sum to -99, and
+                            // it stays so, so the written value is -99.
+                            if (num > unest && mean[i] != unest)
                             {
                                 mean[i] += num;
                             }
@@ -1801,8 +1801,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                                 Double.TryParse(comArr[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out relativeDensity[k]);
                             }
                             // Values at or below -98 count as unestimated. The means of that block
-                            // are reset to -99 for this realization.
-                            if (tmp > unest + 1.0)
+                            // are set to -99 and stay so.
+                            if (tmp > unest + 1.0 && meana[k] != unest)
                             {
                                 if (tmp >= cutoff)
                                 {
@@ -1832,7 +1832,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             {
                 // With no realization at or above cut-off, the mean above is -99. With none below,
                 // the mean below is -99.
-                if (prob[i] < 1)
+                if (prob[i] < 1 || meana[i] == unest)
                 {
                     meana[i] = unest;
                 }
@@ -1840,7 +1840,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 {
                     meana[i] = meana[i] / prob[i];
                 }
-                if ((Convert.ToDouble(Numsim) - prob[i]) < 1)
+                if ((Convert.ToDouble(Numsim) - prob[i]) < 1 || meanb[i] == unest)
                 {
                     meanb[i] = unest;
                 }
@@ -2125,8 +2125,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                         {
                             tmp = brPsim.ReadDouble();
                             // Values at or below -98 count as unestimated. The means of that point
-                            // are reset to -99 for this realization.
-                            if (tmp > unest + 1.0)
+                            // are set to -99 and stay so.
+                            if (tmp > unest + 1.0 && meana[k] != unest)
                             {
                                 if (tmp >= cutoff)
                                 {
@@ -2156,7 +2156,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
             {
                 // With no realization at or above cut-off, the mean above is -99. With none below,
                 // the mean below is -99.
-                if (prob[i] < 1)
+                if (prob[i] < 1 || meana[i] == unest)
                 {
                     meana[i] = unest;
                 }
@@ -2164,7 +2164,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs
                 {
                     meana[i] = meana[i] / prob[i];
                 }
-                if ((Convert.ToDouble(Numsim) - prob[i]) < 1)
+                if ((Convert.ToDouble(Numsim) - prob[i]) < 1 || meanb[i] == unest)
                 {
                     meanb[i] = unest;
                 }

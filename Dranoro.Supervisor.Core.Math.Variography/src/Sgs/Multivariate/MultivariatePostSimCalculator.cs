@@ -1830,9 +1830,8 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                         Double.TryParse(tmp[jj], NumberStyles.Float, CultureInfo.InvariantCulture, out temp);
 
                         // A single missing value in any simulation marks the block's sums as -99
-                        // for that variable. Later valid values are then added onto -99, so this
-                        // test relies on the fixed sequence of files.
-                        if (temp > (unest + 0.000001))
+                        // for that variable, and they stay so.
+                        if (temp > (unest + 0.000001) && StoreSumOfX[i, jj] != unest)
                         {
                             StoreSumOfX[i, jj] = StoreSumOfX[i, jj] + temp;
                             StoreSumOfXX[i, jj] = StoreSumOfXX[i, jj] + temp * temp;
@@ -2085,8 +2084,9 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                             Double.TryParse(tmp[tmp.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out relativeDensity[i]);
                         }
 
-                        // Values at or below -98 mark the block as unestimated for this draw.
-                        if (temp > -98.0)
+                        // Values at or below -98 mark the block as unestimated, whatever the
+                        // other draws hold.
+                        if (temp > -98.0 && meana[i] != unest)
                         {
                             if (temp >= cutoff)
                             {
@@ -2118,7 +2118,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
             {
                 // Same class-mean rules as ProbAboveCutoff: an empty class gives -99 and no
                 // division by zero takes place.
-                if (prob[i] < 1.0)
+                if (prob[i] < 1.0 || meana[i] == unest)
                 {
                     meana[i] = unest;
                 }
@@ -2127,7 +2127,7 @@ namespace Dranoro.Supervisor.Core.Math.Variography.Sgs.Multivariate
                     meana[i] = meana[i] / prob[i];
                 }
 
-                if ((Convert.ToDouble(Numsim) - prob[i]) < 1.0)
+                if ((Convert.ToDouble(Numsim) - prob[i]) < 1.0 || meanb[i] == unest)
                 {
                     meanb[i] = unest;
                 }
